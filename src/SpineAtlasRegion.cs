@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no settings; the attribute type alone marks the field.
+/// </summary>
+public class SpineAtlasRegion : PropertyAttribute {
+	
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//ユニットリストビューの判定用
+public class UnitListViewDataCollection : ListViewDataCollectionTmpl<UnitIconData>
+{
+}
