@@ -220,7 +220,7 @@ public class AchievementDialog : DialogBase
 			if (data.Count != 0)
 			{
 				NoAchievement.SetActive(false);
-				ListViewSystem.LayoutBase layout = new ListViewSystem.GridLayout(column, row, itemOffeset, ListViewSystem.Anchor.TopLeft);
+				ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(column, row, itemOffeset, ListViewSystem.Anchor.TopLeft);
 				listView.Initialize(data.ToArray(), layout, selectEvent, ListViewSystem.ScrollType.Vertical);
 			}
 			else

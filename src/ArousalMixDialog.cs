@@ -83,7 +83,7 @@ public class ArousalMixDialog : DialogBase
 			}
 		}
 
-		ListViewSystem.LayoutBase layout = new ListViewSystem.GridLayout(column, row, itemOffeset, ListViewSystem.Anchor.TopLeft);
+		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(column, row, itemOffeset, ListViewSystem.Anchor.TopLeft);
 		listView.Initialize(data.ToArray(), layout, selectEvent, longSelectEvent, ListViewSystem.ScrollType.Vertical);
 		materialView.Initialize(arousalMixData, OnClickIconInMaterial, OnLongSelectUnitIcon);
 		

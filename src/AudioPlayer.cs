@@ -408,6 +408,19 @@ public class AudioPlayer : MonoBehaviour
 		Play(soundName: soundName, id: id, audioPlayerType: AudioPlayerType.Se2D, isLoop: false, callback: callback);
 	}
 
+	/// <summary>
+	/// A player id by name: the sound plays on the player whose id is the member's name.
+	/// </summary>
+	public enum AudioBusType
+	{
+		Se2D,
+	}
+
+	public static void PlaySe2D(string soundName, AudioBusType bus, PlayFinishedDelegate callback = null)
+	{
+		PlaySe2D(soundName, bus.ToString(), callback);
+	}
+
 	public static void StopSe2D(string id = "Se2D")
 	{
 		Stop(id: id, audioPlayerType: AudioPlayerType.Se2D);

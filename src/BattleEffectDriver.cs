@@ -117,7 +117,7 @@ public class BattleEffectDriver
     /// <param name="takeoverData">親エフェクトからの引き継ぎデータ</param>
     /// <param name="brotherIndex">兄弟林の何番目か</param>
     /// <returns>生成したバトルエフェクトドライバーインスタンス</returns>
-    public static BattleEffectDriver CreateInstance(BattleEffectElementNode effectElementNode, Transform parentCreatorTransform, Transform rootCreatorTransform, BattleEffectParameters parameters = null, BattleEffectTakeoverData takeoverData = null, int brotherIndex = 0)
+    public static BattleEffectDriver CreateInstance(BattleEffectElementNode effectElementNode, Transform parentCreatorTransform, Transform rootCreatorTransform, BattleEffectParameters parameters = null, BattleEffectTakeoverData? takeoverData = null, int brotherIndex = 0)
     {
         //=============================================================
         // 引数チェック
@@ -159,7 +159,7 @@ public class BattleEffectDriver
             rootCreatorUnitInformation = unitInfo,
             rootCreatorUnitBase = unitBase,
             rootCreatorBattleUnit = unitBase as BattleUnit,
-            takeoverData = takeoverData,
+            takeoverData = takeoverData ?? BattleEffectTakeoverData.Default,
             effectParameters = parameters,
             brotherIndex = brotherIndex,
             isValid = true,
@@ -187,7 +187,7 @@ public class BattleEffectDriver
 
         // Effects tied to a unit animation wait for the start delay, play the animation, and then
         // wait for the Spine event or for completion, whichever comes first.
-        if (UnitAnimationType.Undefined != effectElement.UnitAnimationType)
+        if (UnitAnimationType.None != effectElement.UnitAnimationType)
         {
             // エフェクト演出開始指定時間まで待機する
             waitFrame = effectElement.UnitAnimationStartTime * SingletonMonoBehaviour<GameSystem>.Instance.FrameRate;
@@ -742,7 +742,8 @@ public class BattleEffectDriver
                 // 対象が1つで、ターゲット指定が1台1指定の場合は、直接座標参照
                 Rect targetRect = BattleEffectUtilities.CalcCollisionRect(
                     moveTargetUnitInformation.transform.localPosition + moveTargetUnitInformation.CenterRectTransform.localPosition,
-                    moveTargetUnitInformation.CenterRectTransform.rect);
+                    moveTargetUnitInformation.CenterRectTransform.rect,
+                    moveTargetUnitInformation.transform.localScale.x);
                 if (targetRect.Overlaps(collisionRect))
                 {
                     effectTargets.Add(moveTarget);
@@ -788,7 +789,7 @@ public class BattleEffectDriver
                 }
 
                 // ダメージを加えずにイベントを扱いたい等もあります。
-                if (BattleEffectNumberType.None == effectElement.DamageImpactType)
+                if (ImpactType.None == effectElement.DamageImpactType)
                 {
                     continue;
                 }
@@ -922,7 +923,7 @@ public class BattleEffectDriver
                 missEffectGameObject.transform.SetParent(BattleStageScene.BattleStageSceneInstance.NumberEffectCanvas.transform);
                 missEffectGameObject.transform.localScale = Vector3.one;
                 missEffectGameObject.transform.localPosition = targetBU.transform.localPosition + targetBU.GetBonePosition("ctrl_top");
-                missEffectGameObject.SetSortingLayer(SortingLayerType.NumberEffect);
+                GameUtility.SetSortingLayer(missEffectGameObject, SortingLayerType.NumberEffect);
                 break;
             case HitJudgmentType.Shield:
                 GameObject diableEffectGameObject = GameObject.Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_projectile_delete")) as GameObject;
@@ -930,7 +931,7 @@ public class BattleEffectDriver
                 diableEffectGameObject.transform.localScale = Vector3.one;
                 diableEffectGameObject.transform.localPosition = targetBU.transform.localPosition + targetBU.GetBonePosition("ctrl_center");
                 // The order uses the same screen-height-minus-y rule as units, shifted by one.
-                diableEffectGameObject.SetSortingLayer(SortingLayerType.Game, Screen.height + 1 + (int)-(diableEffectGameObject.transform.localPosition.y + 1));
+                GameUtility.SetSortingLayer(diableEffectGameObject, SortingLayerType.Game, Screen.height + 1 + (int)-(diableEffectGameObject.transform.localPosition.y + 1));
                 // ドームをヒットさせた際のエフェクト
                 AudioPlayer.PlaySe2D("SFX_gimmick_dome_hit", "Se2D");
                 break;
@@ -1216,7 +1217,7 @@ public class BattleEffectDriver
         BattleEffectElement effectElement = effectElementNode.Current;
 
         // ボーン追尾設定がない場合はnullのまま返す。
-        if (BattleBoneId.Undefined == effectElement.Bone)
+        if (BoneName.none == effectElement.Bone)
         {
             rootBone = null;
             return rootBone;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AI;
 
 public class BattleStageRemainingEnemyUI : SingletonMonoBehaviour<BattleStageRemainingEnemyUI>
 {

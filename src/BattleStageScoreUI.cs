@@ -26,7 +26,7 @@ public class BattleStageScoreUI : SingletonMonoBehaviour<BattleStageScoreUI> {
     // スコアUIの設定.
     public void SetScoreUI() {
         // 城防衛難易度を取得.
-        BattleStageSceneInfoContainer.CastleDefendDifficultyKind castleDefendDifficulty =
+        CastleDefendDifficulty castleDefendDifficulty =
             BattleStageScene.BattleStageSceneInstance.BattleStageInfoContainer.CastleDefendDifficulty;
         // 城防衛難易度の数値をスコアの倍率に設定する.
         this.m_ScoreMagnification = (int)castleDefendDifficulty;

@@ -1,4 +1,3 @@
-using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +16,7 @@ public class BattleUnit : UnitBase
 
     /// <summary>プレイヤーユニットか敵ユニットか.</summary>
     [SerializeField]
-    protected Friend_or_Foe m_Friend_or_Foe = Friend_or_Foe.Friend_or_Foe_None;
+    protected Friend_or_Foe m_Friend_or_Foe = Friend_or_Foe.None;
     /// <summary>ユニットの動作タイプ.</summary>
     [SerializeField]
     protected UnitActionType m_UnitActionType;
@@ -106,9 +105,9 @@ public class BattleUnit : UnitBase
         }
         set
         {
-            // The side can only be assigned once, while it is still Friend_or_Foe_None. Later
+            // The side can only be assigned once, while it is still None. Later
             // assignments are logged and ignored, which keeps the static team lists consistent.
-            if (Friend_or_Foe.Friend_or_Foe_None != m_Friend_or_Foe)
+            if (Friend_or_Foe.None != m_Friend_or_Foe)
             {
                 DebugLogWarning(gameObject.name + ".m_Friend_or_Foe = " + m_Friend_or_Foe.ToString() + "で既に設定済です。　処理を中断します。");
                 return;

@@ -1,4 +1,3 @@
-using gu = GameResourceUtilities;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

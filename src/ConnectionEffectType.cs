@@ -26,4 +26,8 @@ public enum ConnectionEffectType
     /// ローディングしているやつ(インジケータ)
     /// </summary>
     Effect_loading_indicator,
+    /// <summary>
+    /// Values are used as list indexes in ConnectionEffectManager. None is last and has no object.
+    /// </summary>
+    None,
 }

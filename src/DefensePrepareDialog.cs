@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using NetworkHelper;
-using EventHelper;
-using ListViewSystem;
 
 
 /// <summary>

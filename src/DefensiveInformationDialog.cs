@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
 using NetworkHelper;
-using EventHelper;
-using ListViewSystem;
 
 using System.Xml.Serialization;
 

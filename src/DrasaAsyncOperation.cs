@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Drasa中の非同期処理操作のための基底インターフェースクラス

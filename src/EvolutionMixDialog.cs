@@ -118,7 +118,7 @@ public class EvolutionMixDialog : DialogBase
 		}
 
 		ListViewSystem.GridLayout grid = new ListViewSystem.GridLayout(columnNum, rowNum, intervalX, ListViewSystem.Anchor.TopLeft);
-		this.listView.Initialize(unitListFilter.ToArray(), grid, localHandler, longHandler);
+		this.listView.Initialize(unitListFilter.ToArray(), grid, localHandler, longHandler, ListViewSystem.ScrollType.Vertical);
 		this.materialView.Initialize(evolutionMixData, OnClickIconInMaterial, OnLongSelectUnitIcon);
 		this.BaseUnit = null;
 		this.MaterialUnit = null;

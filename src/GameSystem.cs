@@ -1,17 +1,6 @@
 using UnityEngine;
 using System;
 
-// defines
-public enum ConnectionEffectType
-{
-    /// <summary>
-    /// Values are used as list indexes in ConnectionEffectManager. None is last and has no object.
-    /// </summary>
-    Response,
-    Startup,
-    None
-}
-
 /// <summary>
 /// ゲームシステムスプリクト
 /// </summary>

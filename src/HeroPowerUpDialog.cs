@@ -100,10 +100,10 @@ public class HeroPowerUpDialog : DialogBase
 		CreateEffect(Chara);
 		// Success is fed into OnApiResult with empty values; that method ignores its arguments and
 		// rereads the hero from the unit manager.
-		OnApiResult(string.Empty, NetworkHelper.ApiStatus.Ok, null);
+		OnApiResult(string.Empty, HttpConnector.Status.Ok, null);
 	}
 
-	public void OnApiResult(string apiName, NetworkHelper.ApiStatus apiStatus, object data)
+	public void OnApiResult(string apiName, HttpConnector.Status apiStatus, object data)
 	{
 		heroParam = unitManager.GetTeddy();
 		// Stores the hero again before redrawing, so the stat panels and the gold total show the

@@ -97,10 +97,10 @@ public class LevelUpCheckDialog : DialogBase {
 		MixUnit = args.baseUnit;
 
 		// サーバーにレベルアップ要求を送信
-		UnitIconData BUnit = MixUnit;
+		UnitIconData BUnitIcon = MixUnit;
 		List<UnitIconData> MUnitList = args.selectUnitList;
 
-		ulong BaseSerialID = BUnit.Data.SerialID;
+		ulong BaseSerialID = BUnitIcon.Data.SerialID;
 		ulong[] MaterialSerialIDList = new ulong[ MUnitList.Count ];
 		for ( int i = 0; i < MaterialSerialIDList.Length; i++ ) {
 			MaterialSerialIDList[ i ] = MUnitList[ i ].Data.SerialID;

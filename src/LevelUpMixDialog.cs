@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Network.ServerDefine;
 
 /// <summary>
 /// Level-up screen. The first unit picked becomes the base, and up to MATERIAL_NUM further picks

@@ -1,4 +1,3 @@
-using gu = GameResourceUtilities;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

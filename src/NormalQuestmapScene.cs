@@ -10,40 +10,27 @@ public class NormalQuestmapScene : SceneBase
 	// マップボタンの名前.
 	const string MAP_BUTTON_NAME = "Map_";
 	
-	// 遷移タイプ.
-	public enum TransitionType
-	{
-		None = 0,	// デフォルト.
-		CurrentStage,
-		NextStage
-	}
-
 	#region === Field ===
 	public Canvas m_UI_Canvas;
 	
 	[SerializeField] Text m_LifeText;
-	
-	/// <summary>
-	/// Static so the value survives scene loads; another scene sets it before this one loads.
-	/// </summary>
-	static TransitionType m_TransitionType = TransitionType.None;
-	static int m_MapID;
 	#endregion === Field ===
 	
 	#region === Property ===
 	/// <summary>
-	/// 遷移タイプを取得or設定.
+	/// 遷移タイプを取得or設定. The quest screens share one transition state, kept by QuestTopDialog
+	/// (static, so it survives scene loads: a battle sets it before this scene loads).
 	/// </summary>
-	public static TransitionType transitionType{
-		get{ return m_TransitionType; }
-		set{ m_TransitionType = value; }
+	public static DialogBase.TransitionType transitionType{
+		get{ return QuestTopDialog.transitionType; }
+		set{ QuestTopDialog.transitionType = value; }
 	}
 	
 	/// <summary>
 	/// マップIDを取得.
 	/// </summary>
 	public static int mapID{
-		get{ return m_MapID; }
+		get{ return QuestTopDialog.mapID; }
 	}
 	#endregion === Property ===
 
@@ -82,7 +69,7 @@ public class NormalQuestmapScene : SceneBase
 	/// 遷移の判定.
 	/// </summary>
 	private void JudgeTransition() {
-		if( transitionType != TransitionType.None ) {
+		if( transitionType != DialogBase.TransitionType.None ) {
 			// A pending transition reopens the map dialog as soon as the scene loads.
 			ShowNormalQuestDialog();
 		}
@@ -111,7 +98,7 @@ public class NormalQuestmapScene : SceneBase
 	{
 		// The button name must be "Map_" followed by digits: "Map_3" gives map ID 3, and any other
 		// name makes int.Parse throw.
-		m_MapID = int.Parse( Regex.Replace( _obj.name, MAP_BUTTON_NAME, string.Empty ) );
+		QuestTopDialog.mapID = int.Parse( Regex.Replace( _obj.name, MAP_BUTTON_NAME, string.Empty ) );
 		ShowNormalQuestDialog();
 	}
 	
@@ -120,9 +107,9 @@ public class NormalQuestmapScene : SceneBase
 	/// </summary>
 	private void ShowNormalQuestDialog(){
 		// デフォルトは経路１.
-		if( m_MapID == 0 ) {
+		if( mapID == 0 ) {
 			// Map ID 0 means no map was picked yet, so map 1 is used.
-			m_MapID = 1;
+			QuestTopDialog.mapID = 1;
 		}
 		
 		SelectMapDialog.ShowDialog( m_UI_Canvas.gameObject.transform, NormalQuestDialogCallback );

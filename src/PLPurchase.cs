@@ -6,9 +6,6 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using OnePF;
 
-using NSDictionaryFromJson;
-using NSDuctTape;
-using NSMsgPackHander;
 
 /// <summary>
 /// Singleton that wires OpenIAB billing events to a PLPurchaseHandler and serializes receipt

@@ -33,8 +33,8 @@ public class PassiveSkillTeamOrganizedData
             passiveSkillTypeTeamList = this.m_EnemyPassiveSkillTypeTeamList;
         }
 
-        // Non is never recorded.
-        if (passiveSkillType == PassiveSkillType.Non)
+        // None is never recorded.
+        if (passiveSkillType == PassiveSkillType.None)
         {
             return;
         }
@@ -116,8 +116,8 @@ public class PassiveSkillTeamOrganizedData
             passiveSkillTypeTeamList = this.m_EnemyPassiveSkillTypeTeamList;
         }
 
-        // Non always counts as zero, which matches SetPassiveSkillTeam never adding it.
-        if (passiveSkillType == PassiveSkillType.Non)
+        // None always counts as zero, which matches SetPassiveSkillTeam never adding it.
+        if (passiveSkillType == PassiveSkillType.None)
         {
             return result;
         }

@@ -499,7 +499,7 @@ public class PlayerAutoContorlUI : SingletonMonoBehaviour<PlayerAutoContorlUI>
 		}
 
 		if(BattleStageScene.BattleStageSceneInstance.PlayerSummonerUnit.UnitActionType == UnitActionType.Die ||
-		   SingletonMonoBehaviour<BattleStageJudgmentBehaviour>.Instance.JudgmentType != BattleStageJudgmentType.Nothing)
+		   SingletonMonoBehaviour<BattleStageJudgmentBehaviour>.Instance.JudgmentType != JudgmentType.Judgment)
 		{
 			return true;
 		}

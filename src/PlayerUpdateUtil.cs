@@ -3,92 +3,108 @@ using System.Collections.Generic;
 using System.Reflection;
 
 /// <summary>
-/// Copies values from a row dictionary onto fields of the same name using reflection; keys with no
-/// matching field are skipped.
+/// Copies values from a row dictionary onto fields of the same name (or JsonName) using reflection;
+/// keys with no matching field are skipped.
 /// </summary>
 public class PlayerUpdateUtil
 {
     public static void Update(Dictionary<string, object> dic, object instance)
     {
-        foreach (var kv in dic)
+        // Each field takes the key of its JsonName (or JsonField) attribute, else its own name.
+        foreach (var field in instance.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
         {
-            var field = instance.GetType().GetField(kv.Key, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.SetField);
-
-            if (field != null)
+            object value;
+            if (dic.TryGetValue(PEJson.JsonUtil.KeyOf(field), out value))
             {
-                PlayerUpdateUtil.FieldSet(field, instance, kv.Value);
+                PlayerUpdateUtil.FieldSet(field, instance, value);
             }
         }
     }
 
     private static void FieldSet(FieldInfo field, object instance, object value)
     {
-        object output = null;
-        object val = field.GetValue(instance);
-        // The target type comes from the field's current value, so null fields, such as strings
-        // that are still null, are never set.
-        if (val != null)
+        object output = ToType(field.FieldType, value);
+
+        // Field types not handled, and JSON nulls, keep the old value.
+        if (output != null)
         {
-            if (val.GetType() == typeof(Int64))
+            field.SetValue(instance, output);
+        }
+    }
+
+    /// <summary>
+    /// Converts a parsed JSON value to type (a field's declared type); null for a null value or a
+    /// type not handled.
+    /// </summary>
+    internal static object ToType(Type type, object value)
+    {
+        object output = null;
+        if (value != null)
+        {
+            if (type == typeof(Int64))
             {
                 // Integers are expected to arrive as Int64 and are narrowed with an unchecked
                 // cast, so for example 300 stored in a byte field becomes 44.
                 output = (Int64)value;
             }
-            if (val.GetType() == typeof(UInt64))
+            if (type == typeof(UInt64))
             {
                 output = (UInt64)((Int64)value);
             }
-            if (val.GetType() == typeof(Int32))
+            if (type == typeof(Int32))
             {
                 output = (Int32)((Int64)value);
             }
-            if (val.GetType() == typeof(UInt32))
+            if (type == typeof(UInt32))
             {
                 output = (UInt32)((Int64)value);
             }
-            if (val.GetType() == typeof(Int16))
+            if (type == typeof(Int16))
             {
                 output = (Int16)((Int64)value);
             }
-            if (val.GetType() == typeof(UInt16))
+            if (type == typeof(UInt16))
             {
                 output = (UInt16)((Int64)value);
             }
-            if (val.GetType() == typeof(byte))
+            if (type == typeof(byte))
             {
                 output = (byte)((Int64)value);
             }
-            if (val.GetType() == typeof(sbyte))
+            if (type == typeof(sbyte))
             {
                 output = (sbyte)((Int64)value);
             }
-            if (val.GetType() == typeof(Double))
+            if (type == typeof(Double))
             {
                 output = (Double)value;
             }
             // Floating point values are expected to arrive as Double; a float field takes the
             // rounded value.
-            if (val.GetType() == typeof(float))
+            if (type == typeof(float))
             {
                 output = (float)((Double)value);
             }
-            if (val.GetType() == typeof(string))
+            if (type == typeof(string))
             {
                 output = (string)value;
             }
-            if (val.GetType() == typeof(DateTime))
+            if (type == typeof(DateTime))
             {
                 // Dates must have exactly the form "2020-01-02 03:04:05"; any other layout makes
                 // ParseExact throw.
                 output = DateTime.ParseExact(value as string, "yyyy-MM-dd HH':'mm':'ss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
             }
+            if (type == typeof(bool))
+            {
+                output = (bool)value;
+            }
+            if (output == null)
+            {
+                // Nested objects, arrays, lists, dictionaries and object fields.
+                output = PEJson.JsonUtil.BuildValue(type, value);
+            }
         }
-
-        // Field types not listed above keep their old value.
-        if (output != null)
-        {
-            field.SetValue(instance, output);
-        }
+        return output;
     }
 }

@@ -11,7 +11,7 @@ public class PresentNode : ListViewItem
     /// These values match presentData.item_type as sent by the server; any other value leaves
     /// rewardText unchanged from its previous contents.
     /// </summary>
-    enum PresentItemType
+    public enum PresentItemType
     {
         Item = 0,
         Unit = 1

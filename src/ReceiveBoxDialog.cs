@@ -269,11 +269,11 @@ public class ReceiveBoxDialog : DialogBase
 
                 // Only item and unit gifts get text; for any other type the dialog shows an empty
                 // message.
-                if (present.item_type == (int)Item.Type.ITEM)
+                if (present.item_type == (int)PresentNode.PresentItemType.Item)
                 {
                     message = UIUtility.GetItemText(present.item_id, present.n) + PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("DESCRIPTION_ITEMRECEIVEDLIMIT");
                 }
-                else if (present.item_type == (int)Item.Type.UNIT)
+                else if (present.item_type == (int)PresentNode.PresentItemType.Unit)
                 {
                     message = UIUtility.GetUnitText(present.item_id, present.n) + PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("DESCRIPTION_ITEMRECEIVEDLIMIT");
                 }
@@ -287,11 +287,11 @@ public class ReceiveBoxDialog : DialogBase
             {
                 string message = string.Empty;
 
-                if (present.item_type == (int)Item.Type.ITEM)
+                if (present.item_type == (int)PresentNode.PresentItemType.Item)
                 {
                     message = UIUtility.GetItemText(present.item_id, present.n) + PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("DESCRIPTION_RECEIVEITEM");
                 }
-                else if (present.item_type == (int)Item.Type.UNIT)
+                else if (present.item_type == (int)PresentNode.PresentItemType.Unit)
                 {
                     message = UIUtility.GetUnitText(present.item_id, present.n) + PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("DESCRIPTION_RECEIVEITEM");
                 }

@@ -201,84 +201,15 @@ public class SceneBase : MonoBehaviour
 			);
 	}
 
-    private GameObject m_guideArrow;
-    private Transform m_HighlightRestoreTargetTransform;
-    private Transform m_HighlightRestoreParentTransform;
+    // The tutorial highlight of this scene (DialogBase keeps one the same way).
+    private readonly UIHighlight m_Highlight = new UIHighlight();
 	public bool Highlight(Transform target, Transform highlightParent)
 	{
-		if(null == BlackScreen)
-		{
-			return false;
-		}
-
-		if( null == target)
-		{
-			return false;
-		}
-
-		if( null == highlightParent )
-		{
-			return false;
-		}
-
-		// The original parent is captured before RestoreHighlight, because the target may be the
-		// object currently highlighted and restoring would move it.
-		Transform restoreTransform = target.parent;
-
-		// 前回の変更が残っていたら、元に戻す
-		RestoreHighlight();
-
-		BlackScreen.gameObject.SetActive(true);
-		// Reparenting under highlightParent with worldPositionStays true keeps the target in place
-		// while drawing it above the black screen.
-		target.SetParent(highlightParent, true);
-        Transform guideAnchor = target.FindChild("GuideAnchor");
-        if(null != guideAnchor)
-        {
-            // A single arrow is created lazily and reused for every highlight.
-            if(null == m_guideArrow)
-            {
-                m_guideArrow = Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_tutorial_arrow")) as GameObject;
-            }
-            m_guideArrow.transform.SetParent(guideAnchor);
-            m_guideArrow.transform.localPosition = Vector3.zero;
-            m_guideArrow.transform.localRotation = Quaternion.identity;
-            m_guideArrow.transform.localScale = Vector3.one;
-            m_guideArrow.SetActive(true);
-        }
-        m_HighlightRestoreTargetTransform = target;
-        m_HighlightRestoreParentTransform = restoreTransform;
-		return true;
+		return m_Highlight.Highlight(BlackScreen, target, highlightParent);
 	}
 
-	/// <summary>
-	/// The restore fields are not cleared, so a second call reparents the same target again.
-	/// </summary>
 	public void RestoreHighlight()
 	{
-		if(null == BlackScreen)
-		{
-			return ;
-		}
-        
-		if( null == m_HighlightRestoreTargetTransform)
-		{
-			return ;
-		}
-        
-		if( null == m_HighlightRestoreParentTransform )
-		{
-			return ;
-		}
-
-		BlackScreen.gameObject.SetActive(false);
-        m_HighlightRestoreTargetTransform.SetParent(m_HighlightRestoreParentTransform, true);
-        if (null != m_guideArrow)
-        {
-            // The arrow is moved out from under the target, so it is not carried along or
-            // destroyed with the highlighted object.
-            m_guideArrow.transform.SetParent(m_HighlightRestoreParentTransform);
-            m_guideArrow.SetActive(false);
-        }
+		m_Highlight.Restore(BlackScreen);
 	}
 }

@@ -38,13 +38,13 @@ public class SelectMapDialog : DialogBase
 
     private void TextInit()
     {
-        MasterDataManager MasterData = SingletonMonoBehaviour<PlayerData>.Instance.GetMasterDataManager();
+        MasterDataManager MasterData = PlayerData.Instance.GetMasterDataManager();
 
         MasterTextTable MasterText = MasterData.GetMasterTextTable();
         MAP_NAME = new List<string>();
 
         // Quest types other than these two leave the title unchanged and the name list empty.
-        switch(SingletonMonoBehaviour<PlayerData>.Instance.GetTemporaryVariables().GetSelectedQuestType())
+        switch(PlayerData.Instance.GetTemporaryVariables().GetSelectedQuestType())
         {
             case QuestType.NormalQuest:
                 m_MapTitleText.text = MasterText.GetText("BUTTON_QUEST");
@@ -71,7 +71,7 @@ public class SelectMapDialog : DialogBase
     {
 
         // On a scene transition the open sound is cleared so the dialog opens silently.
-        if(QuestTopDialog.transitionType != Scene.TransitionType.NONE)
+        if(QuestTopDialog.transitionType != TransitionType.None)
         {
             m_ShowSeName = string.Empty;
         }

@@ -179,7 +179,7 @@ public class SettingDialog : DialogBase
         {
             WarningDialog.Result _result = result as WarningDialog.Result;
 
-            if (_result.resultType == WarningDialog.ResultType.OK)
+            if (_result.resultType == WarningDialog.ResultType.Ok)
             {
                 Application.OpenURL(url);
             }

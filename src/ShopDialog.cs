@@ -461,7 +461,7 @@ public class ShopDialog : DialogBase
 				int limitnum = shopMaster.limit;
 				// The purchase limit is multiplied only while mag is positive and the limit end
 				// date is still active, e.g. limit 3 with mag 2 becomes 6.
-				if (mag > 0 && !string.IsNullOrEmpty(limit) && TimeKeeper.GetInstance().IsActiveDate(dateStart: null, dateEnd: limit))
+				if (mag > 0 && !string.IsNullOrEmpty(limit) && TimeKeeper.GetInstance().IsActiveDate(startDate: null, endDate: limit))
 				{
 					limitnum *= mag;
 				}
@@ -522,7 +522,7 @@ public class ShopDialog : DialogBase
 				{
 					continue;
 				}
-				paymentCnt = System.Convert.ToInt32(TimeKeeper.GetInstance().IsActiveDate(dateStart: item.Value, dateEnd: null));
+				paymentCnt = System.Convert.ToInt32(TimeKeeper.GetInstance().IsActiveDate(startDate: item.Value, endDate: null));
 			}
 
 			// The start dash pack is hidden while its count is 0.

@@ -51,8 +51,9 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
     /// </summary>
     protected virtual void OnDestroy()
     {
-        // 自身の破棄に合わせてSingleton情報クリア
-        m_Instance = null;
+        // 自身の破棄に合わせてSingleton情報クリア (a destroyed duplicate leaves the first instance in place)
+        if (m_Instance == this)
+            m_Instance = null;
     }
 
     public static void RemoveInstance()

@@ -55,7 +55,7 @@ public class SummonSettingDialog : DialogBase
 
 		m_SubSummon = PlayerData.Instance.GetUserUnitManager().GetSummonList().ToArray();
 
-		ListViewSystem.Layout layout = new ListViewSystem.GridLayout(
+		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(
 			8, 1,
 			115.0f,
 			ListViewSystem.Anchor.MiddleLeft

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using NetworkHelper;
 using UnityEngine.UI;
-using SolranoSDK;
 
 /// <summary>
 /// Title screen flow: server game init (skipped during the tutorial), tutorial init, asset bundle

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using NetworkHelper;
 using UnityEngine.UI;
-using BestHTTP;
 
 /// <summary>
 /// チュートリアルで遷移するAssetBudnle不要の読み込みシーン

@@ -16,15 +16,23 @@ public class UGuiLongPress : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 // Monoの定義クラス
 
-	private void Update()
+	protected virtual void Update()
 	{
 		//押されていて、
 		//nextの時間に到達していれば、Eventが動く
 		if( Pressed && m_NextTime < Time.realtimeSinceStartup ){
-			m_OnLongPress.Invoke();
+			OnLongPress();
 			//m_IntervalAction によって設定された時間間隔で処理を更新し続ける
 			m_NextTime = Time.realtimeSinceStartup + m_IntervalAction;
 		}
+	}
+
+	/// <summary>
+	/// Fires the event; a subclass may also end the press here.
+	/// </summary>
+	protected virtual void OnLongPress()
+	{
+		m_OnLongPress.Invoke();
 	}
 
 // IPointerDownHandler
@@ -63,6 +71,6 @@ public class UGuiLongPress : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	/// <value><c>true</c> if pressed; otherwise, <c>false</c>.</value>
 	public bool Pressed{
 		get;
-		private set;
+		protected set;
 	}
 }

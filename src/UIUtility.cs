@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System;
 
 /// <summary>
@@ -123,7 +124,7 @@ public class UIUtility
         MasterItemTable masterItemTable = managet.GetMasterItemTable();
 
         // Find is dereferenced directly, so an unknown id throws rather than giving an empty name.
-        string masterItemText = masterItemTable.Find(itemid).text_id;
+        int masterItemText = masterItemTable.Find(itemid).text_id;
 
         string itemName = masterText.GetText(masterItemText);
             
@@ -138,7 +139,7 @@ public class UIUtility
         MasterTextTable masterText = managet.GetMasterTextTable();
         MasterUnitTable masterUnitTable = managet.GetMasterUnitTable();
 
-        string masterUnitText = masterUnitTable.Find(id).text_id;
+        int masterUnitText = masterUnitTable.Find(id).text_id;
 
         string unitName = masterText.GetText(masterUnitText);
 
@@ -200,4 +201,94 @@ public class UIUtility
         }
         return sendtext;
     }
+}
+
+/// <summary>
+/// The tutorial highlight of one screen (a scene or a dialog): shows the screen's black screen and
+/// moves the target above it under highlightParent, with the guide arrow on the target's
+/// "GuideAnchor"; Restore puts the target back and hides the black screen. Without a black
+/// screen neither does anything.
+/// </summary>
+public class UIHighlight
+{
+    private GameObject m_guideArrow;
+    private Transform m_HighlightRestoreTargetTransform;
+    private Transform m_HighlightRestoreParentTransform;
+	public bool Highlight(Image blackScreen, Transform target, Transform highlightParent)
+	{
+		if(null == blackScreen)
+		{
+			return false;
+		}
+
+		if( null == target)
+		{
+			return false;
+		}
+
+		if( null == highlightParent )
+		{
+			return false;
+		}
+
+		// The original parent is captured before RestoreHighlight, because the target may be the
+		// object currently highlighted and restoring would move it.
+		Transform restoreTransform = target.parent;
+
+		// 前回の変更が残っていたら、元に戻す
+		Restore(blackScreen);
+
+		blackScreen.gameObject.SetActive(true);
+		// Reparenting under highlightParent with worldPositionStays true keeps the target in place
+		// while drawing it above the black screen.
+		target.SetParent(highlightParent, true);
+        Transform guideAnchor = target.FindChild("GuideAnchor");
+        if(null != guideAnchor)
+        {
+            // A single arrow is created lazily and reused for every highlight.
+            if(null == m_guideArrow)
+            {
+                m_guideArrow = UnityEngine.Object.Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_tutorial_arrow")) as GameObject;
+            }
+            m_guideArrow.transform.SetParent(guideAnchor);
+            m_guideArrow.transform.localPosition = Vector3.zero;
+            m_guideArrow.transform.localRotation = Quaternion.identity;
+            m_guideArrow.transform.localScale = Vector3.one;
+            m_guideArrow.SetActive(true);
+        }
+        m_HighlightRestoreTargetTransform = target;
+        m_HighlightRestoreParentTransform = restoreTransform;
+		return true;
+	}
+
+	/// <summary>
+	/// The restore fields are not cleared, so a second call reparents the same target again.
+	/// </summary>
+	public void Restore(Image blackScreen)
+	{
+		if(null == blackScreen)
+		{
+			return ;
+		}
+        
+		if( null == m_HighlightRestoreTargetTransform)
+		{
+			return ;
+		}
+        
+		if( null == m_HighlightRestoreParentTransform )
+		{
+			return ;
+		}
+
+		blackScreen.gameObject.SetActive(false);
+        m_HighlightRestoreTargetTransform.SetParent(m_HighlightRestoreParentTransform, true);
+        if (null != m_guideArrow)
+        {
+            // The arrow is moved out from under the target, so it is not carried along or
+            // destroyed with the highlighted object.
+            m_guideArrow.transform.SetParent(m_HighlightRestoreParentTransform);
+            m_guideArrow.SetActive(false);
+        }
+	}
 }

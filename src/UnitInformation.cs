@@ -1,7 +1,5 @@
-using gu = GameResourceUtilities;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using System.Collections.Generic;
 
 /// <summary>

@@ -37,7 +37,7 @@ public class UnitListDialog : DialogBase {
 
 		List<UnitContainer> data = unitManager.GetSummonList();
 
-		ListViewSystem.Layout layout = new ListViewSystem.GridLayout(
+		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(
 			iconColumNum, iconrowNum,
 			iconWidth,
 			ListViewSystem.Anchor.MiddleLeft

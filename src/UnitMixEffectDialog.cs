@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum MixType  {
-	LevelUp,
-	Evolution,
-	Arousal,
-}
-
 public class UnitMixEffectDialog : DialogBase
 {
 	[SerializeField] private Transform m_EffectRoot;

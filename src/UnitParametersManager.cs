@@ -1,5 +1,4 @@
 using UnityEngine;
-using BelveTia;
 
 /// <summary>
 /// Thin singleton front for UnitParametersContainer; every getter builds a new container and may

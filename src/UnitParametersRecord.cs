@@ -7,6 +7,36 @@ using System;
 
 /************************************************************************************/
 /// <summary>
+/// A unit's stats at one rarity and level, read from the master tables by the Hero, Vehicle and
+/// Beast records below.
+/// </summary>
+[System.Serializable]
+public abstract class UnitParametersRecord
+{
+    public abstract int _Rarity { get; }
+    public abstract int _Level { get; }
+    public abstract int _MaxHP { get; }
+    public abstract int _Attack { get; }
+    public abstract int _Defense { get; }
+    public abstract float _Critical { get; }
+    public abstract AttackSpanWaitType _AttackSpanWaitType { get; }
+    public abstract float _MoveSpeed { get; }
+    public abstract int _SummonCost { get; }
+    public abstract float _SummonInterval { get; }
+    public abstract int _Recovery { get; }
+    public abstract float _SkillInterval0 { get; }
+    public abstract float _SkillInterval1 { get; }
+    public abstract WeaponType _WeaponType { get; }
+    public abstract DefenseType _DefenseType { get; }
+    public abstract RaceType _RaceType { get; }
+    public abstract int _ActiveSkillID1 { get; }
+    public abstract int _ActiveSkillID2 { get; }
+    public abstract int _PassiveSkillID { get; }
+    public abstract PassiveSkillType _PassiveSkillType { get; }
+}
+
+/************************************************************************************/
+/// <summary>
 /// ヒーロー用ユニットパラメーター
 /// </summary>
 [System.Serializable]

@@ -45,7 +45,7 @@ public class VehiclePowerUpSelectDialog : DialogBase
 			container[i] = list[i];
 		}
 
-		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout((uint)9, (uint)1, 115f, ListViewSystem.Anchor.MiddleLeft);
+		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(9, 1, 115f, ListViewSystem.Anchor.MiddleLeft);
 
 		listView.Initialize(container, layout, new HeroUnitListView.ClickableEvent(OnClickIcon), ListViewSystem.ScrollType.Horizontal);
 

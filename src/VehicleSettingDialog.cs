@@ -36,7 +36,7 @@ public class VehicleSettingDialog : DialogBase
 
         m_CurrentVehicle = uum.GetPlatoon(m_CurrentQuestType).VehicleUnitContainer;
 
-		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout((uint)8, (uint)1, 115f, ListViewSystem.Anchor.MiddleLeft);
+		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(8, 1, 115f, ListViewSystem.Anchor.MiddleLeft);
 
 		// 乗り物画面の表示
 		m_ListView.Initialize(PaperPlatoonList.ToArray(), layout, new HeroUnitListView.ClickableEvent(OnClickIcon), ListViewSystem.ScrollType.Horizontal);

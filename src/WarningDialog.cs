@@ -98,7 +98,7 @@ public class WarningDialog : DialogBase
 		Hide(null);
 	}
 
-	public static void ShowDialog(Transform _parent, DialogBase.OnDialogHide _onHide, Args args, DialogAnimeType type)
+	public static void ShowDialog(Transform _parent, DialogBase.OnDialogHide _onHide, Args args, DialogAnimeType type = DialogAnimeType.None)
 	{
 		WarningDialog dialog = ShowDialog<WarningDialog>("Prefabs/UI/WarningDialog", _parent, _onHide, type);
 

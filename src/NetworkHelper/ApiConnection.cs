@@ -148,11 +148,11 @@ namespace NetworkHelper
 
 		protected virtual void OnError(ApiErrorInfo error)
 		{
-			// Any HTTP status other than Success goes down the timed retry path. Error codes are
+			// Any HTTP status other than Ok goes down the timed retry path. Error codes are
 			// only examined on a successful HTTP exchange.
 			switch (error.httpStatus)
 			{
-			case HttpConnector.Status.Success:
+			case HttpConnector.Status.Ok:
 				switch (error.errorCode)
 				{
 				// Code 0 does nothing and never calls FinishConnect.

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using PEJson;
 using PLMiniJSON;
-using Encryption;
+using static Encryption;
 
 namespace NetworkHelper
 {

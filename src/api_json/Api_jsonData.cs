@@ -45,6 +45,13 @@ namespace api_json
 		public int id;		//!< マスターID
 		public int value;	//!< 進捗カウント
 		public int state;	//!< 状態 0 未達成 1 達成で報酬未受取り 2 報酬受け取り済み
+
+		public enum State
+		{
+			NOT_COMPLETED,
+			COMPLETED,
+			SECEIVED,
+		}
 	}
 
 	/// <summary>

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Kind of asset whose dependencies AssetDependenceChecker looks for.
+/// </summary>
+public enum AssetType
+{
+    MultipleSprite,
+}

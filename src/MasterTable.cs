@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Names of the two entries of every master table in the compact JSON:
+/// {KEY_NAME: [column names], VALUE_NAME: [[row values], ...]}.
+/// </summary>
+public class MasterTable
+{
+	public const string KEY_NAME = "keys";
+	public const string VALUE_NAME = "values";
+}
+
+/// <summary>
+/// Base of every master table: the rows in load order.
+/// </summary>
+[System.Serializable]
+public class MasterTable<T> : MasterTable
+{
+	public List<T> list = new List<T>();
+
+	public MasterTable()
+	{
+	}
+
+	public void Add(T record)
+	{
+		list.Add(record);
+	}
+
+	/// <summary>
+	/// Pairs one row with the column names, e.g. ["id","name"] and [1,"a"] give {id:1, name:"a"}.
+	/// Null when either list is missing or their lengths differ.
+	/// </summary>
+	public static Dictionary<string, object> ConvertFakeJson(List<object> keys, List<object> row)
+	{
+		if (keys == null || row == null || keys.Count != row.Count)
+		{
+			return null;
+		}
+		Dictionary<string, object> dic = new Dictionary<string, object>();
+		for (int i = 0; i < keys.Count; i++)
+		{
+			string key = keys[i] as string;
+			if (key != null)
+			{
+				dic[key] = row[i];
+			}
+		}
+		return dic;
+	}
+}

@@ -1,0 +1,56 @@
+// Host part of the program (stubs/Player), a stand-in for the Unity player, not the game's code: it starts
+// the engine stand-in, points the client at a game server, loads the scene "Main" (MainScene.cs) and runs
+// frames, driven by commands (Commands.cs) instead of a phone's screen.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace PlayerHost
+{
+    public static class Program
+    {
+        const string Usage = "usage: Player [--server URL] [--data DIR] [SCRIPT]";
+
+        public static int Main(string[] args)
+        {
+            string server = null, data = null, script = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (!args[i].StartsWith("-") && script == null) script = args[i];
+                else { Console.Error.WriteLine(Usage); return 2; }
+            }
+            if (script != null && !File.Exists(script)) { Console.Error.WriteLine("no such script: " + script); return 2; }
+            data = Path.GetFullPath(data ?? "PersistentData");
+            Directory.CreateDirectory(data);
+
+            ConsoleLog.Install();
+
+            // Application.dataPath is the output folder, where Game's Resources/ and StreamingAssets/ are copied.
+            PlayerLoop.Initialize(AppContext.BaseDirectory, data);
+
+            if (server == null) server = StartServerStandIn();
+            if (server != null) ServerSettings.PointAt(server);
+
+            // Boot.Reboot's Application.LoadLevel("Main") builds the scene again through this registration.
+            PlayerLoop.RegisterScene("Main", MainScene.Build);
+            MainScene.Build();
+
+            using (TextReader input = script != null ? new StreamReader(script) : Console.In)
+                Commands.Run(input);
+            Console.Out.Flush();
+            return 0;
+        }
+
+        /// <summary>
+        /// The one place where the in-process game-server stand-in (stubs/GameServer) is to be started, on a
+        /// free loopback port, when --server is not given; it returns the server's base URL. Not written yet:
+        /// it returns null, so the client keeps the addresses built into its code.
+        /// </summary>
+        static string StartServerStandIn()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,273 @@
+// Stand-in for the Unity engine (headless, not Unity's code).
+// Application, PlayerPrefs, Resources (files, prefab templates, placeholders), TextAsset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public enum SystemLanguage { Chinese, English, Japanese, Korean, Spanish, Unknown }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static string s_dataPath = Directory.GetCurrentDirectory();
+        internal static string s_persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin-data");
+
+        public static int targetFrameRate { get; set; } = -1;
+        public static string dataPath { get { return s_dataPath; } }
+        public static string streamingAssetsPath { get { return Path.Combine(s_dataPath, "StreamingAssets"); } }
+        public static string persistentDataPath { get { return s_persistentDataPath; } }
+        public static string temporaryCachePath
+        {
+            get { string p = Path.Combine(s_persistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; }
+        }
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+
+        public static void OpenURL(string url) { Console.Out.WriteLine("Application.OpenURL: " + url); }
+        public static void CaptureScreenshot(string filename) { }
+        public static void LoadLevel(string name) { PlayerLoop.RequestLevel(name); }
+        public static void Quit() { PlayerLoop.s_quitRequested = true; }
+        public static void RegisterLogCallback(LogCallback handler) { Debug.s_callback = handler; }
+    }
+
+    /// <summary>Strings kept in PlayerPrefs.json under persistentDataPath, written on every change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> s_values = new Dictionary<string, string>();
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+        internal static void Load()
+        {
+            s_values = new Dictionary<string, string>();
+            try
+            {
+                if (File.Exists(FilePath))
+                    s_values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? s_values;
+            }
+            catch (Exception ex) { Debug.LogWarning("PlayerPrefs could not be read: " + ex.Message); }
+        }
+
+        static void Write()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(s_values));
+        }
+
+        public static void SetString(string key, string value) { s_values[key] = value ?? ""; Write(); }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue)
+        {
+            string v;
+            return s_values.TryGetValue(key, out v) ? v : defaultValue;
+        }
+        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
+    }
+
+    public class TextAsset : Object
+    {
+        internal byte[] m_bytes = new byte[0];
+        internal TextAsset() { }
+
+        public byte[] bytes { get { return m_bytes; } }
+        public string text { get { return AssetFactory.DecodeText(m_bytes); } }
+        public override string ToString() { return text; }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> s_cache = new Dictionary<(string, Type), Object>();
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            return AssetFactory.Resolve(s_cache, path, systemTypeInstance);
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            Type type = typeof(T);
+            string clean = AssetFactory.Clean(path);
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                string dir = Path.Combine(AssetFactory.Root, clean);
+                var found = new List<T>();
+                if (Directory.Exists(dir))
+                {
+                    foreach (string name in Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta"))
+                                 .Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(n => n, StringComparer.Ordinal))
+                    {
+                        string sub = clean.Length > 0 ? clean + "/" + name : name;
+                        if (AssetFactory.Resolve(s_cache, sub, typeof(TextAsset)) is T t) found.Add(t);
+                    }
+                }
+                if (found.Count > 0 || type == typeof(TextAsset)) return found.ToArray();
+            }
+            T one = Load(path, type) as T;
+            return one != null ? new[] { one } : new T[0];
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+
+        internal static void ClearCache() { s_cache.Clear(); }
+    }
+
+    /// <summary>
+    /// How an asset path becomes an object (Resources and asset bundles): TextAsset from a file, a
+    /// "prefab" template for a path naming a MonoBehaviour class, otherwise a blank placeholder.
+    /// </summary>
+    internal static class AssetFactory
+    {
+        const int TemplateDepth = 3;
+        static readonly HashSet<Assembly> s_scanned = new HashSet<Assembly>();
+        static readonly Dictionary<string, Type> s_exact = new Dictionary<string, Type>();
+        static readonly Dictionary<string, Type> s_ignoreCase = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+        internal static string Root { get { return Path.Combine(Application.dataPath, "Resources"); } }
+
+        internal static string Clean(string path) { return (path ?? "").Replace('\\', '/').Trim('/'); }
+
+        static string LastSegment(string path) { int i = path.LastIndexOf('/'); return i < 0 ? path : path.Substring(i + 1); }
+
+        internal static string DecodeText(byte[] bytes)
+        {
+            if (bytes == null) return "";
+            int skip = bytes.Length >= 3 && bytes[0] == 0xEF && bytes[1] == 0xBB && bytes[2] == 0xBF ? 3 : 0;
+            return Encoding.UTF8.GetString(bytes, skip, bytes.Length - skip);
+        }
+
+        internal static Object Resolve(Dictionary<(string, Type), Object> cache, string path, Type type)
+        {
+            path = Clean(path);
+            if (type == null) type = typeof(Object);
+            Object hit;
+            if (cache.TryGetValue((path, type), out hit) && !Object.IsNull(hit)) return hit;
+            Object o = Make(cache, path, type);
+            if (!Object.IsNull(o)) cache[(path, type)] = o;
+            return o;
+        }
+
+        static Object Make(Dictionary<(string, Type), Object> cache, string path, Type type)
+        {
+            string last = LastSegment(path);
+            if (type == typeof(TextAsset)) return ReadText(path);
+            if (type == typeof(Object)) return (Object)ReadText(path) ?? Resolve(cache, path, typeof(GameObject));
+            if (type == typeof(GameObject))
+            {
+                Type cls = FindBehaviour(last);
+                var go = new GameObject(last, true);
+                if (cls != null) AddTemplateComponent(go, cls, 0);
+                return go;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                var go = (GameObject)Resolve(cache, path, typeof(GameObject));
+                Component c = go.GetComponent(type);
+                if (c == null && !type.IsAbstract && !type.ContainsGenericParameters) c = AddTemplateComponent(go, type, 0);
+                return c;
+            }
+            if (type.IsAbstract || type.ContainsGenericParameters) return null;
+            return Placeholder(type, last);
+        }
+
+        internal static Object Placeholder(Type type, string name)
+        {
+            Object o = null;
+            try { o = (Object)Activator.CreateInstance(type, true); }
+            catch (Exception) { }
+            if (o == null) o = (Object)RuntimeHelpers.GetUninitializedObject(type);
+            o.InitObject();
+            o.name = name;
+            return o;
+        }
+
+        static TextAsset ReadText(string path)
+        {
+            string full = Path.Combine(Root, path);
+            string dir = Path.GetDirectoryName(full), last = Path.GetFileName(full);
+            if (string.IsNullOrEmpty(last) || !Directory.Exists(dir)) return null;
+            string[] files = Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            string file = files.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == last)
+                          ?? files.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase));
+            if (file == null) return null;
+            return new TextAsset { name = last, m_bytes = File.ReadAllBytes(file) };
+        }
+
+        /// <summary>A non-abstract, non-generic MonoBehaviour class by simple name; the Game assembly first.</summary>
+        internal static Type FindBehaviour(string name)
+        {
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic || !s_scanned.Add(asm)) continue;
+                bool game = asm.GetName().Name == "Game";
+                if (asm != typeof(MonoBehaviour).Assembly && !asm.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine")) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
+                foreach (Type t in types)
+                {
+                    if (t.IsAbstract || t.ContainsGenericParameters || !typeof(MonoBehaviour).IsAssignableFrom(t)) continue;
+                    if (game) { s_exact[t.Name] = t; s_ignoreCase[t.Name] = t; }
+                    else { s_exact.TryAdd(t.Name, t); s_ignoreCase.TryAdd(t.Name, t); }
+                }
+            }
+            Type found;
+            if (s_exact.TryGetValue(name, out found) || s_ignoreCase.TryGetValue(name, out found)) return found;
+            return null;
+        }
+
+        static Component AddTemplateComponent(GameObject go, Type type, int depth)
+        {
+            Component c = PlayerLoop.AddComponent(go, type);
+            if (c is MonoBehaviour mb) FillFields(mb, go, depth);
+            return c;
+        }
+
+        /// <summary>
+        /// Null serialized fields get what a saved prefab would hold: child objects for GameObject and
+        /// Component fields (named after the field), empty strings, arrays and lists, new [Serializable] objects.
+        /// </summary>
+        static void FillFields(MonoBehaviour c, GameObject go, int depth)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(flags))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                    if (f.GetValue(c) != null) continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
+                    {
+                        if (depth >= TemplateDepth) continue;
+                        var child = new GameObject(f.Name, true);
+                        PlayerLoop.Attach(child.transform, go.transform);
+                        if (ft == typeof(GameObject)) value = child;
+                        else if (typeof(Transform).IsAssignableFrom(ft)) value = child.transform;
+                        else value = AddTemplateComponent(child, ft, depth + 1);
+                    }
+                    else if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        value = Activator.CreateInstance(ft);
+                    if (value != null) f.SetValue(c, value);
+                }
+            }
+        }
+    }
+}
