@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace GameServer
@@ -33,7 +34,7 @@ namespace GameServer
             catch (ArgumentException) { return null; }
         }
 
-        public static object From(JsonElement e)
+        static object From(JsonElement e)
         {
             switch (e.ValueKind)
             {
@@ -112,7 +113,9 @@ namespace GameServer
             else WriteString(sb, v.ToString());
         }
 
-        static void WriteString(StringBuilder sb, string s) { sb.Append(JsonSerializer.Serialize(s)); }
+        static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        static void WriteString(StringBuilder sb, string s) { sb.Append(JsonSerializer.Serialize(s, Plain)); }
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace PlayerHost
 {
-    static class MainScene
+    public static class MainScene
     {
         /// <summary>One object of the scene: its path, its components by type name, and member=value settings.</summary>
         sealed class Row

@@ -43,14 +43,10 @@ namespace PlayerHost
             return 0;
         }
 
-        /// <summary>
-        /// The one place where the in-process game-server stand-in (stubs/GameServer) is to be started, on a
-        /// free loopback port, when --server is not given; it returns the server's base URL. Not written yet:
-        /// it returns null, so the client keeps the addresses built into its code.
-        /// </summary>
+        /// <summary>The in-process game-server stand-in (stubs/GameServer) on a free loopback port; its base URL.</summary>
         static string StartServerStandIn()
         {
-            return null;
+            return GameServer.Server.Start().BaseUrl;
         }
     }
 }

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace PlayerHost
 {
-    static class ServerSettings
+    public static class ServerSettings
     {
         const BindingFlags PublicStatic = BindingFlags.Public | BindingFlags.Static;
 

@@ -120,8 +120,10 @@ namespace Spine
         public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
         public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
-        /// <summary>Raised for events keyed in an animation; the stand-in's animations have none.</summary>
+        /// <summary>Raised for events keyed in an animation; the stand-in's animations have none, so it never is.</summary>
+#pragma warning disable 0067
         public event EventDelegate Event;
+#pragma warning restore 0067
 
         /// <summary>Raised each time an animation reaches its end (every loop for a looping one).</summary>
         public event CompleteDelegate Complete;
@@ -143,18 +145,10 @@ namespace Spine
             return trackIndex < tracks.Count ? tracks[trackIndex] : null;
         }
 
-        internal TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        internal void SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            Animation animation = Data.SkeletonData.FindAnimation(animationName);
-            if (animation == null)
-            {
-                ClearTrack(trackIndex);
-                return null;
-            }
             while (tracks.Count <= trackIndex) tracks.Add(null);
-            TrackEntry entry = new TrackEntry { Animation = animation, Loop = loop, Time = 0.0f };
-            tracks[trackIndex] = entry;
-            return entry;
+            tracks[trackIndex] = new TrackEntry { Animation = Data.SkeletonData.FindAnimation(animationName), Loop = loop };
         }
 
         internal void ClearTrack(int trackIndex)
@@ -195,20 +189,15 @@ namespace Spine
 /// <summary>The asset holding a skeleton's setup data.</summary>
 public class SkeletonDataAsset : ScriptableObject
 {
-    Spine.SkeletonData skeletonData;
-
     public Spine.SkeletonData GetSkeletonData(bool quiet)
     {
-        if (skeletonData == null) skeletonData = new Spine.SkeletonData();
-        return skeletonData;
+        return new Spine.SkeletonData();
     }
 }
 
 /// <summary>Draws a skeleton; `valid` is false while it is paused.</summary>
 public class SkeletonRenderer : MonoBehaviour
 {
-    public SkeletonDataAsset skeletonDataAsset;
-
     public Spine.Skeleton skeleton;
 
     public bool valid;
@@ -218,11 +207,10 @@ public class SkeletonRenderer : MonoBehaviour
         Reset();
     }
 
-    /// <summary>Builds the skeleton again from the data asset.</summary>
+    /// <summary>Builds the skeleton again (from empty data, as there is no art).</summary>
     public virtual void Reset()
     {
-        Spine.SkeletonData data = skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new Spine.SkeletonData();
-        skeleton = new Spine.Skeleton(data);
+        skeleton = new Spine.Skeleton(new Spine.SkeletonData());
         valid = true;
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (headless, not Unity's code).
 // Application, PlayerPrefs, Resources (files, prefab templates, placeholders), TextAsset.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -165,16 +166,17 @@ namespace UnityEngine
             if (type == typeof(Object)) return (Object)ReadText(path) ?? Resolve(cache, path, typeof(GameObject));
             if (type == typeof(GameObject))
             {
-                Type cls = FindBehaviour(last);
+                JsonElement view = ReadView(path);
+                Type cls = FindBehaviour(Str(view, "component") ?? last);
                 var go = new GameObject(last, true);
-                if (cls != null) AddTemplateComponent(go, cls, 0);
+                if (cls != null) AddTemplateComponent(go, cls, 0, view);
                 return go;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 var go = (GameObject)Resolve(cache, path, typeof(GameObject));
                 Component c = go.GetComponent(type);
-                if (c == null && !type.IsAbstract && !type.ContainsGenericParameters) c = AddTemplateComponent(go, type, 0);
+                if (c == null && !type.IsAbstract && !type.ContainsGenericParameters) c = AddTemplateComponent(go, type, 0, default(JsonElement));
                 return c;
             }
             if (type.IsAbstract || type.ContainsGenericParameters) return null;
@@ -227,19 +229,68 @@ namespace UnityEngine
             return null;
         }
 
-        static Component AddTemplateComponent(GameObject go, Type type, int depth)
+        /// <summary>
+        /// A prefab's view, Resources/&lt;path&gt;.prefab (JSON), says what the path alone cannot:
+        /// {"component": class name, "fields": {field: a value, a count of children for a list or array of
+        /// objects, or the view of the child made for an object field}, "children": {name: view of a child
+        /// object}}. Undefined when there is none. Resources/Templates/&lt;class&gt;.prefab is the view of
+        /// every template object made for that class or a class derived from it.
+        /// </summary>
+        static JsonElement ReadView(string path)
+        {
+            string file = Path.Combine(Root, path + ".prefab");
+            if (!File.Exists(file)) return default(JsonElement);
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file))) return doc.RootElement.Clone();
+        }
+
+        static string Str(JsonElement view, string name)
+        {
+            JsonElement v;
+            return view.ValueKind == JsonValueKind.Object && view.TryGetProperty(name, out v) ? v.GetString() : null;
+        }
+
+        static Component AddTemplateComponent(GameObject go, Type type, int depth, JsonElement view)
         {
             Component c = PlayerLoop.AddComponent(go, type);
-            if (c is MonoBehaviour mb) FillFields(mb, go, depth);
+            if (view.ValueKind != JsonValueKind.Object)
+                for (Type t = type; t != null && view.ValueKind != JsonValueKind.Object; t = t.BaseType) view = ReadView("Templates/" + t.Name);
+            JsonElement children;
+            if (view.ValueKind == JsonValueKind.Object && view.TryGetProperty("children", out children))
+                foreach (JsonProperty child in children.EnumerateObject())
+                {
+                    var o = new GameObject(child.Name, true);
+                    PlayerLoop.Attach(o.transform, go.transform);
+                    Type cls = FindBehaviour(Str(child.Value, "component") ?? "");
+                    if (cls != null) AddTemplateComponent(o, cls, depth + 1, child.Value);
+                }
+            if (c is MonoBehaviour mb) FillFields(mb, go, depth, view);
             return c;
+        }
+
+        /// <summary>The child object a template makes for an object field, named name, of type ft.</summary>
+        static object TemplateChild(GameObject go, string name, Type ft, int depth, JsonElement view)
+        {
+            var child = new GameObject(name, true);
+            PlayerLoop.Attach(child.transform, go.transform);
+            if (ft == typeof(GameObject)) return child;
+            if (typeof(Transform).IsAssignableFrom(ft)) return child.transform;
+            Type cls = FindBehaviour(Str(view, "component") ?? "");
+            return AddTemplateComponent(child, cls != null && ft.IsAssignableFrom(cls) ? cls : ft, depth + 1, view);
+        }
+
+        static bool IsObjectType(Type ft)
+        {
+            return ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters);
         }
 
         /// <summary>
         /// Null serialized fields get what a saved prefab would hold: child objects for GameObject and
         /// Component fields (named after the field), empty strings, arrays and lists, new [Serializable] objects.
         /// </summary>
-        static void FillFields(MonoBehaviour c, GameObject go, int depth)
+        static void FillFields(MonoBehaviour c, GameObject go, int depth, JsonElement view)
         {
+            JsonElement fields = default(JsonElement), setting;
+            bool hasView = view.ValueKind == JsonValueKind.Object && view.TryGetProperty("fields", out fields);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -247,17 +298,29 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                    if (f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
+                    if (hasView && fields.TryGetProperty(f.Name, out setting) && setting.ValueKind != JsonValueKind.Object)
+                    {
+                        Type element = ft.IsArray ? ft.GetElementType()
+                            : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                        if (element != null && IsObjectType(element))
+                        {
+                            var items = new List<object>();
+                            for (int i = 0; i < setting.GetInt32(); i++) items.Add(TemplateChild(go, f.Name + i, element, depth, default(JsonElement)));
+                            IList list = ft.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(ft);
+                            for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }
+                            f.SetValue(c, list);
+                        }
+                        else f.SetValue(c, setting.Deserialize(ft));
+                        continue;
+                    }
+                    if (f.GetValue(c) != null) continue;
                     object value = null;
-                    if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters))
+                    if (IsObjectType(ft))
                     {
                         if (depth >= TemplateDepth) continue;
-                        var child = new GameObject(f.Name, true);
-                        PlayerLoop.Attach(child.transform, go.transform);
-                        if (ft == typeof(GameObject)) value = child;
-                        else if (typeof(Transform).IsAssignableFrom(ft)) value = child.transform;
-                        else value = AddTemplateComponent(child, ft, depth + 1);
+                        JsonElement childView = hasView && fields.TryGetProperty(f.Name, out setting) ? setting : default(JsonElement);
+                        value = TemplateChild(go, f.Name, ft, depth, childView);
                     }
                     else if (ft == typeof(string)) value = "";
                     else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);

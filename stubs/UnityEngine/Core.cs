@@ -483,9 +483,11 @@ namespace UnityEngine
         static string FirstFrame(string stackTrace)
         {
             if (string.IsNullOrEmpty(stackTrace)) return null;
-            string first = stackTrace.Split('\n')[0].Trim();
-            if (first.StartsWith("at ")) first = first.Substring(3);
-            return first.Length > 0 ? first : null;
+            // The first frame outside the framework, so a failing List indexer names its caller.
+            string[] frames = stackTrace.Split('\n').Select(f => f.Trim()).Where(f => f.Length > 0).ToArray();
+            string first = frames.FirstOrDefault(f => !f.StartsWith("at System.")) ?? frames.FirstOrDefault();
+            if (first != null && first.StartsWith("at ")) first = first.Substring(3);
+            return string.IsNullOrEmpty(first) ? null : first;
         }
     }
 }

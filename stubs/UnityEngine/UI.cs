@@ -248,7 +248,23 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public RectTransform content { get; set; }
+        RectTransform content_;
+
+        /// <summary>The scrolled content; a child "Content" is made on first read when none was set.</summary>
+        public RectTransform content
+        {
+            get
+            {
+                if (content_ == null && gameObject != null)
+                {
+                    var c = new GameObject("Content");
+                    c.transform.SetParent(transform, false);
+                    content_ = (RectTransform)c.transform;
+                }
+                return content_;
+            }
+            set { content_ = value; }
+        }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public Vector2 velocity { get; set; }
