@@ -59,7 +59,9 @@ namespace GameServer
 
         public static MasterData Load(string path)
         {
-            return new MasterData(path != null && File.Exists(path) ? File.ReadAllText(path) : null);
+            if (path != null && File.Exists(path)) return new MasterData(File.ReadAllText(path));
+            Console.Error.WriteLine("GameServer: no master data at " + path + "; gameInit sends an empty mst");
+            return new MasterData(null);
         }
 
         /// <summary>A table's rows (none when the file does not hold it).</summary>

@@ -77,6 +77,7 @@ namespace Game.Tests
 
             new GameObject("AudioManager").AddComponent<AudioManager>();
             new GameObject("TimeKeeper").AddComponent<TimeKeeper>();
+            new GameObject("UnitParametersManager").AddComponent<UnitParametersManager>();
             GameObject network = new GameObject("NetworkSystem");
             network.AddComponent<NetworkSystem>();
             GameObject connectors = new GameObject("Network");
