@@ -20,34 +20,6 @@ public class MasterAchievementTable : MasterTable<MasteAchievementRecord>
 	public static MasterAchievementTable Load(Dictionary<string, object> dic)
 	{
 		// Returns null when the AchievementMaster section is absent.
-		if (!DictionaryUtility.ContainsStringKey(JSON_KEY, dic))
-		{
-			return null;
-		}
-		MasterAchievementTable table = new MasterAchievementTable();
-		Dictionary<string, object> srcDic = dic[JSON_KEY] as Dictionary<string, object>;
-		List<object> keyNames = srcDic[KEY_NAME] as List<object>;
-		List<object> records = srcDic[VALUE_NAME] as List<object>;
-		for (int i = 0; i < records.Count; i++)
-		{
-			List<object> recordList = records[i] as List<object>;
-			table.Add(LoadRecord(ConvertFakeJson(keyNames, recordList)));
-		}
-		Debug.Log("AchievementMaster: " + table.list.Count);
-		return table;
-	}
-
-	private static MasteAchievementRecord LoadRecord(Dictionary<string, object> dic)
-	{
-		if (dic == null)
-		{
-			return null;
-		}
-		MasteAchievementRecord record = new MasteAchievementRecord();
-		foreach (KeyValuePair<string, object> pair in dic)
-		{
-			record.FieldUpdate(pair);
-		}
-		return record;
+		return LoadRows<MasterAchievementTable>(JSON_KEY, dic);
 	}
 }

@@ -18,7 +18,8 @@ public class MasterDataManager
 	Dictionary<string, object> mst;
 	bool isLoaded;
 
-	MasterTextTable textTable;
+	// Empty until the first load, so an error dialog before gameInit's reply still gets its texts (empty).
+	MasterTextTable textTable = new MasterTextTable();
 	MasterUnitTable unitTable;
 	MasterUnitRarityTable unitRarityTable;
 	MasterHeroLevelMagnificationTable heroLevelMagnificationTable;

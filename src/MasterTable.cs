@@ -28,6 +28,37 @@ public class MasterTable<T> : MasterTable
 	}
 
 	/// <summary>
+	/// A new table filled from dic[jsonKey], one record a row, each column set with the record's
+	/// FieldUpdate (a row that does not fit its columns adds null); null when the section is absent.
+	/// </summary>
+	protected static TTable LoadRows<TTable>(string jsonKey, Dictionary<string, object> dic) where TTable : MasterTable<T>, new()
+	{
+		if (!DictionaryUtility.ContainsStringKey(jsonKey, dic))
+		{
+			return null;
+		}
+		TTable table = new TTable();
+		Dictionary<string, object> srcDic = dic[jsonKey] as Dictionary<string, object>;
+		List<object> keyNames = srcDic[KEY_NAME] as List<object>;
+		foreach (object row in srcDic[VALUE_NAME] as List<object>)
+		{
+			Dictionary<string, object> values = ConvertFakeJson(keyNames, row as List<object>);
+			T record = default(T);
+			if (values != null)
+			{
+				record = System.Activator.CreateInstance<T>();
+				foreach (KeyValuePair<string, object> pair in values)
+				{
+					(record as MasterRecordBase).FieldUpdate(pair);
+				}
+			}
+			table.Add(record);
+		}
+		Debug.Log(jsonKey + ": " + table.list.Count);
+		return table;
+	}
+
+	/// <summary>
 	/// Pairs one row with the column names, e.g. ["id","name"] and [1,"a"] give {id:1, name:"a"}.
 	/// Null when either list is missing or their lengths differ.
 	/// </summary>

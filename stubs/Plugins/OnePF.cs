@@ -112,6 +112,12 @@ namespace OnePF
             }
         }
 
+        // Answers on their way to the event manager end with it (as when the game is closed).
+        void OnDestroy()
+        {
+            pending.Clear();
+        }
+
         internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
         internal static void RaiseQueryInventorySucceeded(Inventory i) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(i); }
         internal static void RaisePurchaseSucceeded(Purchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }

@@ -199,7 +199,7 @@ namespace UnityEngine
             string full = Path.Combine(Root, path);
             string dir = Path.GetDirectoryName(full), last = Path.GetFileName(full);
             if (string.IsNullOrEmpty(last) || !Directory.Exists(dir)) return null;
-            string[] files = Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            string[] files = Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta") && !f.EndsWith(".prefab")).OrderBy(f => f, StringComparer.Ordinal).ToArray();
             string file = files.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == last)
                           ?? files.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase));
             if (file == null) return null;

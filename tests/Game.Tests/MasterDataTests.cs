@@ -27,13 +27,8 @@ namespace Game.Tests
 
         static Dictionary<string, object> ReadMst()
         {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "stubs")))
-            {
-                dir = dir.Parent;
-            }
-            Assert.NotNull(dir);
-            string text = File.ReadAllText(Path.Combine(dir.FullName, "stubs", "GameServer", "MasterData.json"));
+            // The server stand-in's master data, copied beside the tests with it.
+            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "MasterData.json"));
             Dictionary<string, object> mst = PLMiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
             Assert.NotNull(mst);
             return mst;

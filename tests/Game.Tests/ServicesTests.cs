@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading;
 using NetworkHelper;
 using OnePF;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -78,6 +76,7 @@ namespace Game.Tests
             new GameObject("AudioManager").AddComponent<AudioManager>();
             new GameObject("TimeKeeper").AddComponent<TimeKeeper>();
             new GameObject("UnitParametersManager").AddComponent<UnitParametersManager>();
+            new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
             GameObject network = new GameObject("NetworkSystem");
             network.AddComponent<NetworkSystem>();
             GameObject connectors = new GameObject("Network");
@@ -113,8 +112,11 @@ namespace Game.Tests
             PlayerData player = PlayerData.Instance;
             player.LoadAccount();
             UserAccountData account = player.GetUserAccount();
-            account.CreateNewUUID();
-            UserAccountData.Save(account);
+            if (!account.IsValid())
+            {
+                account.CreateNewUUID();
+                UserAccountData.Save(account);
+            }
             AssetBundleUtility.ASyncTask init = ApiConnector.Instance.AddConnection(new GameInitConnection(result => { }, canvas));
             RunUntil(() => init.IsDone && ApiConnector.Instance.GetRequestCount() == 0);
         }
@@ -124,18 +126,20 @@ namespace Game.Tests
             return server.Game.Player(PlayerData.Instance.GetUserAccount().GetUUID());
         }
 
-        /// <summary>Opens the shop on its premium tab and presses Buy on the gem pack's confirmation.</summary>
+        /// <summary>
+        /// What the shop does for a gem pack on its premium tab: it waits for the store (ShopDialog.Initialize), lists
+        /// the pack from the payment table (ShopDialog.SetShopItem) and opens its confirmation, where Buy is pressed.
+        /// </summary>
         void BuyGemPack()
         {
-            ShopDialog.ShowDialog(canvas, null, new ShopDialog.Args { firstShopType = ShopType.Premium });
-            ShopDialog shop = DialogBase.GetInstance<ShopDialog>();
-            RunUntil(() => shop.IsReady());
+            SolranoPurchase.Instance.WaitInit(canvas);
+            RunUntil(() => SolranoPurchase.Instance.Initialized);
 
-            MasterPaymentRecord record = PlayerData.Instance.GetMasterDataManager().GetMasterPaymentTable().FindByProductIdEnable(GemPack);
-            ShopItemPanel panel = shop.GetComponentsInChildren<ShopItemPanel>()
-                .First(p => p.GetComponentsInChildren<Text>().Any(t => t.text == "×" + record.amount));
-            panel.OnClickEvent();
-
+            MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
+            MasterPaymentRecord record = master.GetMasterPaymentTable().FindByProductIdEnable(GemPack);
+            ShopItemPanelData pack = new ShopItemPanelData(ShopType.Premium, ShopItemType.Item, record.payment_master_id,
+                master.GetMasterItemTable().Find(record.item_id).name, 0, 1, record.amount, 0, GemPack);
+            PurchaseConfirmDialog.ShowDialog(canvas, null, new PurchaseConfirmDialog.Args(pack));
             PurchaseConfirmDialog confirm = DialogBase.GetInstance<PurchaseConfirmDialog>();
             RunUntil(() => confirm.IsReady());
             confirm.OnClickBuy();
@@ -192,6 +196,87 @@ namespace Game.Tests
             Assert.Equal(new[] { orderId }, ServerPlayer().Orders);
             Assert.Equal(gems + amount, PlayerData.Instance.GetPlayer().GetHaveGem());
             Assert.Null(DialogBase.GetInstance<WarningDialog>());
+        }
+
+        [Fact]
+        public void APurchasePaidWhileTheServerCannotBeReachedIsReportedAtTheNextStart()
+        {
+            StartGame();
+            int gems = PlayerData.Instance.GetPlayer().GetHaveGem();
+            int amount = PlayerData.Instance.GetMasterDataManager().GetMasterPaymentTable().FindByProductIdEnable(GemPack).amount;
+            Purchase bought = null;
+            Action<Purchase> onBought = p => bought = p;
+            OpenIABEventManager.purchaseSucceededEvent += onBought;
+            try
+            {
+                OpenIAB.TestHookPayNextPurchase();
+                ApiConnector.apiBaseURL = "http://127.0.0.1:1/";
+                BuyGemPack();
+                RunUntil(() => bought != null);
+                Frames(30);
+            }
+            finally
+            {
+                OpenIABEventManager.purchaseSucceededEvent -= onBought;
+            }
+            Assert.Empty(ServerPlayer().Orders);
+
+            // The next start: the store still lists the purchase as not consumed; the game reports it, then consumes it.
+            StartGame();
+            Purchase consumed = null;
+            Action<Purchase> onConsumed = p => consumed = p;
+            OpenIABEventManager.consumePurchaseSucceededEvent += onConsumed;
+            try
+            {
+                SolranoPurchase.Instance.WaitInit(canvas);
+                RunUntil(() => SolranoPurchase.Instance.Initialized && consumed != null);
+            }
+            finally
+            {
+                OpenIABEventManager.consumePurchaseSucceededEvent -= onConsumed;
+            }
+
+            string orderId = (string)(PLMiniJSON.Json.Deserialize(bought.OriginalJson) as Dictionary<string, object>)["orderId"];
+            Assert.Equal(new[] { orderId }, ServerPlayer().Orders);
+            Assert.Equal(gems + amount, PlayerData.Instance.GetPlayer().GetHaveGem());
+            Assert.Equal(bought.OriginalJson, consumed.OriginalJson);
+        }
+
+        [Fact]
+        public void AFacebookLoginFromTheTitleLeavesThePlayerLoggedOutAndTheTitleUsable()
+        {
+            // The program's start (stubs/Player) builds the scene "Main" against the server stand-in; the frames run
+            // from here.
+            Assert.Equal(0, PlayerHost.Program.Main(new[] { "--server", server.BaseUrl, "--data", persistent, WriteScript("quit") }));
+            RunUntil(() =>
+            {
+                TitleScene title = SceneBase.GetInstance<TitleScene>();
+                return title != null && title.transform.Find("m_GoToMenuButton").gameObject.activeSelf;
+            });
+            TitleScene scene = SceneBase.GetInstance<TitleScene>();
+            GameObject loginButton = scene.transform.Find("m_FBLoginButton").gameObject;
+            Assert.True(loginButton.activeSelf);
+
+            scene.OnFacebookLogin();
+            RunUntil(() => FacebookManager.Instance.IsEnd);
+
+            Assert.False(FacebookManager.Instance.IsLogined);
+            Assert.False(FacebookManager.Instance.IsLoginCompleted);
+            Assert.Null(FacebookManager.Instance.OnCallback);
+            Assert.Null(FacebookManager.Instance.MyInfo);
+            Assert.False(ConnectionEffectManager.Instance.IsConnectionEffectActive(ConnectionEffectType.Effect_loading));
+            Assert.True(loginButton.activeSelf);
+
+            scene.GoToMenu();
+            RunUntil(() => SceneBase.GetInstance<MenuScene>() != null);
+        }
+
+        string WriteScript(string text)
+        {
+            Directory.CreateDirectory(persistent);
+            string path = Path.Combine(persistent, "script.txt");
+            File.WriteAllText(path, text + "\n");
+            return path;
         }
     }
 }

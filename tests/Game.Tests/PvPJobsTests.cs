@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    [Collection("PlayerLoop")]
+    public class PvPJobsTests
+    {
+        readonly ITestOutputHelper output;
+        readonly List<string> errors = new List<string>();
+        public PvPJobsTests(ITestOutputHelper output) { this.output = output; }
+
+        static T Active<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void Explore()
+        {
+            TheStart.Boot();
+            Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + "\n" + stack); });
+            Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().gameObject.activeSelf, 2000));
+            TheStart.RunUntil(() => false, 300);
+            Active<TitleScene>().GoToMenu();
+            Assert.True(TheStart.RunUntil(() => Active<MenuScene>() != null, 2000));
+            TheStart.RunUntil(() => false, 300);
+            Active<MenuScene>().OnQuestClick();
+            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null, 500));
+            TheStart.RunUntil(() => false, 60);
+            Active<QuestTopDialog>().OnPvPClick();
+            bool ok = TheStart.RunUntil(() => Active<PvPScene>() != null, 1000);
+            TheStart.RunUntil(() => false, 300);
+            foreach (var e in errors) output.WriteLine(e);
+            output.WriteLine("pvp scene: " + ok);
+        }
+    }
+}
