@@ -84,7 +84,7 @@ namespace PlayerHost
             else button.onClick.Invoke();
         }
 
-        /// <summary>`call TYPE.METHOD [ARG...]` on the first active, enabled component named TYPE (or a static method of TYPE).</summary>
+        /// <summary>`call TYPE.METHOD [ARG...]` on the first active, enabled component named TYPE, as a button wired in a prefab would.</summary>
         static void Call(List<string> args)
         {
             int dot = args.Count == 0 ? -1 : args[0].LastIndexOf('.');
@@ -94,18 +94,16 @@ namespace PlayerHost
 
             Component target = ActiveObjects().SelectMany(go => go.GetComponents<Component>())
                 .FirstOrDefault(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled));
-            Type type = target != null ? target.GetType() : Reflect.FindType(typeName);
-            if (type == null) { Console.WriteLine("call: no type " + typeName); return; }
+            if (target == null) { Console.WriteLine("call: no active component " + typeName); return; }
+            Type type = target.GetType();
 
             MethodInfo[] named = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)
                 .Where(m => m.Name == methodName && !m.IsGenericMethodDefinition).ToArray();
             if (named.Length == 0) { Console.WriteLine("call: " + type.Name + " has no public method " + methodName); return; }
-            MethodInfo[] usable = named.Where(m => m.IsStatic || target != null).ToArray();
-            if (usable.Length == 0) { Console.WriteLine("call: no active component " + typeName); return; }
 
             // Overloads whose parameter count fits (trailing optional parameters keep their defaults), exact count first.
             string problem = "no overload of " + typeName + "." + methodName + " takes " + values.Length + " arguments";
-            foreach (MethodInfo method in usable.OrderBy(m => m.GetParameters().Length != values.Length))
+            foreach (MethodInfo method in named.OrderBy(m => m.GetParameters().Length != values.Length))
             {
                 ParameterInfo[] ps = method.GetParameters();
                 if (values.Length > ps.Length || ps.Skip(values.Length).Any(p => !p.IsOptional)) continue;

@@ -70,22 +70,6 @@ namespace PlayerHost
             throw new FormatException("cannot give '" + text + "' as a " + type.Name);
         }
 
-        /// <summary>Finds a type by simple name: the game's first, then the engine stand-in's, then any loaded assembly's.</summary>
-        public static Type FindType(string name)
-        {
-            Type found = MainScene.GameType(name);
-            if (found != null) return found;
-            var engine = typeof(GameObject).Assembly;
-            foreach (Assembly a in new[] { engine }.Concat(AppDomain.CurrentDomain.GetAssemblies().Where(x => x != engine)))
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                found = types.FirstOrDefault(t => t.Name == name);
-                if (found != null) return found;
-            }
-            return null;
-        }
-
         public static string Describe(Exception e)
         {
             return e.GetType().Name + ": " + e.Message;

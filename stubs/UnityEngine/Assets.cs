@@ -169,7 +169,7 @@ namespace UnityEngine
                 JsonElement view = ReadView(path);
                 Type cls = FindBehaviour(Str(view, "component") ?? last);
                 var go = new GameObject(last, true);
-                if (cls != null) AddTemplateComponent(go, cls, 0, view);
+                AddTemplateComponent(go, cls, 0, view);
                 return go;
             }
             if (typeof(Component).IsAssignableFrom(type))
@@ -233,8 +233,10 @@ namespace UnityEngine
         /// A prefab's view, Resources/&lt;path&gt;.prefab (JSON), says what the path alone cannot:
         /// {"component": class name, "fields": {field: a value, a count of children for a list or array of
         /// objects, or the view of the child made for an object field}, "children": {name: view of a child
-        /// object}}. Undefined when there is none. Resources/Templates/&lt;class&gt;.prefab is the view of
-        /// every template object made for that class or a class derived from it.
+        /// object, which may have no component}, "components": {class name: view of a further component on the
+        /// same object}, "active": false for an object saved inactive}. Undefined when there is none.
+        /// Resources/Templates/&lt;class&gt;.prefab is the view of every template object made for that class or a
+        /// class derived from it.
         /// </summary>
         static JsonElement ReadView(string path)
         {
@@ -251,7 +253,7 @@ namespace UnityEngine
 
         static Component AddTemplateComponent(GameObject go, Type type, int depth, JsonElement view)
         {
-            Component c = PlayerLoop.AddComponent(go, type);
+            Component c = type != null ? PlayerLoop.AddComponent(go, type) : null;
             if (view.ValueKind != JsonValueKind.Object)
                 for (Type t = type; t != null && view.ValueKind != JsonValueKind.Object; t = t.BaseType) view = ReadView("Templates/" + t.Name);
             JsonElement children;
@@ -261,9 +263,19 @@ namespace UnityEngine
                     var o = new GameObject(child.Name, true);
                     PlayerLoop.Attach(o.transform, go.transform);
                     Type cls = FindBehaviour(Str(child.Value, "component") ?? "");
-                    if (cls != null) AddTemplateComponent(o, cls, depth + 1, child.Value);
+                    AddTemplateComponent(o, cls, depth + 1, child.Value);
                 }
             if (c is MonoBehaviour mb) FillFields(mb, go, depth, view);
+            JsonElement more;
+            if (view.ValueKind == JsonValueKind.Object && view.TryGetProperty("components", out more))
+                foreach (JsonProperty extra in more.EnumerateObject())
+                {
+                    Type cls = FindBehaviour(extra.Name);
+                    if (cls != null) AddTemplateComponent(go, cls, depth, extra.Value);
+                }
+            JsonElement active;
+            if (view.ValueKind == JsonValueKind.Object && view.TryGetProperty("active", out active) && active.ValueKind == JsonValueKind.False)
+                go.SetActive(false);
             return c;
         }
 
@@ -272,9 +284,12 @@ namespace UnityEngine
         {
             var child = new GameObject(name, true);
             PlayerLoop.Attach(child.transform, go.transform);
-            if (ft == typeof(GameObject)) return child;
-            if (typeof(Transform).IsAssignableFrom(ft)) return child.transform;
             Type cls = FindBehaviour(Str(view, "component") ?? "");
+            if (ft == typeof(GameObject) || typeof(Transform).IsAssignableFrom(ft))
+            {
+                AddTemplateComponent(child, cls, depth + 1, view);
+                return ft == typeof(GameObject) ? (object)child : child.transform;
+            }
             return AddTemplateComponent(child, cls != null && ft.IsAssignableFrom(cls) ? cls : ft, depth + 1, view);
         }
 

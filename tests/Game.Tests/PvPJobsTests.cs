@@ -20,6 +20,16 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
+        void Dump(GameObject go, int depth)
+        {
+            var line = new string(' ', depth * 2) + go.name;
+            var components = go.GetComponents<Component>().Where(c => c != null && !(c is Transform)).ToArray();
+            if (components.Length > 0) line += " [" + string.Join(", ", components.Select(c => c.GetType().Name)) + "]";
+            foreach (Text text in components.OfType<Text>()) line += " \"" + text.text + "\"";
+            output.WriteLine(line);
+            foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Dump(child.gameObject, depth + 1);
+        }
+
         [Fact]
         public void Explore()
         {
@@ -36,8 +46,9 @@ namespace Game.Tests
             Active<QuestTopDialog>().OnPvPClick();
             bool ok = TheStart.RunUntil(() => Active<PvPScene>() != null, 1000);
             TheStart.RunUntil(() => false, 300);
-            foreach (var e in errors) output.WriteLine(e);
+            foreach (var e in errors.Select(e => string.Join("\n", e.Split('\n').Take(4))).Distinct()) output.WriteLine(e);
             output.WriteLine("pvp scene: " + ok);
+            if (ok) Dump(Active<PvPScene>().gameObject, 0);
         }
     }
 }

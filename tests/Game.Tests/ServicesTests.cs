@@ -245,9 +245,7 @@ namespace Game.Tests
         [Fact]
         public void AFacebookLoginFromTheTitleLeavesThePlayerLoggedOutAndTheTitleUsable()
         {
-            // The program's start (stubs/Player) builds the scene "Main" against the server stand-in; the frames run
-            // from here.
-            Assert.Equal(0, PlayerHost.Program.Main(new[] { "--server", server.BaseUrl, "--data", persistent, WriteScript("quit") }));
+            TheStart.Boot(persistent);
             RunUntil(() =>
             {
                 TitleScene title = SceneBase.GetInstance<TitleScene>();
@@ -269,14 +267,6 @@ namespace Game.Tests
 
             scene.GoToMenu();
             RunUntil(() => SceneBase.GetInstance<MenuScene>() != null);
-        }
-
-        string WriteScript(string text)
-        {
-            Directory.CreateDirectory(persistent);
-            string path = Path.Combine(persistent, "script.txt");
-            File.WriteAllText(path, text + "\n");
-            return path;
         }
     }
 }
