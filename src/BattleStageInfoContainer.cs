@@ -330,8 +330,8 @@ public class BattleStageInfoContainer
    (int)QuestType.PvP,//QuestType
    (int)0,//MapID
    (int)0,//MapInternalID
-   (int)6,//ClearConditionType
-   (int)0,//BattleStageSceneMissionType
+   (int)6,//BattleStageSceneMissionType (MissionReadyBattle)
+   (int)0,//ClearConditionType
    (int)0,//CastleDefendDifficulty
    string.Empty//PortalPrefabName
    );

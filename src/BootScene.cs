@@ -72,6 +72,11 @@ public class BootScene : SceneBase
 			// request to finish.
 			yield return null;
 		}
+		// A failed attempt also counts as done; as TitleScene does, wait until the queue has drained
+		// (a retried request stays at its head until it succeeds).
+		while( ApiConnector.Instance.GetRequestCount() > 0 ) {
+			yield return null;
+		}
 
 		// チュートリアルの初期化.
 	    if( null != TutorialManager.Instance ){

@@ -32,9 +32,10 @@ public class MasterQuestStageRecord : MasterRecordBase
 	}
 
 	/// <summary>
-	/// A stage built in code (PvP); difficulty and friend_energy are not kept.
+	/// A stage built in code (PvP); difficulty and friend_energy are not kept. The mission type
+	/// comes before the clear condition: both PvP callers pass 6 there, MissionReadyBattle.
 	/// </summary>
-	public MasterQuestStageRecord(int stage_id, string name, int difficulty, int friend_energy, int text_id, string bg_prefab_name, string bg_far_image, string bg_near_image, float limit_time, string bgm, string boss_bgm, string boss_scream, int quest_type, int map_type, int map_internal_id, int clear_condition_type, int mission_type, int castle_defend_difficulty, string portal_prefab_name)
+	public MasterQuestStageRecord(int stage_id, string name, int difficulty, int friend_energy, int text_id, string bg_prefab_name, string bg_far_image, string bg_near_image, float limit_time, string bgm, string boss_bgm, string boss_scream, int quest_type, int map_type, int map_internal_id, int mission_type, int clear_condition_type, int castle_defend_difficulty, string portal_prefab_name)
 	{
 		this.stage_id = stage_id;
 		this.name = name;

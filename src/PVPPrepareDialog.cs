@@ -105,9 +105,9 @@ public class PvPPrepareDialog : QuestPrepareDialog
         {
             var _result = result as NetworkHelper.PvPStart.Result;
 
-            // Container 0 receives the opponent's team from the start response before the scene
-            // changes.
-            BattleStageInfoContainer container = SingletonMonoBehaviour<BattleStageInfoManager>.Instance.GetBattleStageInfoContainer(0);
+            // The selected stage's container (the one the battle reads) receives the opponent's
+            // team from the start response before the scene changes.
+            BattleStageInfoContainer container = SingletonMonoBehaviour<BattleStageInfoManager>.Instance.GetBattleStageInfoContainer(playerData.GetTemporaryVariables().GetSelectedStageID() - 1);
             container.SetPlatoon(_result.e_teddy, _result.e_vehicle, _result.e_summon);
 
             playerData.GetTemporaryVariables().FacebookID = _result.e_f_id;

@@ -19,9 +19,9 @@ public class PvPInformationDialog : DialogBase {
 
     private void TextInit()
     {
-        List<MasterPvpRecord> list = PlayerData.Instance.GetMasterDataManager().GetMasterPvpMasterTable().list;
-        // Sorts the shared master list in place, in descending id order, so this changes the order
-        // for every other user of the table.
+        // A copy in descending id order; the master list stays in id order, which the stage
+        // lookups by league id rely on.
+        List<MasterPvpRecord> list = new List<MasterPvpRecord>(PlayerData.Instance.GetMasterDataManager().GetMasterPvpMasterTable().list);
         list.Sort((a, b) => b.pvp_master_id - a.pvp_master_id);
         // Each row holds the league name in column 0 and the itemset string in column 1.
         string[,] list2 = new string[list.Count, 2];

@@ -465,6 +465,8 @@ public class PvPScene : SceneBase
 	public void OnClickAdmission()
 	{
 		AudioPlayer.PlaySe2D ("SFX_button_push", "Se2D");
+		// The PvP stage is the player's league: the prepare dialog and the battle read it as the selected stage.
+		PlayerData.Instance.GetTemporaryVariables().SetSelectedStageID(PlayerData.Instance.GetPlayer().GetPvPLeague());
 		PvPPrepareDialog.ShowDialog(this.UICanvas.transform, OnHideQuestPrepareDialog, this);
 	}
 

@@ -63,8 +63,8 @@ public class ReceiveBoxDialog : DialogBase
         }
 
         // A view built earlier is destroyed first so reloading after a claim does not stack a
-        // second set of rows.
-        if (initializeView == true)
+        // second set of rows. initializeView is already false on a reload, so the built list is asked.
+        if (listView.GetDataCollection() != null)
         {
             listView.Destroy();
         }

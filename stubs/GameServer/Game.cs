@@ -124,6 +124,9 @@ namespace GameServer
                 p.PlatoonVehicle[i] = p.Vehicles.Count > 0 ? p.Vehicles[0][0] : 0;
                 p.PlatoonSummons[i].AddRange(p.Summons.Take(5).Select(u => u.Serial));
             }
+            // A new player finds the start-dash pack (the item named StartDashGift) in the present box.
+            var dash = master.Rows("ItemMaster").FirstOrDefault(i => S(i, "name") == "StartDashGift");
+            if (dash != null) Give(p, new Present { ItemId = I(dash, "item_master_id"), Amount = 1, TextId = Text("PRESENT_GIFT") }, now);
             players[p.Uuid] = p;
             return p;
         }

@@ -227,18 +227,40 @@ namespace GameServer
             return new List<object> { x.UserId, x.FacebookId, x.PvpRank, x.PvpScore, x.PvpLeague };
         }
 
+        /// <summary>
+        /// A season is a week from Monday 0:00. Its end moves the league: up when the score reached the
+        /// league's promotion_score, down when it stayed below its demotion_score; the next season starts at 0.
+        /// </summary>
+        void SeasonEnd(PlayerState p, DateTime now)
+        {
+            DateTime season = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
+            if (p.PvpSeason == season) return;
+            if (p.PvpSeason != default(DateTime))
+            {
+                var leagues = master.Rows("PvpMaster").Select(x => I(x, "pvp_master_id")).ToList();
+                var row = PvpRow(p.PvpLeague);
+                if (row != null && p.PvpLeague < leagues.Max() && p.PvpScore >= I(row, "promotion_score")) { p.PvpLeague++; p.PvpLeagueChange = 1; }
+                else if (row != null && p.PvpLeague > leagues.Min() && p.PvpScore < I(row, "demotion_score")) { p.PvpLeague--; p.PvpLeagueChange = 2; }
+                p.PvpScore = 0;
+            }
+            p.PvpSeason = season;
+        }
+
         void PvpEnter(PlayerState p, List<string> friends, DateTime now, Dictionary<string, object> r)
         {
+            foreach (PlayerState x in players.Values) SeasonEnd(x, now);
             Rank();
-            DateTime start = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7)), end = start.AddDays(7);
+            DateTime start = p.PvpSeason, end = start.AddDays(7);
             int top = master.Rows("PvpMaster").Select(x => I(x, "pvp_master_id")).DefaultIfEmpty(p.PvpLeague).Max();
+            var league = PvpRow(p.PvpLeague);
             r["l"] = p.PvpLeague;
             r["m"] = end - now <= TimeSpan.FromHours(1) ? 2 : 1;
-            r["l_change_state"] = 0;
+            r["l_change_state"] = p.PvpLeagueChange;
+            p.PvpLeagueChange = 0;
             r["s_time"] = start;
             r["e_time"] = end;
-            r["p_score"] = p.PvpScore;
-            r["d_score"] = p.DefenseScore;
+            r["p_score"] = league != null ? I(league, "promotion_score") : 0;
+            r["d_score"] = league != null ? I(league, "demotion_score") : 0;
             Func<Func<PlayerState, bool>, List<object>> list = which =>
                 players.Values.Where(which).OrderBy(x => x.PvpRank).Take(50).Select(x => (object)PvpJson(x)).ToList();
             r["l_pl"] = list(x => x.PvpLeague == p.PvpLeague);
@@ -248,6 +270,7 @@ namespace GameServer
 
         void PvpStart(PlayerState p, DateTime now, Dictionary<string, object> r)
         {
+            SeasonEnd(p, now);
             var row = PvpRow(p.PvpLeague);
             int cost = row != null ? I(row, "stamina") : 1;
             if (p.PvpStamina < cost) throw new ApiError(500, "not enough league stamina: " + cost + " needed, " + p.PvpStamina + " left");

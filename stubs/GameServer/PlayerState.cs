@@ -51,6 +51,9 @@ namespace GameServer
         public Dictionary<string, int> Money = Wallets.ToDictionary(w => w, w => 0);
         public double BgmVolume = 1.0, SeVolume = 1.0;
         public DateTime Created, StaminaTime, PvpStaminaTime, LoginDay = DateTime.MinValue, LastSeen;
+        /// <summary>The PvP season the score counts for (its Monday), and the league change its end made (1 up, 2 down) until pvpEnter reports it.</summary>
+        public DateTime PvpSeason;
+        public int PvpLeagueChange;
 
         public Dictionary<string, int[][]> Stages = new Dictionary<string, int[][]>(); // key -> n, s, c
         public Dictionary<string, int> Unlock = new Dictionary<string, int>();

@@ -64,6 +64,8 @@ namespace PlayerHost
             new Row("ConnectionEffectManager/Effect_loading",     "Text",                               "active=false", "text=Loading"),
             new Row("ConnectionEffectManager/Effect_loading_indicator", "Text",                         "active=false", "text=Loading"),
             new Row("TutorialManager",                            "TutorialManager"),
+            // Starts the ads service.
+            new Row("ExternalCore",                               "DraneLin._ExternalCore"),
             new Row("DragonSummonerSystem",                       "DragonSummonerSystem"),
             new Row("ScreenShakeManager",                         "ScreenShakeManager"),
             new Row("UnitParametersManager",                      "UnitParametersManager"),

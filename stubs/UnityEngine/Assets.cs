@@ -134,6 +134,8 @@ namespace UnityEngine
         static readonly HashSet<Assembly> s_scanned = new HashSet<Assembly>();
         static readonly Dictionary<string, Type> s_exact = new Dictionary<string, Type>();
         static readonly Dictionary<string, Type> s_ignoreCase = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        // Object fields a view sets to "@path": set once the whole template is built.
+        static readonly List<Tuple<object, FieldInfo, string>> s_links = new List<Tuple<object, FieldInfo, string>>();
 
         internal static string Root { get { return Path.Combine(Application.dataPath, "Resources"); } }
 
@@ -170,6 +172,8 @@ namespace UnityEngine
                 Type cls = FindBehaviour(Str(view, "component") ?? last);
                 var go = new GameObject(last, true);
                 AddTemplateComponent(go, cls, 0, view);
+                foreach (var link in s_links) link.Item2.SetValue(link.Item1, Linked(go, link.Item3, link.Item2.FieldType));
+                s_links.Clear();
                 return go;
             }
             if (typeof(Component).IsAssignableFrom(type))
@@ -206,7 +210,7 @@ namespace UnityEngine
             return new TextAsset { name = last, m_bytes = File.ReadAllBytes(file) };
         }
 
-        /// <summary>A non-abstract, non-generic MonoBehaviour class by simple name; the Game assembly first.</summary>
+        /// <summary>A non-abstract, non-generic component class (not Transform) by simple name; the Game assembly first.</summary>
         internal static Type FindBehaviour(string name)
         {
             foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
@@ -219,7 +223,7 @@ namespace UnityEngine
                 catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }
                 foreach (Type t in types)
                 {
-                    if (t.IsAbstract || t.ContainsGenericParameters || !typeof(MonoBehaviour).IsAssignableFrom(t)) continue;
+                    if (t.IsAbstract || t.ContainsGenericParameters || !typeof(Component).IsAssignableFrom(t) || typeof(Transform).IsAssignableFrom(t)) continue;
                     if (game) { s_exact[t.Name] = t; s_ignoreCase[t.Name] = t; }
                     else { s_exact.TryAdd(t.Name, t); s_ignoreCase.TryAdd(t.Name, t); }
                 }
@@ -231,10 +235,11 @@ namespace UnityEngine
 
         /// <summary>
         /// A prefab's view, Resources/&lt;path&gt;.prefab (JSON), says what the path alone cannot:
-        /// {"component": class name, "fields": {field: a value, a count of children for a list or array of
-        /// objects, or the view of the child made for an object field}, "children": {name: view of a child
+        /// {"component": class name, "fields": {field: a value, a count of children (or a list of their views) for
+        /// a list or array of objects, or the view of the child made for an object field}, "children": {name: view of a child
         /// object, which may have no component}, "components": {class name: view of a further component on the
-        /// same object}, "active": false for an object saved inactive}. Undefined when there is none.
+        /// same object}, "active": false for an object saved inactive}; an object field set to "@path" holds the
+        /// object at that path below the prefab's root ("@" the root) instead of a child of its own. Undefined when there is none.
         /// Resources/Templates/&lt;class&gt;.prefab is the view of every template object made for that class or a
         /// class derived from it.
         /// </summary>
@@ -279,6 +284,15 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>What "@path" names: the object at path below the template's root ("@" the root), as type ft.</summary>
+        static object Linked(GameObject root, string path, Type ft)
+        {
+            Transform t = path.Length == 0 ? root.transform : root.transform.Find(path);
+            if (t == null) return null;
+            if (ft == typeof(GameObject)) return t.gameObject;
+            return typeof(Transform).IsAssignableFrom(ft) ? t : (object)t.GetComponent(ft);
+        }
+
         /// <summary>The child object a template makes for an object field, named name, of type ft.</summary>
         static object TemplateChild(GameObject go, string name, Type ft, int depth, JsonElement view)
         {
@@ -300,14 +314,15 @@ namespace UnityEngine
 
         /// <summary>
         /// Null serialized fields get what a saved prefab would hold: child objects for GameObject and
-        /// Component fields (named after the field), empty strings, arrays and lists, new [Serializable] objects.
+        /// Component fields (named after the field), empty strings, arrays and lists, new [Serializable] objects
+        /// (filled the same way, their object fields also children of go).
         /// </summary>
-        static void FillFields(MonoBehaviour c, GameObject go, int depth, JsonElement view)
+        static void FillFields(object c, GameObject go, int depth, JsonElement view)
         {
             JsonElement fields = default(JsonElement), setting;
             bool hasView = view.ValueKind == JsonValueKind.Object && view.TryGetProperty("fields", out fields);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
@@ -316,12 +331,19 @@ namespace UnityEngine
                     Type ft = f.FieldType;
                     if (hasView && fields.TryGetProperty(f.Name, out setting) && setting.ValueKind != JsonValueKind.Object)
                     {
+                        if (setting.ValueKind == JsonValueKind.String && setting.GetString().StartsWith("@") && IsObjectType(ft))
+                        {
+                            s_links.Add(Tuple.Create(c, f, setting.GetString().Substring(1)));
+                            continue;
+                        }
                         Type element = ft.IsArray ? ft.GetElementType()
                             : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                         if (element != null && IsObjectType(element))
                         {
                             var items = new List<object>();
-                            for (int i = 0; i < setting.GetInt32(); i++) items.Add(TemplateChild(go, f.Name + i, element, depth, default(JsonElement)));
+                            bool each = setting.ValueKind == JsonValueKind.Array; // a list of the views of its objects
+                            for (int i = 0; i < (each ? setting.GetArrayLength() : setting.GetInt32()); i++)
+                                items.Add(TemplateChild(go, f.Name + i, element, depth, each ? setting[i] : default(JsonElement)));
                             IList list = ft.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(ft);
                             for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }
                             f.SetValue(c, list);
@@ -342,7 +364,10 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
                     else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                              && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
                         value = Activator.CreateInstance(ft);
+                        if (depth < TemplateDepth) FillFields(value, go, depth + 1, hasView && fields.TryGetProperty(f.Name, out setting) ? setting : default(JsonElement));
+                    }
                     if (value != null) f.SetValue(c, value);
                 }
             }

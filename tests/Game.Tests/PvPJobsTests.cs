@@ -48,7 +48,26 @@ namespace Game.Tests
             TheStart.RunUntil(() => false, 300);
             foreach (var e in errors.Select(e => string.Join("\n", e.Split('\n').Take(4))).Distinct()) output.WriteLine(e);
             output.WriteLine("pvp scene: " + ok);
-            if (ok) Dump(Active<PvPScene>().gameObject, 0);
+            Active<PvPScene>().OnClickPvPInfo();
+            TheStart.RunUntil(() => false, 60);
+            Report();
+            Dump(Active<PvPScene>().gameObject, 0);
+            Active<PvPInformationDialog>().OnHideClick();
+            TheStart.RunUntil(() => false, 60);
+            Active<PvPScene>().OnClickAdmission();
+            TheStart.RunUntil(() => false, 60);
+            Report();
+            Dump(Active<PvPScene>().gameObject, 0);
+            Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
+            TheStart.RunUntil(() => false, 400);
+            Report();
+            Dump(Active<SceneManager>().gameObject, 0);
+        }
+
+        void Report()
+        {
+            foreach (var e in errors.Select(e => string.Join("\n", e.Split('\n').Take(4))).Distinct()) output.WriteLine(e);
+            errors.Clear();
         }
     }
 }

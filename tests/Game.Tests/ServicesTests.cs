@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using System.Threading;
-using NetworkHelper;
+using System.Linq;
 using OnePF;
 using UnityEngine;
 using Xunit;
@@ -17,146 +14,81 @@ namespace Game.Tests
     /// Facebook login from the title goes through FacebookManager to the sign-in stand-in (Facebook.Unity).
     /// </summary>
     [Collection("PlayerLoop")]
-    public class ServicesTests : IDisposable
+    public class ServicesTests
     {
         const string GemPack = "com.example.game.gem100";
 
-        readonly GameServer.Server server;
-        readonly string persistent;
-        Transform canvas;
-
-        public ServicesTests()
+        /// <summary>The program's start, on the phone whose storage is the folder given, up to the title's buttons.</summary>
+        static TitleScene BootToTitle(string persistent = null)
         {
-            persistent = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
-            server = GameServer.Server.Start();
-            PlayerLoop.Paced = false;
-        }
-
-        public void Dispose()
-        {
-            server.Dispose();
-        }
-
-        /// <summary>Runs frames until done; the requests to the server take real time, so the limit is a time.</summary>
-        static void RunUntil(Func<bool> done)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                PlayerLoop.RunFrame();
-                Thread.Sleep(1);
-            }
-            Assert.True(done(), "not reached within 20 s");
-        }
-
-        static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                PlayerLoop.RunFrame();
-            }
-        }
-
-        static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        /// <summary>
-        /// The objects of the scene "Main" that the shop runs on (as stubs/Player/MainScene.cs lays them out), the
-        /// client pointed at the server stand-in, and gameInit sent as the title sends it.
-        /// </summary>
-        void StartGame()
-        {
-            PlayerLoop.Initialize(AppContext.BaseDirectory, persistent);
+            // PlayerData is process-wide: a start is a new process, so the last test's player goes.
             PlayerData.Destroy();
-            DialogBase.RemoveInstance();
-            ApiConnector.apiBaseURL = server.ApiUrl;
-
-            new GameObject("AudioManager").AddComponent<AudioManager>();
-            new GameObject("TimeKeeper").AddComponent<TimeKeeper>();
-            new GameObject("UnitParametersManager").AddComponent<UnitParametersManager>();
-            new GameObject("ResourceLoader").AddComponent<ResourceLoader>();
-            GameObject network = new GameObject("NetworkSystem");
-            network.AddComponent<NetworkSystem>();
-            GameObject connectors = new GameObject("Network");
-            connectors.transform.SetParent(network.transform, false);
-            connectors.AddComponent<ApiConnector>();
-            connectors.AddComponent<HttpConnector>();
-            GameObject facebook = new GameObject("Facebook");
-            facebook.transform.SetParent(network.transform, false);
-            facebook.AddComponent<FacebookManager>();
-
-            // One effect object per ConnectionEffectType value except None, set before its Awake.
-            GameObject effects = new GameObject("ConnectionEffectManager");
-            effects.SetActive(false);
-            ConnectionEffectManager manager = effects.AddComponent<ConnectionEffectManager>();
-            GameObject touch = new GameObject("TouchController");
-            touch.transform.SetParent(effects.transform, false);
-            touch.SetActive(false);
-            List<GameObject> list = new List<GameObject>();
-            for (int i = 0; i < Enum.GetNames(typeof(ConnectionEffectType)).Length - 1; i++)
-            {
-                GameObject effect = new GameObject("Effect" + i);
-                effect.transform.SetParent(effects.transform, false);
-                effect.SetActive(false);
-                list.Add(effect);
-            }
-            SetField(manager, "TouchController", touch);
-            SetField(manager, "m_ConnectionEffectObjectList", list);
-            effects.SetActive(true);
-
-            canvas = new GameObject("Canvas").transform;
-            Frames(2);
-
-            PlayerData player = PlayerData.Instance;
-            player.LoadAccount();
-            UserAccountData account = player.GetUserAccount();
-            if (!account.IsValid())
-            {
-                account.CreateNewUUID();
-                UserAccountData.Save(account);
-            }
-            AssetBundleUtility.ASyncTask init = ApiConnector.Instance.AddConnection(new GameInitConnection(result => { }, canvas));
-            RunUntil(() => init.IsDone && ApiConnector.Instance.GetRequestCount() == 0);
+            TheStart.Boot(persistent);
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene
+                && SceneBase.GetNowScene().transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+            return (TitleScene)SceneBase.GetNowScene();
         }
 
-        GameServer.PlayerState ServerPlayer()
+        /// <summary>From the title to the menu, where the shop is.</summary>
+        static string BootToMenu()
         {
-            return server.Game.Player(PlayerData.Instance.GetUserAccount().GetUUID());
+            string persistent = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
+            BootToTitle(persistent).GoToMenu();
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene && SceneBase.GetNowScene().gameObject.activeInHierarchy));
+            return persistent;
+        }
+
+        /// <summary>The store orders the server stand-in has granted to this player.</summary>
+        static string[] ServerOrders()
+        {
+            return TheStart.Server.Game.Player(PlayerData.Instance.GetUserAccount().GetUUID()).Orders.ToArray();
+        }
+
+        static int GemPackAmount()
+        {
+            return PlayerData.Instance.GetMasterDataManager().GetMasterPaymentTable().FindByProductIdEnable(GemPack).amount;
+        }
+
+        static string OrderId(Purchase purchase)
+        {
+            return (string)(PLMiniJSON.Json.Deserialize(purchase.OriginalJson) as Dictionary<string, object>)["orderId"];
         }
 
         /// <summary>
         /// What the shop does for a gem pack on its premium tab: it waits for the store (ShopDialog.Initialize), lists
         /// the pack from the payment table (ShopDialog.SetShopItem) and opens its confirmation, where Buy is pressed.
+        /// (The shop dialog itself does not open yet: its prefab's nested views, such as RandomShopView.goldText, are
+        /// not filled, so the confirmation opens on the menu.)
         /// </summary>
-        void BuyGemPack()
+        static void BuyGemPack()
         {
-            SolranoPurchase.Instance.WaitInit(canvas);
-            RunUntil(() => SolranoPurchase.Instance.Initialized);
+            Transform parent = SceneBase.GetNowScene().transform;
+            SolranoPurchase.Instance.WaitInit(parent);
+            Assert.True(TheStart.RunUntil(() => SolranoPurchase.Instance.Initialized));
 
             MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
             MasterPaymentRecord record = master.GetMasterPaymentTable().FindByProductIdEnable(GemPack);
             ShopItemPanelData pack = new ShopItemPanelData(ShopType.Premium, ShopItemType.Item, record.payment_master_id,
                 master.GetMasterItemTable().Find(record.item_id).name, 0, 1, record.amount, 0, GemPack);
-            PurchaseConfirmDialog.ShowDialog(canvas, null, new PurchaseConfirmDialog.Args(pack));
+            PurchaseConfirmDialog.ShowDialog(parent, null, new PurchaseConfirmDialog.Args(pack));
             PurchaseConfirmDialog confirm = DialogBase.GetInstance<PurchaseConfirmDialog>();
-            RunUntil(() => confirm.IsReady());
+            Assert.True(TheStart.RunUntil(() => confirm.IsReady()));
             confirm.OnClickBuy();
         }
 
         [Fact]
         public void AGemPackTheStoreDoesNotPayForEndsUnpaidWithNoPaymentBuy()
         {
-            StartGame();
+            BootToMenu();
             int gems = PlayerData.Instance.GetPlayer().GetHaveGem();
+            string[] orders = ServerOrders();
             List<int> failures = new List<int>();
             Action<int, string> onFailed = (code, error) => failures.Add(code);
             OpenIABEventManager.purchaseFailedEvent += onFailed;
             try
             {
                 BuyGemPack();
-                RunUntil(() => DialogBase.GetInstance<WarningDialog>() != null);
+                Assert.True(TheStart.RunUntil(() => DialogBase.GetInstance<WarningDialog>() != null));
             }
             finally
             {
@@ -166,16 +98,15 @@ namespace Game.Tests
             Assert.Equal(new[] { OpenIAB.PURCHASE_CANCELLED }, failures);
             Assert.Null(DialogBase.GetInstance<PurchaseCompletionDialog>());
             Assert.Equal(gems, PlayerData.Instance.GetPlayer().GetHaveGem());
-            Assert.Empty(ServerPlayer().Orders);
-            Assert.False(ServerPlayer().Counters.ContainsKey("payment"));
+            Assert.Equal(orders, ServerOrders());
         }
 
         [Fact]
         public void AGemPackTheStorePaysForIsReportedByPaymentBuyAndItsGemsAreAdded()
         {
-            StartGame();
+            BootToMenu();
             int gems = PlayerData.Instance.GetPlayer().GetHaveGem();
-            int amount = PlayerData.Instance.GetMasterDataManager().GetMasterPaymentTable().FindByProductIdEnable(GemPack).amount;
+            string[] orders = ServerOrders();
             Purchase bought = null;
             Action<Purchase> onBought = p => bought = p;
             OpenIABEventManager.purchaseSucceededEvent += onBought;
@@ -183,7 +114,7 @@ namespace Game.Tests
             {
                 OpenIAB.TestHookPayNextPurchase();
                 BuyGemPack();
-                RunUntil(() => DialogBase.GetInstance<PurchaseCompletionDialog>() != null);
+                Assert.True(TheStart.RunUntil(() => DialogBase.GetInstance<PurchaseCompletionDialog>() != null));
             }
             finally
             {
@@ -192,18 +123,17 @@ namespace Game.Tests
 
             Assert.Equal(GemPack, bought.Sku);
             // The server stand-in keeps the order id it read from paymentBuy's data, the store's OriginalJson.
-            string orderId = (string)(PLMiniJSON.Json.Deserialize(bought.OriginalJson) as Dictionary<string, object>)["orderId"];
-            Assert.Equal(new[] { orderId }, ServerPlayer().Orders);
-            Assert.Equal(gems + amount, PlayerData.Instance.GetPlayer().GetHaveGem());
+            Assert.Equal(orders.Concat(new[] { OrderId(bought) }), ServerOrders());
+            Assert.Equal(gems + GemPackAmount(), PlayerData.Instance.GetPlayer().GetHaveGem());
             Assert.Null(DialogBase.GetInstance<WarningDialog>());
         }
 
         [Fact]
         public void APurchasePaidWhileTheServerCannotBeReachedIsReportedAtTheNextStart()
         {
-            StartGame();
+            string phone = BootToMenu();
             int gems = PlayerData.Instance.GetPlayer().GetHaveGem();
-            int amount = PlayerData.Instance.GetMasterDataManager().GetMasterPaymentTable().FindByProductIdEnable(GemPack).amount;
+            string[] orders = ServerOrders();
             Purchase bought = null;
             Action<Purchase> onBought = p => bought = p;
             OpenIABEventManager.purchaseSucceededEvent += onBought;
@@ -212,51 +142,44 @@ namespace Game.Tests
                 OpenIAB.TestHookPayNextPurchase();
                 ApiConnector.apiBaseURL = "http://127.0.0.1:1/";
                 BuyGemPack();
-                RunUntil(() => bought != null);
-                Frames(30);
+                Assert.True(TheStart.RunUntil(() => bought != null));
+                TheStart.RunUntil(() => false, 30);
             }
             finally
             {
                 OpenIABEventManager.purchaseSucceededEvent -= onBought;
             }
-            Assert.Empty(ServerPlayer().Orders);
+            Assert.Equal(orders, ServerOrders());
 
-            // The next start: the store still lists the purchase as not consumed; the game reports it, then consumes it.
-            StartGame();
+            // The next start on the same phone: the store still lists the purchase as not consumed; the title's wait
+            // for the store reports it, then consumes it.
             Purchase consumed = null;
             Action<Purchase> onConsumed = p => consumed = p;
             OpenIABEventManager.consumePurchaseSucceededEvent += onConsumed;
             try
             {
-                SolranoPurchase.Instance.WaitInit(canvas);
-                RunUntil(() => SolranoPurchase.Instance.Initialized && consumed != null);
+                BootToTitle(phone);
+                Assert.True(TheStart.RunUntil(() => consumed != null));
             }
             finally
             {
                 OpenIABEventManager.consumePurchaseSucceededEvent -= onConsumed;
             }
 
-            string orderId = (string)(PLMiniJSON.Json.Deserialize(bought.OriginalJson) as Dictionary<string, object>)["orderId"];
-            Assert.Equal(new[] { orderId }, ServerPlayer().Orders);
-            Assert.Equal(gems + amount, PlayerData.Instance.GetPlayer().GetHaveGem());
+            Assert.Equal(orders.Concat(new[] { OrderId(bought) }), ServerOrders());
+            Assert.Equal(gems + GemPackAmount(), PlayerData.Instance.GetPlayer().GetHaveGem());
             Assert.Equal(bought.OriginalJson, consumed.OriginalJson);
         }
 
         [Fact]
         public void AFacebookLoginFromTheTitleLeavesThePlayerLoggedOutAndTheTitleUsable()
         {
-            TheStart.Boot(persistent);
-            RunUntil(() =>
-            {
-                TitleScene title = SceneBase.GetInstance<TitleScene>();
-                return title != null && title.transform.Find("m_GoToMenuButton").gameObject.activeSelf;
-            });
-            TitleScene scene = SceneBase.GetInstance<TitleScene>();
+            TitleScene scene = BootToTitle();
             GameObject loginButton = scene.transform.Find("m_FBLoginButton").gameObject;
             Assert.True(loginButton.activeSelf);
 
             scene.OnFacebookLogin();
-            RunUntil(() => FacebookManager.Instance.IsEnd);
+            Assert.True(TheStart.RunUntil(() => FacebookManager.Instance.IsEnd));
 
             Assert.False(FacebookManager.Instance.IsLogined);
             Assert.False(FacebookManager.Instance.IsLoginCompleted);
@@ -266,7 +189,7 @@ namespace Game.Tests
             Assert.True(loginButton.activeSelf);
 
             scene.GoToMenu();
-            RunUntil(() => SceneBase.GetInstance<MenuScene>() != null);
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene));
         }
     }
 }

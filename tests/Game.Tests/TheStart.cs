@@ -17,6 +17,8 @@ namespace Game.Tests
         {
             persistentDataPath = persistentDataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             PlayerLoop.Initialize(AppContext.BaseDirectory, persistentDataPath);
+            // A new process: the game's plain singleton goes as Boot.Reboot lets it go.
+            PlayerData.Destroy();
             PlayerLoop.Paced = false;
             if (Server == null)
             {
