@@ -85,7 +85,9 @@ public class AchievementDialog : DialogBase
 		// to UPDATE.
 		if( connectState != STATE.UPDATE ) return;
 
-		if (initializeView)
+		// A list built earlier is destroyed first; after a claim initializeView is already false, so the
+		// built list is asked.
+		if (listView.GetDataCollection() != null)
 		{
 			listView.Destroy();
 		}

@@ -26,7 +26,8 @@ namespace GameServer
             { 5, "DefensiveBattleStageMaster" }, { 6, "TutorialStageMaster" },
         };
         static readonly string[] TutorialFlagKeys = { "SummonLevelUp", "SummonRankUp", "SummonLimitBreak" };
-        const int StartStamina = 5, StartPvpStamina = 5, StartGold = 1000, StartGem = 10, StartSummonLimit = 50;
+        // A new player's gems buy a summon ticket of each kind in the gem shop, and one more.
+        const int StartStamina = 5, StartPvpStamina = 5, StartGold = 1000, StartGem = 150, StartSummonLimit = 50;
         const int MaxLevel = 100, LimitBreakMaxLevel = 150, MaxRarity = 6, PowerUpMaxLevel = 60, PresentDays = 30;
 
         readonly MasterData master;

@@ -231,10 +231,12 @@ namespace GameServer
         /// A season is a week from Monday 0:00. Its end moves the league: up when the score reached the
         /// league's promotion_score, down when it stayed below its demotion_score; the next season starts at 0.
         /// </summary>
+        static DateTime SeasonStart(DateTime now) { return now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7)); }
+
         void SeasonEnd(PlayerState p, DateTime now)
         {
-            DateTime season = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
-            if (p.PvpSeason == season) return;
+            DateTime season = SeasonStart(now);
+            if (p.PvpSeason >= season) return;
             if (p.PvpSeason != default(DateTime))
             {
                 var leagues = master.Rows("PvpMaster").Select(x => I(x, "pvp_master_id")).ToList();
@@ -250,7 +252,7 @@ namespace GameServer
         {
             foreach (PlayerState x in players.Values) SeasonEnd(x, now);
             Rank();
-            DateTime start = p.PvpSeason, end = start.AddDays(7);
+            DateTime start = SeasonStart(now), end = start.AddDays(7);
             int top = master.Rows("PvpMaster").Select(x => I(x, "pvp_master_id")).DefaultIfEmpty(p.PvpLeague).Max();
             var league = PvpRow(p.PvpLeague);
             r["l"] = p.PvpLeague;
@@ -411,10 +413,10 @@ namespace GameServer
         {
             if (p.ShopDay != now.Date)
             {
-                // The random shop offers up to six of its items, drawn anew each day.
+                // The random shop offers up to six of its items, drawn anew each day, listed in the table's order.
                 p.ShopDay = now.Date;
                 p.RandomShopBought.Clear();
-                p.RandomShopLineup = master.Rows("ShopRandomMaster").Select(x => I(x, "shoprandom_id")).OrderBy(x => random.Next()).Take(6).ToList();
+                p.RandomShopLineup = master.Rows("ShopRandomMaster").Select(x => I(x, "shoprandom_id")).OrderBy(x => random.Next()).Take(6).OrderBy(x => x).ToList();
             }
             r["rnd"] = p.RandomShopLineup.ToDictionary(id => id.ToString(CultureInfo.InvariantCulture), id => (object)(p.RandomShopBought.ContainsKey(id) ? p.RandomShopBought[id] : 0));
             r["etc"] = master.Rows("ShopItemMaster").Where(x => I(x, "shop_id") >= 2 && I(x, "shop_id") <= 6 && IsOpen(x, now))

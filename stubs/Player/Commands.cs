@@ -49,6 +49,7 @@ namespace PlayerHost
                 case "wait": Wait(args); break;
                 case "press": Press(string.Join(" ", args)); PlayerLoop.RunFrame(); break;
                 case "call": Call(args); PlayerLoop.RunFrame(); break;
+                case "click": Click(args); break;
                 case "pause": PlayerLoop.SendApplicationPause(true); PlayerLoop.RunFrame(); break;
                 case "resume": PlayerLoop.SendApplicationPause(false); PlayerLoop.RunFrame(); break;
                 case "show": Show(); break;
@@ -75,6 +76,22 @@ namespace PlayerHost
             }
         }
 
+        /// <summary>
+        /// `click X Y [BUTTON]`: a mouse click at the screen point (X, Y) in pixels from the bottom left
+        /// (BUTTON 0 left, 1 right, 2 middle): pressed in one frame, released in the next.
+        /// </summary>
+        static void Click(List<string> args)
+        {
+            var at = new Vector3(float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture),
+                                 float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture), 0f);
+            int button = args.Count > 2 ? int.Parse(args[2]) : 0;
+            Input.FeedMouse(button, true, false, at);
+            PlayerLoop.RunFrame();
+            Input.FeedMouse(button, false, true, at);
+            PlayerLoop.RunFrame();
+            Input.FeedMouse(-1, false, false, at);
+        }
+
         static void Press(string name)
         {
             Button button = ActiveObjects().Where(go => go.name == name)
@@ -84,16 +101,20 @@ namespace PlayerHost
             else button.onClick.Invoke();
         }
 
-        /// <summary>`call TYPE.METHOD [ARG...]` on the first active, enabled component named TYPE, as a button wired in a prefab would.</summary>
+        /// <summary>`call TYPE[#N].METHOD [ARG...]` on the first (Nth) active, enabled component named TYPE, as a button wired in a prefab would.</summary>
         static void Call(List<string> args)
         {
             int dot = args.Count == 0 ? -1 : args[0].LastIndexOf('.');
             if (dot <= 0) { Console.WriteLine("call: give TYPE.METHOD [ARG...]"); return; }
             string typeName = args[0].Substring(0, dot), methodName = args[0].Substring(dot + 1);
             string[] values = args.Skip(1).ToArray();
+            // TYPE#N: the Nth of them on the screen (1 the first), as a person taps one panel of a list.
+            int hash = typeName.IndexOf('#'), nth;
+            if (hash <= 0 || !int.TryParse(typeName.Substring(hash + 1), out nth)) nth = 1;
+            else typeName = typeName.Substring(0, hash);
 
             Component target = ActiveObjects().SelectMany(go => go.GetComponents<Component>())
-                .FirstOrDefault(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled));
+                .Where(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled)).Skip(nth - 1).FirstOrDefault();
             if (target == null) { Console.WriteLine("call: no active component " + typeName); return; }
             Type type = target.GetType();
 

@@ -37,6 +37,10 @@ namespace PlayerHost
             // GameSystem.Start finds AudioManager with GetComponentInChildren; the EventSystem is put under it.
             new Row("GameSystem",                                 "GameSystem"),
             new Row("GameSystem/AudioManager",                    "AudioManager"),
+            // Its players, one for each id AudioPlayer.PlayBGM/PlaySe2D/PlayVoice2D names by default.
+            new Row("GameSystem/AudioManager/BGM",                "AudioSource AudioPlayer",            "m_AudioPlayerType=BGM", "m_ID=BGM", "m_AudioSource=@GameSystem/AudioManager/BGM"),
+            new Row("GameSystem/AudioManager/Se2D",               "AudioSource AudioPlayer",            "m_AudioPlayerType=Se2D", "m_ID=Se2D", "m_AudioSource=@GameSystem/AudioManager/Se2D"),
+            new Row("GameSystem/AudioManager/Voice2D",            "AudioSource AudioPlayer",            "m_AudioPlayerType=Voice2D", "m_ID=Voice2D", "m_AudioSource=@GameSystem/AudioManager/Voice2D"),
             // The scene prefabs are put under the SceneManager's object.
             new Row("SceneManager",                               "SceneManager",                       "StartScenePath=BootScene"),
             new Row("FadeManager",                                "Canvas GraphicRaycaster FadeManager", "m_FadeImage=@FadeManager/FadeImage", "m_GraphicRaycaster=@FadeManager"),
@@ -74,6 +78,13 @@ namespace PlayerHost
             new Row("SystemUICanvas/Common",                      ""),
             new Row("SystemUICanvas/SystemDialog",                ""),
         };
+
+        /// <summary>
+        /// A development build (`--debug`): Boot's inspector list also makes the debug overlay and the
+        /// operators' information panel, as the game's development scene lists them.
+        /// </summary>
+        public static bool DevelopmentBuild;
+        static readonly string[] DevelopmentPrefabs = { "Prefabs/Debug/DebugSystem", "Prefabs/Debug/DevelopmentInfo" };
 
         static Assembly game;
         static bool gameLoaded;
@@ -138,6 +149,13 @@ namespace PlayerHost
                 {
                     try { Apply(objects[row.Path], components[row.Path], setting, objects, !incomplete.Contains(row.Path)); }
                     catch (Exception e) { Console.WriteLine("Main: " + row.Path + " " + setting + ": " + Reflect.Describe(e)); }
+                }
+            if (DevelopmentBuild)
+                foreach (Component boot in components["Boot"])
+                {
+                    Type type;
+                    Action<object> set = Reflect.Setter(boot, "m_CreateGameObjectFullPathList", out type);
+                    if (set != null) set(new List<string>(DevelopmentPrefabs));
                 }
             foreach (Row row in Layout)
                 if (row.Path.IndexOf('/') < 0) objects[row.Path].SetActive(true);

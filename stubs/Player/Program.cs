@@ -9,7 +9,7 @@ namespace PlayerHost
 {
     public static class Program
     {
-        const string Usage = "usage: Player [--server URL] [--data DIR] [SCRIPT]";
+        const string Usage = "usage: Player [--server URL] [--data DIR] [--debug] [SCRIPT]";
 
         public static int Main(string[] args)
         {
@@ -18,6 +18,7 @@ namespace PlayerHost
             {
                 if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
                 else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--debug") MainScene.DevelopmentBuild = true;
                 else if (!args[i].StartsWith("-") && script == null) script = args[i];
                 else { Console.Error.WriteLine(Usage); return 2; }
             }

@@ -134,6 +134,8 @@ namespace UnityEngine
         static readonly HashSet<Assembly> s_scanned = new HashSet<Assembly>();
         static readonly Dictionary<string, Type> s_exact = new Dictionary<string, Type>();
         static readonly Dictionary<string, Type> s_ignoreCase = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        // A view's plain values: [Serializable] classes and structs set through their public fields too.
+        static readonly JsonSerializerOptions s_fieldsToo = new JsonSerializerOptions { IncludeFields = true };
         // Object fields a view sets to "@path": set once the whole template is built.
         static readonly List<Tuple<object, FieldInfo, string>> s_links = new List<Tuple<object, FieldInfo, string>>();
 
@@ -165,7 +167,14 @@ namespace UnityEngine
         {
             string last = LastSegment(path);
             if (type == typeof(TextAsset)) return ReadText(path);
-            if (type == typeof(Object)) return (Object)ReadText(path) ?? Resolve(cache, path, typeof(GameObject));
+            if (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                JsonElement view = ReadView(path);
+                Type asset = FindAsset(Str(view, "component"));
+                if (asset != null && type.IsAssignableFrom(asset)) return MakeAsset(asset, last, view);
+            }
+            // An untyped load under Sounds/ (Sounds/BGM|SE|Voice) is a sound; elsewhere a prefab.
+            if (type == typeof(Object)) return (Object)ReadText(path) ?? Resolve(cache, path, path.StartsWith("Sounds/") ? typeof(AudioClip) : typeof(GameObject));
             if (type == typeof(GameObject))
             {
                 JsonElement view = ReadView(path);
@@ -185,6 +194,28 @@ namespace UnityEngine
             }
             if (type.IsAbstract || type.ContainsGenericParameters) return null;
             return Placeholder(type, last);
+        }
+
+        /// <summary>A ScriptableObject class (e.g. BattleEffectParameters) by simple name, or null.</summary>
+        static Type FindAsset(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic || (asm != typeof(Object).Assembly && !asm.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine"))) continue;
+                Type t = asm.GetTypes().FirstOrDefault(x => x.Name == name && typeof(ScriptableObject).IsAssignableFrom(x) && !x.IsAbstract);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        /// <summary>A ScriptableObject asset: its fields as the view says, then its after-load callback.</summary>
+        static Object MakeAsset(Type type, string name, JsonElement view)
+        {
+            Object o = Placeholder(type, name);
+            FillFields(o, null, 0, view);
+            (o as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+            return o;
         }
 
         internal static Object Placeholder(Type type, string name)
@@ -235,11 +266,13 @@ namespace UnityEngine
 
         /// <summary>
         /// A prefab's view, Resources/&lt;path&gt;.prefab (JSON), says what the path alone cannot:
-        /// {"component": class name, "fields": {field: a value, a count of children (or a list of their views) for
+        /// {"component": class name, "fields": {field: a value, a count of children (or a list of their views, null for an empty slot) for
         /// a list or array of objects, or the view of the child made for an object field}, "children": {name: view of a child
         /// object, which may have no component}, "components": {class name: view of a further component on the
-        /// same object}, "active": false for an object saved inactive}; an object field set to "@path" holds the
+        /// same object}, "active": false for an object saved inactive, "position": [x, y, z] its local position}; an object field set to "@path" holds the
         /// object at that path below the prefab's root ("@" the root) instead of a child of its own. Undefined when there is none.
+        /// A view whose "component" is a ScriptableObject class (e.g. ScriptableObject/Effects/X.prefab naming
+        /// BattleEffectParameters) makes that asset, its fields set as "fields" says.
         /// Resources/Templates/&lt;class&gt;.prefab is the view of every template object made for that class or a
         /// class derived from it.
         /// </summary>
@@ -281,6 +314,9 @@ namespace UnityEngine
             JsonElement active;
             if (view.ValueKind == JsonValueKind.Object && view.TryGetProperty("active", out active) && active.ValueKind == JsonValueKind.False)
                 go.SetActive(false);
+            JsonElement at;
+            if (view.ValueKind == JsonValueKind.Object && view.TryGetProperty("position", out at))
+                go.transform.localPosition = new Vector3(at[0].GetSingle(), at[1].GetSingle(), at[2].GetSingle());
             return c;
         }
 
@@ -322,7 +358,7 @@ namespace UnityEngine
             JsonElement fields = default(JsonElement), setting;
             bool hasView = view.ValueKind == JsonValueKind.Object && view.TryGetProperty("fields", out fields);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
@@ -343,19 +379,24 @@ namespace UnityEngine
                             var items = new List<object>();
                             bool each = setting.ValueKind == JsonValueKind.Array; // a list of the views of its objects
                             for (int i = 0; i < (each ? setting.GetArrayLength() : setting.GetInt32()); i++)
-                                items.Add(TemplateChild(go, f.Name + i, element, depth, each ? setting[i] : default(JsonElement)));
+                                items.Add(each && setting[i].ValueKind == JsonValueKind.Null ? null // an empty slot
+                                    : TemplateChild(go, f.Name + i, element, depth, each ? setting[i] : default(JsonElement)));
                             IList list = ft.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(ft);
                             for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }
                             f.SetValue(c, list);
                         }
-                        else f.SetValue(c, setting.Deserialize(ft));
+                        else f.SetValue(c, setting.Deserialize(ft, s_fieldsToo));
                         continue;
                     }
-                    if (f.GetValue(c) != null) continue;
+                    object held = f.GetValue(c);
+                    // A [Serializable] object the class makes itself is filled as its view says.
+                    if (held != null && hasView && fields.TryGetProperty(f.Name, out setting) && !(held is Object) && ft.IsDefined(typeof(SerializableAttribute), false))
+                        FillFields(held, go, depth + 1, setting);
+                    if (held != null) continue;
                     object value = null;
                     if (IsObjectType(ft))
                     {
-                        if (depth >= TemplateDepth) continue;
+                        if (depth >= TemplateDepth || go == null) continue; // an asset (go null) makes no objects
                         JsonElement childView = hasView && fields.TryGetProperty(f.Name, out setting) ? setting : default(JsonElement);
                         value = TemplateChild(go, f.Name, ft, depth, childView);
                     }

@@ -20,20 +20,33 @@ namespace UnityEngine
         Z = 122, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
     }
 
-    /// <summary>No touches, keys or mouse buttons: a headless run has no pointer.</summary>
+    /// <summary>No touches or keys; the mouse is only what the start feeds (FeedMouse), else none.</summary>
     public static class Input
     {
+        static int s_button = -1;
+        static bool s_down, s_up;
+        static Vector3 s_mousePosition;
+
+        /// <summary>
+        /// The start's hand on the mouse until the next call: button pressed this frame (down), released
+        /// this frame (up) or held, at a screen position; button -1 is no button.
+        /// </summary>
+        public static void FeedMouse(int button, bool down, bool up, Vector3 position)
+        {
+            s_button = button; s_down = down; s_up = up; s_mousePosition = position;
+        }
+
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector3 mousePosition { get { return s_mousePosition; } }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == s_button && !s_up; }
+        public static bool GetMouseButtonDown(int button) { return button == s_button && s_down; }
+        public static bool GetMouseButtonUp(int button) { return button == s_button && s_up; }
         public static float GetAxis(string axisName) { return 0f; }
     }
 
@@ -272,7 +285,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Plays nothing. isPlaying is true from Play until Stop/Pause, or until the clip's length has
+    /// Plays nothing (each play is a console line). isPlaying is true from Play until Stop/Pause, or until the clip's length has
     /// passed for a clip that does not loop (placeholder clips have length 0, so they end at once).
     /// </summary>
     public class AudioSource : Behaviour
@@ -299,7 +312,7 @@ namespace UnityEngine
             }
         }
 
-        public void Play() { playing = true; paused = false; playStart = Now; }
+        public void Play() { playing = true; paused = false; playStart = Now; Played(clip); }
         public void Stop() { playing = false; paused = false; oneShotEnd = float.NegativeInfinity; }
         public void Pause() { if (isPlaying) paused = true; }
         public void UnPause() { paused = false; }
@@ -307,6 +320,14 @@ namespace UnityEngine
         {
             float end = Now + (clip != null ? clip.length : 0f);
             if (end > oneShotEnd) oneShotEnd = end;
+            Played(clip);
+        }
+
+        /// <summary>No sound device: each play is one console line saying what would be heard.</summary>
+        void Played(AudioClip what)
+        {
+            Debug.Log("AudioSource " + gameObject.name + ": plays " + (what != null ? what.name : "no clip")
+                      + " at volume " + volume.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
         }
         public void PlayOneShot(AudioClip clip, float volumeScale) { PlayOneShot(clip); }
     }

@@ -122,11 +122,12 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        string text_ = "";
-        public virtual string text { get { return text_; } set { text_ = value ?? ""; } }
+        // Serialized as in Unity, so a view can give the text a label holds in its prefab.
+        [SerializeField] string m_Text = "";
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public int fontSize { get; set; } = 14;
         /// <summary>Lines (split at '\n', no wrapping) times the font size.</summary>
-        public virtual float preferredHeight { get { return text_.Split('\n').Length * fontSize; } }
+        public virtual float preferredHeight { get { return m_Text.Split('\n').Length * fontSize; } }
     }
 
     public class Image : MaskableGraphic

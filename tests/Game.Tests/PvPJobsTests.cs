@@ -8,6 +8,12 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
+    /// <summary>
+    /// PvP from the start: the quest menu opens PvPScene, pvpEnter fills the league lists, the
+    /// prepare dialog starts the match with pvpStart, the battle runs in PvP mode against the
+    /// opponent's party, and pvpResult moves the score. The server stand-in's PvP rules (league
+    /// token cost, the season's end moving the league) are met through the same screens.
+    /// </summary>
     [Collection("PlayerLoop")]
     public class PvPJobsTests
     {
@@ -15,12 +21,54 @@ namespace Game.Tests
         readonly List<string> errors = new List<string>();
         public PvPJobsTests(ITestOutputHelper output) { this.output = output; }
 
+        static GameServer.Game Server { get { return TheStart.Server.Game; } }
+
         static T Active<T>() where T : Component
         {
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
-        void Dump(GameObject go, int depth)
+        static string TextOf(Component root, string name)
+        {
+            return root.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
+        }
+
+        static void Frames(int n) { TheStart.RunUntil(() => false, n); }
+
+        /// <summary>The server's state of the player on this phone.</summary>
+        static GameServer.PlayerState Me
+        {
+            get { return Server.Player(PlayerData.Instance.GetUserAccount().GetUUID()); }
+        }
+
+        /// <summary>One call as another phone (or this one) makes it, straight to the server.</summary>
+        static Dictionary<string, object> Call(string api, string uuid, Dictionary<string, object> body = null)
+        {
+            return Server.Call(api, uuid, new Dictionary<string, object>(), body ?? new Dictionary<string, object>(), Server.Now());
+        }
+
+        /// <summary>Title, menu, the quest menu's PvP button: PvPScene with its lists built.</summary>
+        PvPScene BootToPvP(Action beforeEnter = null)
+        {
+            TheStart.Boot();
+            Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + "\n" + (string.IsNullOrEmpty(stack) ? Environment.StackTrace : stack)); });
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
+            Frames(300);
+            ((TitleScene)SceneBase.GetNowScene()).GoToMenu();
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
+            Frames(100);
+            if (beforeEnter != null) beforeEnter();
+            ((MenuScene)SceneBase.GetNowScene()).OnQuestClick();
+            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null, 600));
+            Frames(30);
+            Active<QuestTopDialog>().OnPvPClick();
+            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null, 1500));
+            errors.RemoveAll(e => e.Contains("ListViewSystem.get_IntervalX")); // the menu's news list, not PvP
+            Frames(5);
+            return Active<PvPScene>();
+        }
+
+        void Dump(GameObject go, int depth = 0)
         {
             var line = new string(' ', depth * 2) + go.name;
             var components = go.GetComponents<Component>().Where(c => c != null && !(c is Transform)).ToArray();
@@ -30,44 +78,146 @@ namespace Game.Tests
             foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Dump(child.gameObject, depth + 1);
         }
 
-        [Fact]
-        public void Explore()
+        /// <summary>
+        /// Errors and exceptions logged, less one that is the game's as written: a list node
+        /// (PvPUserNode, NewsNode) parents its own object to itself, which the engine refuses.
+        /// </summary>
+        List<string> Errors()
         {
-            TheStart.Boot();
-            Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + "\n" + stack); });
-            Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().gameObject.activeSelf, 2000));
-            TheStart.RunUntil(() => false, 300);
-            Active<TitleScene>().GoToMenu();
-            Assert.True(TheStart.RunUntil(() => Active<MenuScene>() != null, 2000));
-            TheStart.RunUntil(() => false, 300);
-            Active<MenuScene>().OnQuestClick();
-            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null, 500));
-            TheStart.RunUntil(() => false, 60);
-            Active<QuestTopDialog>().OnPvPClick();
-            bool ok = TheStart.RunUntil(() => Active<PvPScene>() != null, 1000);
-            TheStart.RunUntil(() => false, 300);
-            foreach (var e in errors.Select(e => string.Join("\n", e.Split('\n').Take(4))).Distinct()) output.WriteLine(e);
-            output.WriteLine("pvp scene: " + ok);
-            Active<PvPScene>().OnClickPvPInfo();
-            TheStart.RunUntil(() => false, 60);
-            Report();
-            Dump(Active<PvPScene>().gameObject, 0);
-            Active<PvPInformationDialog>().OnHideClick();
-            TheStart.RunUntil(() => false, 60);
-            Active<PvPScene>().OnClickAdmission();
-            TheStart.RunUntil(() => false, 60);
-            Report();
-            Dump(Active<PvPScene>().gameObject, 0);
-            Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
-            TheStart.RunUntil(() => false, 400);
-            Report();
-            Dump(Active<SceneManager>().gameObject, 0);
+            return errors.Where(e => !(e.StartsWith("SetParent: a transform cannot become a child of itself") && e.Contains("Node.Initialize("))).ToList();
         }
 
         void Report()
         {
-            foreach (var e in errors.Select(e => string.Join("\n", e.Split('\n').Take(4))).Distinct()) output.WriteLine(e);
-            errors.Clear();
+            foreach (var e in Errors().Select(e => string.Join("\n", e.Split('\n').Take(14))).Distinct()) output.WriteLine(e);
+        }
+
+        /// <summary>Another phone's player, made by its first call.</summary>
+        static GameServer.PlayerState NewOpponent()
+        {
+            string uuid = "opponent-" + Guid.NewGuid().ToString("N");
+            Call("gameInit", uuid);
+            return Server.Player(uuid);
+        }
+
+        [Fact]
+        public void AMatchFromTheQuestMenuIsWonAndTheServerMovesTheScore()
+        {
+            GameServer.PlayerState opponent = null;
+            PvPScene scene = BootToPvP(() =>
+            {
+                // The opponent (nearest in score) has emptied its PvP party: its hero and vehicle
+                // come without summons.
+                opponent = NewOpponent();
+                Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object>() } });
+                Me.PvpScore = opponent.PvpScore = 60;
+            });
+            Assert.Equal("Score: 60pt(Rank 1)", TextOf(scene, "NowScoreText"));
+
+            scene.OnClickAdmission();
+            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
+            Frames(5);
+            PvPPrepareDialog prepare = Active<PvPPrepareDialog>();
+            Assert.Equal("Bronze League", TextOf(prepare, "LeagueName"));
+            Assert.Equal("+30pt", TextOf(prepare, "WinPt"));
+            Assert.Equal("-10pt", TextOf(prepare, "LosePt"));
+            prepare.OnStartBattleStageClick("BattleStageScene");
+
+            // The battle in PvP mode: both summoners are magic circles, the opponent's has no summons.
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && BattleStageScene.BattleStageSceneInstance.IsSelectStatus(BattleStageSceneStatus.Play), 1500));
+            BattleStageScene battle = BattleStageScene.BattleStageSceneInstance;
+            Assert.True(battle.IsPvPMode);
+            Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
+            Assert.Empty(battle.EnemySpawnUnitContainerArray);
+            Assert.Equal(3, battle.PlayerSpawnUnitContainerArray.Length);
+            Assert.Equal(4, Me.PvpStamina);
+            Assert.Equal(opponent.Uuid, Me.Battle.OpponentUuid);
+
+            Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null, 3000));
+            Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
+            Frames(1);
+            PvP_ResultUI result = Active<PvP_ResultUI>();
+            Assert.Equal("You Win", TextOf(result, "m_ResultText"));
+            Assert.Equal("30pt", TextOf(result, "m_LeaguePointText"));
+            Assert.Equal("10 Champion points", TextOf(result, "m_GetChampionPointText"));
+
+            // pvpResult goes once the result UI has gone; then the way back to PvPScene.
+            Assert.True(TheStart.RunUntil(() => Me.Battle == null, 1000));
+            Assert.Equal(90, Me.PvpScore);
+            Assert.Equal(10, Me.Money["champion_point"]);
+            // The result screen offers the way back to the map, which for PvP is PvPScene.
+            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null && Active<BattleStageResultBehaviour>().transform.Find("m_BackMapButton").gameObject.activeSelf, 1500));
+            battle.GoToMap();
+            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null, 1500));
+            Frames(5);
+            scene = Active<PvPScene>();
+            Assert.Equal("4/5", TextOf(scene, "Stamina"));
+            Assert.StartsWith("Score: 90pt", TextOf(scene, "NowScoreText"));
+            Report();
+            Assert.Empty(Errors());
+        }
+
+        [Fact]
+        public void ASeasonsEndMovesTheLeagueAndPvPSceneShowsTheChange()
+        {
+            DateTime later = DateTime.Now.AddDays(7);
+            try
+            {
+                PvPScene scene = BootToPvP(() =>
+                {
+                    // Three wins this season: the Bronze league's promotion score (90).
+                    string me = PlayerData.Instance.GetUserAccount().GetUUID();
+                    for (int i = 0; i < 3; i++)
+                    {
+                        Call("pvpStart", me);
+                        Call("pvpResult", me, new Dictionary<string, object> { { "is_win", 1L } });
+                    }
+                    Assert.Equal(90, Me.PvpScore);
+                    Server.Clock = () => later;
+                });
+
+                PvPClassChangeDialog dialog = Active<PvPClassChangeDialog>();
+                Assert.NotNull(dialog);
+                Assert.Equal("Promoted to Silver League!", TextOf(dialog, "ChangeText"));
+                Assert.Equal("Silver League", TextOf(scene, "LeagueTitleText"));
+                Assert.Equal("Promotion at 105pt", TextOf(scene, "PromotionScoreText"));
+                Assert.StartsWith("Score: 0pt", TextOf(scene, "NowScoreText"));
+                Assert.Equal(2, Me.PvpLeague);
+
+                // Shown once: the next entry reports no change.
+                Assert.Equal(0L, Convert.ToInt64(Call("pvpEnter", PlayerData.Instance.GetUserAccount().GetUUID())["l_change_state"]));
+                Report();
+                Assert.Empty(Errors());
+            }
+            finally
+            {
+                Server.Clock = () => DateTime.Now;
+            }
+        }
+
+        [Fact]
+        public void WithoutLeagueTokensThePrepareDialogRefusesTheStart()
+        {
+            PvPScene scene = BootToPvP(() => Me.PvpStamina = 0);
+            Assert.Equal("0/5", TextOf(scene, "Stamina"));
+
+            scene.OnClickAdmission();
+            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
+            Frames(10);
+            Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
+            Frames(100);
+
+            // The client's own check: the not-enough dialog, no pvpStart, no scene change.
+            Assert.NotNull(Active<WarningDialog>());
+            Assert.Same(scene, SceneBase.GetNowScene());
+            Assert.Null(Me.Battle);
+            Assert.Equal(0, Me.PvpStamina);
+            // The server refuses the same start on its own.
+            var refused = Assert.Throws<GameServer.ApiError>(() => Call("pvpStart", PlayerData.Instance.GetUserAccount().GetUUID()));
+            Assert.Equal(500, refused.Status);
+            Report();
+            Dump(Active<WarningDialog>().gameObject);
+            Assert.Empty(Errors());
         }
     }
 }
