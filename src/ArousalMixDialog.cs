@@ -304,5 +304,8 @@ public class ArousalMixDialog : DialogBase
 	public static void ShowDialog(Transform _parent, OnDialogHide _onHide)
 	{
 		ArousalMixDialog ctrl = ArousalMixDialog.ShowDialog<ArousalMixDialog>("Prefabs/UI/ArousalMixDialog", _parent, _onHide);
+		// The first time, the mix's explanation opens over it (TutorialMixDialog saves the flag).
+		if(null != ctrl && TutorialFlagValue.OFF == (TutorialFlagValue)PlayerData.Instance.GetTutorialFlag(TutorialFlagKey.SummonLimitBreak))
+			TutorialMixDialog.ShowDialog(ctrl.transform, null, TutorialFlagKey.SummonLimitBreak);
 	}
 }

@@ -378,6 +378,8 @@ public class EvolutionMixDialog : DialogBase
 			"Prefabs/UI/EvolutionMixDialog",
 			_parent, _onHide
 		);
-
+		// The first time, the mix's explanation opens over it (TutorialMixDialog saves the flag).
+		if(null != dialog && TutorialFlagValue.OFF == (TutorialFlagValue)PlayerData.Instance.GetTutorialFlag(TutorialFlagKey.SummonRankUp))
+			TutorialMixDialog.ShowDialog(dialog.transform, null, TutorialFlagKey.SummonRankUp);
 	}
 }

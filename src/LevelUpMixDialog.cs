@@ -442,6 +442,9 @@ public class LevelUpMixDialog : DialogBase {
 		LevelUpMixDialog dialog = ShowDialog<LevelUpMixDialog>("Prefabs/UI/LevelUpMixDialog", _parent, _onHide, DialogAnimeType.None);
 		if(null == dialog)
 			return;
+		// The first time, the mix's explanation opens over it (TutorialMixDialog saves the flag).
+		if(TutorialFlagValue.OFF == (TutorialFlagValue)PlayerData.Instance.GetTutorialFlag(TutorialFlagKey.SummonLevelUp))
+			TutorialMixDialog.ShowDialog(dialog.transform, null, TutorialFlagKey.SummonLevelUp);
 	}
 
 	public class SelectableEvent : UnitListView.ClickEventHandler

@@ -227,12 +227,13 @@ namespace GameServer
             return new List<object> { x.UserId, x.FacebookId, x.PvpRank, x.PvpScore, x.PvpLeague };
         }
 
-        /// <summary>
-        /// A season is a week from Monday 0:00. Its end moves the league: up when the score reached the
-        /// league's promotion_score, down when it stayed below its demotion_score; the next season starts at 0.
-        /// </summary>
+        /// <summary>A PvP season is a week from Monday 0:00.</summary>
         static DateTime SeasonStart(DateTime now) { return now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7)); }
 
+        /// <summary>
+        /// The end of the player's season moves the league: up when the score reached the league's
+        /// promotion_score, down when it stayed below its demotion_score; the next season starts at 0.
+        /// </summary>
         void SeasonEnd(PlayerState p, DateTime now)
         {
             DateTime season = SeasonStart(now);

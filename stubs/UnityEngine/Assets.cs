@@ -374,12 +374,14 @@ namespace UnityEngine
                         }
                         Type element = ft.IsArray ? ft.GetElementType()
                             : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-                        if (element != null && IsObjectType(element))
+                        // A count for a list of assets (sprites, clips...) gives that many blank placeholders.
+                        bool assets = element != null && !IsObjectType(element) && typeof(Object).IsAssignableFrom(element) && setting.ValueKind == JsonValueKind.Number;
+                        if (element != null && (IsObjectType(element) || assets))
                         {
                             var items = new List<object>();
                             bool each = setting.ValueKind == JsonValueKind.Array; // a list of the views of its objects
                             for (int i = 0; i < (each ? setting.GetArrayLength() : setting.GetInt32()); i++)
-                                items.Add(each && setting[i].ValueKind == JsonValueKind.Null ? null // an empty slot
+                                items.Add(assets ? Placeholder(element, f.Name + i) : each && setting[i].ValueKind == JsonValueKind.Null ? null // an empty slot
                                     : TemplateChild(go, f.Name + i, element, depth, each ? setting[i] : default(JsonElement)));
                             IList list = ft.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(ft);
                             for (int i = 0; i < items.Count; i++) { if (ft.IsArray) list[i] = items[i]; else list.Add(items[i]); }

@@ -15,17 +15,33 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class MenuJobsTests
     {
-        /// <summary>The t_state of a player whose tutorial is over (TutorialEventMaster's last step).</summary>
-        const int TutorialDone = 10000;
+        /// <summary>
+        /// The t_state of a player past every step of TutorialEventMaster (its last is 90000), so the tutorial has
+        /// nothing left to replay and send while the unpaced test frames already run the title.
+        /// </summary>
+        const int TutorialDone = 100000;
 
         static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
 
-        /// <summary>The program's start on the phone whose storage is the folder given, up to the title's buttons.</summary>
+        /// <summary>
+        /// The program's start on the phone whose storage is the folder given, up to the title's buttons; a new
+        /// account there is one past the tutorial (the server is first asked in the frames after Boot).
+        /// </summary>
         static TitleScene BootToTitle(string persistent)
         {
             PlayerData.Destroy();
             TheStart.Boot(persistent);
-            Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
+            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
+            try
+            {
+                // The first start in the test process also waits for the server's first (cold) replies.
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
+            }
+            finally
+            {
+                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
+            }
             return (TitleScene)Scene;
         }
 
@@ -67,29 +83,38 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTitleInitsTheGameShowsItsProgressAndGoesToTheMenuAfterARefusedFacebookLogin()
+        public void TheTitleInitsTheGameDownloadsTheBundlesWithItsProgressAndGoesToTheMenuAfterARefusedFacebookLogin()
         {
-            PlayerData.Destroy();
-            TheStart.Boot(NewPhone());
-            // A player past the tutorial, whose title asks gameInit itself (the server is asked from the next frame).
-            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
-            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
-            try
+            // A server whose storage offers two bundles this phone has not cached.
+            string storage = Directory.CreateDirectory(NewPhone() + "-bundles").FullName;
+            File.WriteAllText(Path.Combine(storage, "title_a"), "assets/resources/prefabs/ui/newsbanner.prefab\n");
+            File.WriteAllText(Path.Combine(storage, "title_b"), "assets/resources/prefabs/ui/newsbanneropen.prefab\n");
+            using (GameServer.Server server = GameServer.Server.Start(0, null, storage))
             {
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_LoadProgressBar").gameObject.activeSelf));
+                // A player past the tutorial, whose title asks gameInit itself.
+                server.Game.NewPlayerTutorialState = TutorialDone;
+                PlayerData.Destroy();
+                TheStart.Boot(NewPhone());
+                PlayerHost.ServerSettings.PointAt(server.BaseUrl);
+
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_LoadProgressBar").gameObject.activeSelf, 20000));
                 TitleScene title = (TitleScene)Scene;
                 Slider bar = title.transform.Find("m_LoadProgressBar").GetComponent<Slider>();
                 float shown = 0f;
+                bool captioned = false;
                 Assert.True(TheStart.RunUntil(() =>
                 {
                     shown = Math.Max(shown, bar.value);
+                    captioned |= title.transform.Find("m_LoadABText0").gameObject.activeSelf;
                     return title.transform.Find("m_GoToMenuButton").gameObject.activeSelf;
-                }));
+                }, 20000));
 
-                // gameInit's rv was saved, the bar ran full and then made way for the buttons.
-                Assert.Contains("\"resourceVersion\":" + TheStart.Server.Game.ResourceVersion, PlayerPrefs.GetString(PlayerData.USERVERSIONDATA_KEY));
+                // gameInit's rv was saved; the bar ran full and the download caption showed.
+                Assert.Contains("\"resourceVersion\":" + server.Game.ResourceVersion, PlayerPrefs.GetString(PlayerData.USERVERSIONDATA_KEY));
                 Assert.Equal(1f, shown);
                 Assert.Equal("(100.00%)", TextOf(title, "m_LoadProgressRateText"));
+                Assert.True(captioned);
+                Assert.Equal(PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("DESCRIPTION_DOWNLOADGAMEDATA1"), TextOf(title, "m_LoadABText0"));
                 Assert.False(bar.gameObject.activeSelf);
 
                 // Tapped twice; the sign-in stand-in refuses both and the title stays as it was.
@@ -102,10 +127,6 @@ namespace Game.Tests
 
                 title.GoToMenu();
                 Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy));
-            }
-            finally
-            {
-                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
             }
         }
 

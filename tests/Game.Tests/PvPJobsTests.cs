@@ -106,10 +106,9 @@ namespace Game.Tests
             GameServer.PlayerState opponent = null;
             PvPScene scene = BootToPvP(() =>
             {
-                // The opponent (nearest in score) has emptied its PvP party: its hero and vehicle
-                // come without summons.
+                // The opponent (nearest in score) sends one summon into PvP against the player's three.
                 opponent = NewOpponent();
-                Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object>() } });
+                Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object> { (long)opponent.Summons[0].Serial } } });
                 Me.PvpScore = opponent.PvpScore = 60;
             });
             Assert.Equal("Score: 60pt(Rank 1)", TextOf(scene, "NowScoreText"));
@@ -123,17 +122,19 @@ namespace Game.Tests
             Assert.Equal("-10pt", TextOf(prepare, "LosePt"));
             prepare.OnStartBattleStageClick("BattleStageScene");
 
-            // The battle in PvP mode: both summoners are magic circles, the opponent's has no summons.
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && BattleStageScene.BattleStageSceneInstance.IsSelectStatus(BattleStageSceneStatus.Play), 1500));
-            BattleStageScene battle = BattleStageScene.BattleStageSceneInstance;
+            // The battle in PvP mode: both summoners are magic circles and summon by themselves;
+            // the opponent's side is what pvpStart sent.
+            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && ((BattleStageScene)SceneBase.GetNowScene()).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
+            BattleStageScene battle = (BattleStageScene)SceneBase.GetNowScene();
             Assert.True(battle.IsPvPMode);
             Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
-            Assert.Empty(battle.EnemySpawnUnitContainerArray);
+            Assert.Equal(new[] { opponent.Summons[0].MasterId }, battle.EnemySpawnUnitContainerArray.Select(u => u.ID).ToArray());
             Assert.Equal(3, battle.PlayerSpawnUnitContainerArray.Length);
             Assert.Equal(4, Me.PvpStamina);
             Assert.Equal(opponent.Uuid, Me.Battle.OpponentUuid);
+            Assert.True(TheStart.RunUntil(() => BattleUnit.EnemyBattleUnitList.Any(u => u.UnitStatus.UnitClassType == UnitClassType.SummonBeast), 1500));
 
-            Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null, 3000));
+            Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null, 6000));
             Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
             Frames(1);
             PvP_ResultUI result = Active<PvP_ResultUI>();
@@ -155,6 +156,36 @@ namespace Game.Tests
             Assert.StartsWith("Score: 90pt", TextOf(scene, "NowScoreText"));
             Report();
             Assert.Empty(Errors());
+        }
+
+        [Theory]
+        [InlineData(3)]
+        [InlineData(4)]
+        public void Explore(int mode)
+        {
+            PvPScene scene = BootToPvP(() =>
+            {
+                var opp = NewOpponent();
+                Me.PvpScore = opp.PvpScore = 7000 + mode;
+                if (mode == 1) Call("unitOrganize", opp.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object>() } });
+                if (mode == 2) opp.Teddy[1] = 30;
+                if (mode >= 3) Call("unitOrganize", Me.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", Me.PlatoonSummons[1].Take(mode == 3 ? 2 : 1).Select(x => (object)(long)x).ToList() } });
+            });
+            scene.OnClickAdmission();
+            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
+            Frames(10);
+            Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
+            Assert.True(TheStart.RunUntil(() => BattleStageScene.BattleStageSceneInstance != null && SceneBase.GetNowScene() is BattleStageScene, 1000));
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            int frames = 0;
+            for (; frames < 30000 && BattleStageJudgmentBehaviour.Instance.ResultState == BattleStageResultState.None; frames++)
+            {
+                PlayerLoop.RunFrame();
+                if (frames % 300 == 0)
+                    output.WriteLine(frames + ": " + string.Join(" | ", BattleUnit.PlayerBattleUnitList.Concat(BattleUnit.EnemyBattleUnitList).Select(u => u.Friend_or_Foe.ToString()[0] + " " + u.UnitStatus.UnitClassType + " x" + (int)u.transform.localPosition.x + " hp" + u.UnitStatus.HP + " " + u.UnitActionType)));
+            }
+            output.WriteLine("frames " + frames + " in " + sw.ElapsedMilliseconds + " ms: " + BattleStageJudgmentBehaviour.Instance.ResultState);
+            Report();
         }
 
         [Fact]

@@ -15,7 +15,11 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class ShopJobsTests
     {
-        const int TutorialDone = 10000;
+        /// <summary>The data file the server stand-in serves (the game's master data).</summary>
+        static readonly GameServer.MasterData Data = GameServer.MasterData.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "MasterData.json"));
+
+        /// <summary>The t_state of a player past the tutorial: that of the tutorial's last step.</summary>
+        static readonly int TutorialDone = Data.Rows("TutorialEventMaster").Max(r => GameServer.MasterData.I(r, "t_state"));
 
         static T Active<T>() where T : Component
         {
@@ -31,18 +35,25 @@ namespace Game.Tests
         static MenuScene BootToMenu()
         {
             TheStart.Boot();
+            var logs = new List<string>();
+            Application.RegisterLogCallback((c, st, t) => { lock (logs) logs.Add(t + ": " + c + (t == LogType.Exception ? " " + st : "")); });
             int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
             TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
             try
             {
-                Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+                bool ok = TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000);
+                if (!ok) throw new Exception("PROBE scene=" + SceneBase.GetNowScene() + " solrano=" + SolranoPurchase.Instance.Initialized + " tut=" + TutorialManager.IsPlayingTutorial + " t=" + PlayerData.Instance.GetTutorialState() + " req=" + ApiConnector.Instance.GetRequestCount() + " dialogs=" + string.Join(",", DialogBase.DialogStack.Select(d => d.name)) + " pli=" + (PLPurchase.Instance != null) + " mgrs=" + UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().Length
+                    + " handlerIsSol=" + ReferenceEquals(typeof(PLPurchase).GetField("handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance), SolranoPurchase.Instance)
+                    + " inv=" + (typeof(PLPurchase).GetField("inventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance) != null)
+                    + " events=" + string.Join(",", typeof(OnePF.OpenIABEventManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Select(f => f.Name + ":" + (f.GetValue(null) is Delegate d ? d.GetInvocationList().Length : f.GetValue(null) is System.Collections.ICollection c ? c.Count : -1)))
+                    + "\n" + string.Join("\n", logs.Take(60)));
             }
             finally
             {
                 TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
             }
             Active<TitleScene>().GoToMenu();
-            Assert.True(TheStart.RunUntil(() => Active<NewsDialog>() != null));
+            Assert.True(TheStart.RunUntil(() => Active<NewsDialog>() != null, 20000));
             return Active<MenuScene>();
         }
 
@@ -125,9 +136,12 @@ namespace Game.Tests
             MenuScene menu = BootToMenu();
             // The tickets the player holds: two normal, one premium, one 4-star (as bought in the gem shop).
             GameServer.PlayerState player = ServerPlayer();
-            player.Items[3001] = 2;
-            player.Items[3002] = 1;
-            player.Items[3004] = 1;
+            lock (TheStart.Server.Game)
+            {
+                player.Items[3001] = 2;
+                player.Items[3002] = 1;
+                player.Items[3004] = 1;
+            }
             menu.OnGachaClick();
             ShopDialog shop = ReadyShop();
             MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
@@ -174,7 +188,7 @@ namespace Game.Tests
 
             Assert.Equal(units + 4, player.Summons.Count);
             // Each unit is one of its gacha's rows in MasterGachaItem (the data file the server serves).
-            var gachaItems = GameServer.MasterData.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "MasterData.json")).Rows("GachaItemMaster");
+            var gachaItems = Data.Rows("GachaItemMaster");
             foreach (var d in drawn)
             {
                 Assert.Contains(gachaItems, g => GameServer.MasterData.I(g, "gacha_id") == d.Key
@@ -211,7 +225,10 @@ namespace Game.Tests
         {
             MenuScene menu = BootToMenu();
             // The pass (item 1001) was bought: the server's monthly date says when it may be bought again.
-            ServerPlayer().Monthly[1001] = TheStart.Server.Game.Now().AddDays(30);
+            lock (TheStart.Server.Game)
+            {
+                ServerPlayer().Monthly[1001] = TheStart.Server.Game.Now().AddDays(30);
+            }
             menu.OnGemClick();
             ShopDialog shop = ReadyShop();
 

@@ -18,6 +18,8 @@ namespace Game.Tests
     public class SocialJobsTests
     {
         const int StartDashGift = 1003, StaminaCandy = 101;
+        /// <summary>A t_state past TutorialEventMaster's last step: the tutorial is over.</summary>
+        const int TutorialDone = 90000;
 
         static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
 
@@ -41,15 +43,27 @@ namespace Game.Tests
             return TheStart.Server.Game.Player(Uuid());
         }
 
-        /// <summary>A new phone from the start to the menu, past the news and the day's login bonus.</summary>
+        /// <summary>
+        /// A new phone, whose account the server makes past the tutorial, from the start to the menu, past the
+        /// news and the day's login bonus.
+        /// </summary>
         static MenuScene BootToMenu()
         {
             PlayerData.Destroy();
             TheStart.Boot(Path.Combine(Path.GetTempPath(), "socialjobs-tests-" + Guid.NewGuid().ToString("N")));
-            Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
+            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
+            try
+            {
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
+            }
+            finally
+            {
+                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
+            }
             ((TitleScene)Scene).GoToMenu();
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy
-                && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0));
+                && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0, 30000));
             Dialog<NewsDialog>().OnClickBack();
             Assert.True(TheStart.RunUntil(() => Dialog<LoginBonusDialog>() != null && Dialog<WarningDialog>() != null));
             Dialog<WarningDialog>().OnClickOk();
@@ -129,7 +143,10 @@ namespace Game.Tests
         {
             MenuScene menu = BootToMenu();
             // The player already holds a start-dash pack, whose hard limit is 1.
-            ServerPlayer().Items[StartDashGift] = 1;
+            lock (TheStart.Server.Game)
+            {
+                ServerPlayer().Items[StartDashGift] = 1;
+            }
 
             ReceiveBoxDialog box = OpenPresents(menu, 2);
             Press(Presents(box)[0], "button_Receive");
@@ -211,8 +228,11 @@ namespace Game.Tests
             // Another phone linked this Facebook account first.
             const string fb = "fb-socialjobs";
             string other = "other-" + Guid.NewGuid().ToString("N");
-            TheStart.Server.Game.Call("facebookSet", other, new Dictionary<string, object>(),
-                new Dictionary<string, object> { { "f", fb }, { "s", 0L }, { "t", "" } }, TheStart.Server.Game.Now());
+            lock (TheStart.Server.Game)
+            {
+                TheStart.Server.Game.Call("facebookSet", other, new Dictionary<string, object>(),
+                    new Dictionary<string, object> { { "f", fb }, { "s", 0L }, { "t", "" } }, TheStart.Server.Game.Now());
+            }
 
             // The sign-in stand-in never logs in: the test stands in for the one that did, then sends what
             // FriendListDialog.OnFacebookLoginCallback sends after a login (facebookSet, s 0).

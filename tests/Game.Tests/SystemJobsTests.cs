@@ -61,6 +61,7 @@ namespace Game.Tests
             public SilentPort()
             {
                 listener.Start();
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 new Thread(() =>
                 {
                     try
@@ -77,7 +78,7 @@ namespace Game.Tests
                 }) { IsBackground = true }.Start();
             }
 
-            public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+            public readonly int Port;
             public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
             public int Attempts { get { return Volatile.Read(ref attempts); } }
             public void Dispose() { listener.Stop(); }
@@ -146,8 +147,7 @@ namespace Game.Tests
                 silent.Dispose();
                 server = GameServer.Server.Start(silent.Port);
                 Active<WarningDialog>().OnClickOk();
-                bool ok = TheStart.RunUntil(() => Scene is TitleScene);
-                Assert.True(ok, "scene " + Scene + " dialog " + Active<WarningDialog>() + " attempts " + silent.Attempts + " queue " + ApiConnector.Instance.GetRequestCount() + " loaded " + PlayerData.Instance.GetMasterDataManager().IsLoaded);
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene));
                 Assert.True(PlayerData.Instance.GetMasterDataManager().IsLoaded);
                 Assert.NotNull(server.Game.Player(PlayerData.Instance.GetUserAccount().GetUUID()));
             }
@@ -340,6 +340,10 @@ namespace Game.Tests
                 editor.StartEffect();
                 Frames(1);
                 Assert.Single(editor.ParentCanvas.transform.Cast<Transform>());
+
+                // Outside a battle the screen shake moves the editor's canvases.
+                Assert.True(ScreenShakeManager.Instance.RequestShake(ScreenShakeDirectionType.Horizontal, ScreenShakeStrengthType.Large, 1f));
+                Assert.True(TheStart.RunUntil(() => editor.ParentCanvas.transform.localPosition.x != 0f, 60));
             });
         }
 

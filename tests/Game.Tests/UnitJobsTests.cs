@@ -15,10 +15,19 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class UnitJobsTests
     {
-        /// <summary>The t_state of a player whose tutorial is over (TutorialEventMaster's last step).</summary>
-        const int TutorialDone = 10000;
+        /// <summary>A t_state past TutorialEventMaster's last step: the tutorial is over.</summary>
+        const int TutorialDone = 90000;
 
         static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+
+        static string Dbg()
+        {
+            var t = SceneBase.GetNowScene() as TitleScene;
+            if (t == null) return "";
+            var f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            return "step=" + typeof(TitleScene).GetField("step", f).GetValue(t) + " gis=" + typeof(TitleScene).GetField("gameInitStep", f).GetValue(t)
+                + " prog=" + typeof(TitleScene).GetProperty("Progress", f).GetValue(t) + " gi=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("gameInit", f).GetValue(t))?.Progress + " ab=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("abInit", f).GetValue(t))?.Progress + " abl=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("abLoaderInit", f).GetValue(t))?.Progress + " fade=" + FadeManager.Instance.IsDuringFade + " frame=" + Time.frameCount;
+        }
 
         static MasterDataManager Master { get { return PlayerData.Instance.GetMasterDataManager(); } }
 
@@ -56,7 +65,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A new phone from the start to the menu with its news closed. The server holds the account as the
-        /// test makes it (past the tutorial, today's login bonus taken) from the phone's first call on.
+        /// test makes it (past the tutorial, today's login bonus taken) from the phone's first call on: the
+        /// title's gameInit, which comes later, brings it to the phone.
         /// </summary>
         static MenuScene BootToMenu(Action<GameServer.PlayerState> account)
         {
@@ -77,20 +87,21 @@ namespace Game.Tests
                     player = phone == null || string.IsNullOrEmpty(phone.GetUUID()) ? null : TheStart.Server.Game.Player(phone.GetUUID());
                     return player != null;
                 }));
-                // The title's gameInit, which comes later, brings this account to the phone.
                 lock (TheStart.Server.Game)
                 {
                     player.LoginDay = TheStart.Server.Game.Now();
                     account(player);
                 }
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf), "DBG " + Scene + " " + Dbg() + " " + ApiConnector.GetInstance().GetRequestCount() + " " + string.Join(",", DialogBase.DialogStack.Select(d => d == null ? "null" : d.name)) + " tut " + TutorialManager.IsPlayingTutorial + " " + PlayerData.Instance.GetTutorialState());
             }
             finally
             {
                 TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
             }
             ((TitleScene)Scene).GoToMenu();
-            Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy && Dialog<NewsDialog>() != null), "" + Scene + " tut " + TutorialManager.IsPlayingTutorial + " " + string.Join(",", DialogBase.DialogStack.Select(d => d == null ? "null" : d.name)) + PlayerData.Instance.GetTutorialState());
+            // The news the menu opens from the title is read, then closed.
+            Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy
+                && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0));
             Dialog<NewsDialog>().OnClickBack();
             Assert.True(TheStart.RunUntil(() => Dialog<NewsDialog>() == null));
             return (MenuScene)Scene;
@@ -143,7 +154,7 @@ namespace Game.Tests
         static UnitMixResultDialog ConfirmMix()
         {
             Opened<LevelUpCheckDialog>().OnClickDone();
-            Assert.True(TheStart.RunUntil(() => Dialog<UnitMixEffectDialog>() != null, 30000), string.Join(",", DialogBase.DialogStack.Select(d => d == null ? "null" : d.name)));
+            Assert.True(TheStart.RunUntil(() => Dialog<UnitMixEffectDialog>() != null));
             return Opened<UnitMixResultDialog>();
         }
 
@@ -407,7 +418,7 @@ namespace Game.Tests
             Assert.Equal("400", TextOf(vehicle, "Kakera"));
 
             vehicle.OnClickUpgradeHP();
-            Assert.True(TheStart.RunUntil(() => TextOf(vehicle, "HPLevel") == "2/60", 30000), string.Join(",", DialogBase.DialogStack.Select(d => d == null ? "null" : d.name)) + " " + string.Join(",", ServerPlayer().FindVehicle(1102)) + " q" + ApiConnector.GetInstance().GetRequestCount() + " " + string.Join(",", ServerPlayer().Counters.Select(c => c.Key + "=" + c.Value)));
+            Assert.True(TheStart.RunUntil(() => TextOf(vehicle, "HPLevel") == "2/60"));
             vehicle.OnClickUpgradeAttack();
             Assert.True(TheStart.RunUntil(() => TextOf(vehicle, "AttackLevel") == "2/60"));
             Assert.Equal(((int)(stats.max_hp * levels.Find(1102, 2).max_hp_mag)).ToString(), TextOf(vehicle, "HPValue"));
