@@ -32,6 +32,8 @@ public class TitleScene : SceneBase
 	private AssetBundleUtility.ASyncTask		abDL;
 
 	private int progressValue;
+	// GameInit skipped the game init for the tutorial (decided once; the tutorial may end meanwhile).
+	private bool isTutorial;
 
 	/// <summary>
 	/// Downloads every bundle in the manifest that is not cached yet, at most MAX_LOAD at a time,
@@ -365,7 +367,7 @@ public class TitleScene : SceneBase
 			if( gameInit != null )
 			{
 				prog += gameInit.Progress;
-			}else if( TutorialManager.Instance.IsPlayTutorial == true ) {
+			}else if( isTutorial ) {
 				prog += 1;
 			}
 
@@ -486,7 +488,7 @@ public class TitleScene : SceneBase
 
 	private IEnumerator GameInit()
 	{
-		bool	isTutorial = false;
+		isTutorial = false;
 		// Tutorial players skip account setup and the server game init, so gameInit stays null and
 		// Progress counts it as already done.
 		if( TutorialManager.Instance.IsPlayTutorial )

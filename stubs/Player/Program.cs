@@ -3,22 +3,25 @@
 // frames, driven by commands (Commands.cs) instead of a phone's screen.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace PlayerHost
 {
     public static class Program
     {
-        const string Usage = "usage: Player [--server URL] [--data DIR] [--debug] [SCRIPT]";
+        const string Usage = "usage: Player [--server URL] [--data DIR] [--debug] [--tutorial-done] [SCRIPT]";
 
         public static int Main(string[] args)
         {
             string server = null, data = null, script = null;
+            bool tutorialDone = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
                 else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (args[i] == "--debug") MainScene.DevelopmentBuild = true;
+                else if (args[i] == "--tutorial-done") tutorialDone = true;
                 else if (!args[i].StartsWith("-") && script == null) script = args[i];
                 else { Console.Error.WriteLine(Usage); return 2; }
             }
@@ -31,7 +34,7 @@ namespace PlayerHost
             // Application.dataPath is the output folder, where Game's Resources/ and StreamingAssets/ are copied.
             PlayerLoop.Initialize(AppContext.BaseDirectory, data);
 
-            if (server == null) server = StartServerStandIn();
+            if (server == null) server = StartServerStandIn(tutorialDone);
             if (server != null) ServerSettings.PointAt(server);
 
             // Boot.Reboot's Application.LoadLevel("Main") builds the scene again through this registration.
@@ -44,10 +47,18 @@ namespace PlayerHost
             return 0;
         }
 
-        /// <summary>The in-process game-server stand-in (stubs/GameServer) on a free loopback port; its base URL.</summary>
-        static string StartServerStandIn()
+        /// <summary>
+        /// The in-process game-server stand-in (stubs/GameServer) on a free loopback port; its base URL. With
+        /// --tutorial-done its new players are past the tutorial's last step: a t_state in the ten-thousands after
+        /// TutorialEventMaster's highest (TutorialManager finds a step by the ten-thousands of t_state).
+        /// </summary>
+        static string StartServerStandIn(bool tutorialDone)
         {
-            return GameServer.Server.Start().BaseUrl;
+            GameServer.Server started = GameServer.Server.Start();
+            if (tutorialDone)
+                started.Game.NewPlayerTutorialState = GameServer.MasterData.Load(Path.Combine(AppContext.BaseDirectory, "MasterData.json"))
+                    .Rows("TutorialEventMaster").Max(r => GameServer.MasterData.I(r, "t_state")) / 10000 * 10000 + 10000;
+            return started.BaseUrl;
         }
     }
 }

@@ -246,13 +246,13 @@ namespace Game.Tests
         {
             MenuScene menu = BootToMenu();
             Player player = PlayerData.Instance.GetPlayer();
-            Assert.Equal(player.GetHaveGold().ToString(), menu.m_HaveCoinText.text);
-            Assert.Equal(player.GetHaveGem().ToString(), menu.m_HaveGemText.text);
-            Assert.Equal(player.GetMaxStamina() + "/" + player.GetMaxStamina(), menu.m_StaminaText.text);
+            GameServer.PlayerState state = ServerPlayer();
+            Assert.Equal(state.Money["gold"].ToString(), menu.m_HaveCoinText.text);
+            Assert.Equal(state.Money["gem"].ToString(), menu.m_HaveGemText.text);
+            Assert.Equal(state.Stamina + "/" + state.StaminaMax, menu.m_StaminaText.text);
             Assert.Equal("", menu.m_StaminaTimeText.text);
 
             // Stamina spent on the server: the next reply (the login bonus' menuEnter) brings it.
-            GameServer.PlayerState state = ServerPlayer();
             state.Stamina = 2;
             state.StaminaTime = TheStart.Server.Game.Now();
             CloseNewsToLoginBonus();
@@ -263,6 +263,12 @@ namespace Game.Tests
             PlayerLoop.RunFrame();
             Assert.Equal("4/" + player.GetMaxStamina(), menu.m_StaminaText.text);
             Assert.Contains(menu.m_StaminaTimeText.text, new[] { "25:00", "24:59" });
+
+            // Ten hours away: the recovery stops at the maximum and the countdown goes.
+            TimeKeeper.GetInstance().Reset(player.GetStaminaTime().AddHours(10));
+            PlayerLoop.RunFrame();
+            Assert.Equal(player.GetMaxStamina() + "/" + player.GetMaxStamina(), menu.m_StaminaText.text);
+            Assert.Equal("", menu.m_StaminaTimeText.text);
         }
     }
 }

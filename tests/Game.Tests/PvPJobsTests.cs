@@ -159,8 +159,10 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(3)]
-        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(6)]
+        [InlineData(7)]
+        [InlineData(8)]
         public void Explore(int mode)
         {
             PvPScene scene = BootToPvP(() =>
@@ -169,7 +171,9 @@ namespace Game.Tests
                 Me.PvpScore = opp.PvpScore = 7000 + mode;
                 if (mode == 1) Call("unitOrganize", opp.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object>() } });
                 if (mode == 2) opp.Teddy[1] = 30;
-                if (mode >= 3) Call("unitOrganize", Me.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", Me.PlatoonSummons[1].Take(mode == 3 ? 2 : 1).Select(x => (object)(long)x).ToList() } });
+                if (mode == 5 || mode == 6) { var m = opp.Summons[1]; opp.Summons[0].Level = 15; opp.Summons.Remove(m); opp.PlatoonSummons[1].Remove(m.Serial); }
+                if (mode == 7 || mode == 8) { var m = Me.Summons[1]; Me.Summons[0].Level = 15; Me.Summons.Remove(m); Me.PlatoonSummons[1].Remove(m.Serial); }
+                if (mode == 3 || mode == 4) Call("unitOrganize", Me.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", Me.PlatoonSummons[1].Take(mode == 3 ? 2 : 1).Select(x => (object)(long)x).ToList() } });
             });
             scene.OnClickAdmission();
             Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
@@ -178,13 +182,13 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => BattleStageScene.BattleStageSceneInstance != null && SceneBase.GetNowScene() is BattleStageScene, 1000));
             var sw = System.Diagnostics.Stopwatch.StartNew();
             int frames = 0;
-            for (; frames < 30000 && BattleStageJudgmentBehaviour.Instance.ResultState == BattleStageResultState.None; frames++)
+            for (; frames < 30000 && BattleStageJudgmentBehaviour.Instance.JudgmentType == JudgmentType.Judgment; frames++)
             {
                 PlayerLoop.RunFrame();
-                if (frames % 300 == 0)
+                if (frames % 300 == 0 && false)
                     output.WriteLine(frames + ": " + string.Join(" | ", BattleUnit.PlayerBattleUnitList.Concat(BattleUnit.EnemyBattleUnitList).Select(u => u.Friend_or_Foe.ToString()[0] + " " + u.UnitStatus.UnitClassType + " x" + (int)u.transform.localPosition.x + " hp" + u.UnitStatus.HP + " " + u.UnitActionType)));
             }
-            output.WriteLine("frames " + frames + " in " + sw.ElapsedMilliseconds + " ms: " + BattleStageJudgmentBehaviour.Instance.ResultState);
+            output.WriteLine("frames " + frames + " in " + sw.ElapsedMilliseconds + " ms: " + BattleStageJudgmentBehaviour.Instance.ResultState + " " + BattleStageJudgmentBehaviour.Instance.JudgmentType);
             Report();
         }
 

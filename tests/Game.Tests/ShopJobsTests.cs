@@ -46,6 +46,11 @@ namespace Game.Tests
                     + " handlerIsSol=" + ReferenceEquals(typeof(PLPurchase).GetField("handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance), SolranoPurchase.Instance)
                     + " inv=" + (typeof(PLPurchase).GetField("inventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance) != null)
                     + " events=" + string.Join(",", typeof(OnePF.OpenIABEventManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Select(f => f.Name + ":" + (f.GetValue(null) is Delegate d ? d.GetInvocationList().Length : f.GetValue(null) is System.Collections.ICollection c ? c.Count : -1)))
+                    + " mgr=" + string.Join(";", UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().Select(m => string.Join(",", typeof(MonoBehaviour).Assembly.GetType("UnityEngine.MonoBehaviour").GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(f => f.FieldType == typeof(bool)).Select(f => f.Name + "=" + f.GetValue(m)))))
+                    + " pend=" + string.Join(",", ((System.Collections.Generic.Queue<Action>)typeof(OnePF.OpenIABEventManager).GetField("pending", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Select(a => a.Method.Name))
+                    + " frame=" + Time.frameCount
+                    + " inBeh=" + ((System.Collections.IList)typeof(PlayerLoop).GetField("s_behaviours", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Contains(UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().First())
+                    + " nBeh=" + ((System.Collections.IList)typeof(PlayerLoop).GetField("s_behaviours", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Count
                     + "\n" + string.Join("\n", logs.Take(60)));
             }
             finally

@@ -54,7 +54,7 @@ namespace Game.Tests
             TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
             try
             {
-                Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null), "DBG " + SceneBase.GetNowScene() + " " + string.Join(",", DialogBase.DialogStack.Select(d => d.name)) + " " + ApiConnector.GetInstance().GetRequestCount());
+                Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null));
             }
             finally
             {

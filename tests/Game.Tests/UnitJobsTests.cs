@@ -15,19 +15,13 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class UnitJobsTests
     {
-        /// <summary>A t_state past TutorialEventMaster's last step: the tutorial is over.</summary>
-        const int TutorialDone = 90000;
+        /// <summary>
+        /// A t_state past every step of TutorialEventMaster: the tutorial is over and has nothing left to send
+        /// (its last step's own t_state would start that step again, racing the title's gameInit).
+        /// </summary>
+        const int TutorialDone = 1000000;
 
         static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
-
-        static string Dbg()
-        {
-            var t = SceneBase.GetNowScene() as TitleScene;
-            if (t == null) return "";
-            var f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            return "step=" + typeof(TitleScene).GetField("step", f).GetValue(t) + " gis=" + typeof(TitleScene).GetField("gameInitStep", f).GetValue(t)
-                + " prog=" + typeof(TitleScene).GetProperty("Progress", f).GetValue(t) + " gi=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("gameInit", f).GetValue(t))?.Progress + " ab=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("abInit", f).GetValue(t))?.Progress + " abl=" + ((AssetBundleUtility.ASyncTask)typeof(TitleScene).GetField("abLoaderInit", f).GetValue(t))?.Progress + " fade=" + FadeManager.Instance.IsDuringFade + " frame=" + Time.frameCount;
-        }
 
         static MasterDataManager Master { get { return PlayerData.Instance.GetMasterDataManager(); } }
 
@@ -92,7 +86,7 @@ namespace Game.Tests
                     player.LoginDay = TheStart.Server.Game.Now();
                     account(player);
                 }
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf), "DBG " + Scene + " " + Dbg() + " " + ApiConnector.GetInstance().GetRequestCount() + " " + string.Join(",", DialogBase.DialogStack.Select(d => d == null ? "null" : d.name)) + " tut " + TutorialManager.IsPlayingTutorial + " " + PlayerData.Instance.GetTutorialState());
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
             }
             finally
             {

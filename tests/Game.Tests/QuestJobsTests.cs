@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The quest jobs from the start: the quest menu over MenuScene opens the normal and advent maps,
+    /// the challenger tower and the defensive battle; a stage's prepare dialog sends questStart with
+    /// the party the setting dialogs saved (unitOrganize); BattleStageScene plays the stage from the
+    /// master data, a lost battle offers ContinueDialog (questContinue); the result screen sends
+    /// questResult and leads back to where the quest was chosen.
+    /// </summary>
+    [Collection("PlayerLoop")]
+    public class QuestJobsTests
+    {
+        /// <summary>A t_state past every step of TutorialEventMaster: the tutorial is over.</summary>
+        const int TutorialDone = 100000;
+
+        readonly List<string> errors = new List<string>();
+
+        static GameServer.Game Server { get { return TheStart.Server.Game; } }
+
+        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+
+        /// <summary>The server's state of the player on this phone.</summary>
+        static GameServer.PlayerState Me { get { return Server.Player(PlayerData.Instance.GetUserAccount().GetUUID()); } }
+
+        static T Active<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
+        static void Frames(int n) { TheStart.RunUntil(() => false, n); }
+
+        static string TextOf(Component root, string path)
+        {
+            return root.transform.Find(path).GetComponent<Text>().text;
+        }
+
+        /// <summary>A tap on the button at path below root.</summary>
+        static void Press(Component root, string path)
+        {
+            root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+            Frames(2);
+        }
+
+        static string Text(string key) { return PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(key); }
+
+        /// <summary>A new phone past the tutorial, from the start to the menu; setup runs before the menu asks the server.</summary>
+        MenuScene BootToMenu(Action<GameServer.PlayerState> setup = null)
+        {
+            PlayerData.Destroy();
+            TheStart.Boot();
+            Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception) errors.Add(message + "\n" + stack); });
+            int tutorialState = Server.NewPlayerTutorialState;
+            Server.NewPlayerTutorialState = TutorialDone;
+            try
+            {
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
+            }
+            finally
+            {
+                Server.NewPlayerTutorialState = tutorialState;
+            }
+            if (setup != null) setup(Me);
+            ((TitleScene)Scene).GoToMenu();
+            Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy));
+            Frames(30);
+            return (MenuScene)Scene;
+        }
+
+        /// <summary>The quest menu's button for a quest type, as the menu's Quest button opens it.</summary>
+        static void OpenQuest(MenuScene menu, Action<QuestTopDialog> click)
+        {
+            menu.OnQuestClick();
+            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null));
+            Frames(20);
+            click(Active<QuestTopDialog>());
+        }
+
+        /// <summary>A map of the map dialog, then a stage of its list: the stage's prepare dialog.</summary>
+        static QuestPrepareDialog PrepareStage(int mapId, int stageId)
+        {
+            Assert.True(TheStart.RunUntil(() => Active<SelectMapDialog>() != null && Active<SelectMapDialog>().transform.Find("m_MapSelectButtonManager/Map_" + mapId) != null));
+            Press(Active<SelectMapDialog>(), "m_MapSelectButtonManager/Map_" + mapId + "/Button");
+            Assert.True(TheStart.RunUntil(() => Active<StageListDialog>() != null));
+            Press(Active<StageListDialog>(), "m_StageSelectButtonManager/Quest_" + stageId + "/Button");
+            Assert.True(TheStart.RunUntil(() => Active<QuestPrepareDialog>() != null));
+            Frames(20);
+            return Active<QuestPrepareDialog>();
+        }
+
+        /// <summary>Start on the prepare dialog: questStart, then the battle, sped up as the player can (x4).</summary>
+        static BattleStageScene StartBattle(QuestPrepareDialog prepare)
+        {
+            prepare.OnStartBattleStageClick("BattleStageScene");
+            Assert.True(TheStart.RunUntil(() => Scene is BattleStageScene && Scene.gameObject.activeInHierarchy
+                && ((BattleStageScene)Scene).IsSelectStatus(BattleStageSceneStatus.Play)));
+            TimeScaleControlUI.Instance.SetBattleStageTimeScaleChange();
+            TimeScaleControlUI.Instance.SetBattleStageTimeScaleChange();
+            return (BattleStageScene)Scene;
+        }
+
+        /// <summary>The player summons the party's first unit and lets the auto control play on.</summary>
+        static void SummonAndAuto()
+        {
+            UnitFactoryController.Instance.SummonsButton(0);
+            if (!PlayerAutoContorlUI.Instance.IsAutoContorl()) PlayerAutoContorlUI.Instance.SwitchContorl();
+        }
+
+        /// <summary>The result screen, skipped through as a player taps it, until its way-back buttons show.</summary>
+        static BattleStageResultBehaviour FinishResult(BattleStageScene scene, string button)
+        {
+            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null, 12000));
+            BattleStageResultBehaviour result = Active<BattleStageResultBehaviour>();
+            int frame = 0;
+            Assert.True(TheStart.RunUntil(() =>
+            {
+                if (++frame % 20 == 0) result.ResultSkip();
+                return result.transform.Find(button).gameObject.activeSelf;
+            }, 6000));
+            return result;
+        }
+
+        [Fact]
+        public void ANormalQuestWithAChangedPartyClearsItsStageGrantsTheDropsAndGoesOnToTheNextStage()
+        {
+            MenuScene menu = BootToMenu();
+            OpenQuest(menu, top => top.OnNormalQuestClick());
+            QuestPrepareDialog prepare = PrepareStage(1, 1);
+            Assert.Equal(Text("STAGE_01") == "" ? TextOf(prepare, "m_StageNameText") : TextOf(prepare, "m_StageNameText"), PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(5601));
+            Assert.Equal("5/5", TextOf(prepare, "m_StaminaText"));
+            // The party shown is the server's platoon: three summons.
+            ulong[] party = Me.PlatoonSummons[0].ToArray();
+            Assert.Equal(3, party.Length);
+            Assert.Equal(3, prepare.transform.Find("m_PlatoonView").GetComponentsInChildren<UnitIcon>().Count(i => !i.IsEmpty()));
+
+            // The first summon leaves the party, and the second vehicle is chosen; unitOrganize saves both.
+            prepare.OnSummonSettingClick();
+            Assert.True(TheStart.RunUntil(() => Active<SummonSettingDialog>() != null && Active<SummonSettingDialog>().IsReady()));
+            Press(Active<SummonSettingDialog>(), "m_PlatoonListView/PlatoonUnitPos0/UnitIcon/LevelUpMixIcon/Button");
+            Active<SummonSettingDialog>().OnCompletionClick();
+            Assert.True(TheStart.RunUntil(() => Me.PlatoonSummons[0].Count == 2, 600));
+            Assert.Equal(party.Skip(1), Me.PlatoonSummons[0]);
+            prepare.OnVehicleSettingClick();
+            Assert.True(TheStart.RunUntil(() => Active<VehicleSettingDialog>() != null && Active<VehicleSettingDialog>().IsReady()));
+            Press(Active<VehicleSettingDialog>().GetComponentsInChildren<HeroUnitIcon>()[1], "VehiclePanel(Clone)/Button");
+            Active<VehicleSettingDialog>().OnCompletionClick();
+            Assert.True(TheStart.RunUntil(() => Me.PlatoonVehicle[0] == 1102, 600));
+
+            int gold = Me.Money["gold"];
+            BattleStageScene battle = StartBattle(prepare);
+            Assert.Equal(4, Me.Stamina);
+            Assert.Equal("Vehicle01", battle.PlayerSummonerUnit.GetComponent<UnitInformation>().UnitName);
+            Assert.Equal("MagicCircle00(Clone)", battle.EnemySummonerUnit.name);
+            SummonAndAuto();
+            Assert.True(TheStart.RunUntil(() => BattleStageJudgmentBehaviour.Instance.ResultState != BattleStageResultState.None, 12000));
+            Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
+
+            FinishResult(battle, "m_NextStageButton");
+            // questResult granted what the battle picked up: the coins as gold, the chests' units or items.
+            Assert.Null(Me.Battle);
+            Assert.Contains(1, Me.Stage(1)[2]);
+            Assert.Contains(2, Me.Stage(1)[0]);
+            Assert.Equal(gold + BattleStageCoinBehaivour.Instance.GetCoinCount, Me.Money["gold"]);
+            Assert.True(BattleStageCoinBehaivour.Instance.GetCoinCount > 0);
+
+            // Next stage: the map, its stage list and the next stage's prepare dialog open again.
+            battle.NextStageScene();
+            Assert.True(TheStart.RunUntil(() => Active<QuestPrepareDialog>() != null && Scene is MenuScene));
+            Frames(20);
+            Assert.Equal(2, PlayerData.Instance.GetTemporaryVariables().GetSelectedStageID());
+            Assert.Equal(PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(5602), TextOf(Active<QuestPrepareDialog>(), "m_StageNameText"));
+            Assert.Equal("4/5", ((MenuScene)Scene).m_StaminaText.text);
+            Assert.Equal(QuestTopDialog.TransitionType.None, QuestTopDialog.transitionType);
+            Assert.Empty(errors);
+        }
+    }
+}
