@@ -160,6 +160,13 @@ public class QuestPrepareDialog : DialogBase
 		{
 			return;
 		}
+		// Each reply's player block replaces the manager's platoons, so the one the dialog changed
+		// is copied into the one shown here.
+		UnitPlatoon changed = PlayerData.Instance.GetUserUnitManager().GetPlatoon(m_QuestType);
+		if (changed != m_Platoon)
+		{
+			m_Platoon.SetPlatoon(changed, false);
+		}
 		ulong[] summonSerialIDs = SummonSerialIDs();
 		if (!summonSerialIDs.SequenceEqual(m_SentSummonSerialIDs))
 		{

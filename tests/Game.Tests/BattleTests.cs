@@ -120,7 +120,7 @@ namespace Game.Tests
                 go.AddComponent<UnityEngine.UI.CanvasScaler>();
                 Set(scenePrefab.GetComponent<BattleStageScene>(), "m_CanvasControlData." + canvas, go.AddComponent<Canvas>());
             }
-            scenePrefab.GetComponentInChildren<BattleStageResultBehaviour>().gameObject.SetActive(false);
+            scenePrefab.GetComponentsInChildren<BattleStageResultBehaviour>(true)[0].gameObject.SetActive(false);
             Object.Instantiate(scenePrefab);
         }
 

@@ -126,6 +126,7 @@ namespace Game.Tests
             // the opponent's side is what pvpStart sent.
             Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && ((BattleStageScene)SceneBase.GetNowScene()).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
             BattleStageScene battle = (BattleStageScene)SceneBase.GetNowScene();
+            output.WriteLine("pvp scenes during battle: " + UnityEngine.Object.FindObjectsOfType<PvPScene>().Length + " " + (scene == null));
             Assert.True(battle.IsPvPMode);
             Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
             Assert.Equal(new[] { opponent.Summons[0].MasterId }, battle.EnemySpawnUnitContainerArray.Select(u => u.ID).ToArray());

@@ -48,7 +48,11 @@ namespace Game.Tests
             Frames(2);
         }
 
-        static string Text(string key) { return PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(key); }
+        static string StageName(QuestType questType, int stageId)
+        {
+            int textId = BattleStageInfoManager.Instance.GetMasterQuestStageRecord(questType, stageId).text_id;
+            return PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(textId);
+        }
 
         /// <summary>A new phone past the tutorial, from the start to the menu; setup runs before the menu asks the server.</summary>
         MenuScene BootToMenu(Action<GameServer.PlayerState> setup = null)
@@ -132,7 +136,7 @@ namespace Game.Tests
             MenuScene menu = BootToMenu();
             OpenQuest(menu, top => top.OnNormalQuestClick());
             QuestPrepareDialog prepare = PrepareStage(1, 1);
-            Assert.Equal(Text("STAGE_01") == "" ? TextOf(prepare, "m_StageNameText") : TextOf(prepare, "m_StageNameText"), PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(5601));
+            Assert.Equal(StageName(QuestType.NormalQuest, 1), TextOf(prepare, "m_StageNameText"));
             Assert.Equal("5/5", TextOf(prepare, "m_StaminaText"));
             // The party shown is the server's platoon: three summons.
             ulong[] party = Me.PlatoonSummons[0].ToArray();
@@ -174,9 +178,176 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Active<QuestPrepareDialog>() != null && Scene is MenuScene));
             Frames(20);
             Assert.Equal(2, PlayerData.Instance.GetTemporaryVariables().GetSelectedStageID());
-            Assert.Equal(PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(5602), TextOf(Active<QuestPrepareDialog>(), "m_StageNameText"));
+            Assert.Equal(StageName(QuestType.NormalQuest, 2), TextOf(Active<QuestPrepareDialog>(), "m_StageNameText"));
             Assert.Equal("4/5", ((MenuScene)Scene).m_StaminaText.text);
             Assert.Equal(QuestTopDialog.TransitionType.None, QuestTopDialog.transitionType);
+            Assert.Empty(errors);
+        }
+
+        /// <summary>Stage 5 (map 2) opened by the server's progress; its beasts bring down a vehicle that summons nothing.</summary>
+        BattleStageScene LoseStageFive()
+        {
+            MenuScene menu = BootToMenu(p =>
+            {
+                for (int stage = 1; stage <= 4; stage++) p.MoveStage(1, stage, 2);
+                p.MoveStage(1, 5, 0);
+            });
+            OpenQuest(menu, top => top.OnNormalQuestClick());
+            BattleStageScene battle = StartBattle(PrepareStage(2, 5));
+            Assert.True(TheStart.RunUntil(() => Active<ContinueDialog>() != null, 8000));
+            Assert.Equal(BattleStageResultState.SummonerHpEmpty, BattleStageJudgmentBehaviour.Instance.ResultState);
+            Frames(20);
+            return battle;
+        }
+
+        [Fact]
+        public void ALostBattleOffersAContinueThatSendsQuestContinueAndTheBattleGoesOn()
+        {
+            BattleStageScene battle = LoseStageFive();
+            int gem = Me.Money["gem"];
+            Active<ContinueDialog>().Continue();
+            Assert.True(TheStart.RunUntil(() => Active<ContinueDialog>() == null && battle.IsSelectStatus(BattleStageSceneStatus.Play)));
+            // The server took the continue's gem; the battle (still open) goes on with a new summoner at full HP.
+            Assert.Equal(gem - 1, Me.Money["gem"]);
+            Assert.NotNull(Me.Battle);
+            Assert.NotEqual(UnitActionType.Die, battle.PlayerSummonerUnit.UnitActionType);
+            Assert.Equal(battle.PlayerSummonerUnit.UnitStatus.MaxHP, battle.PlayerSummonerUnit.UnitStatus.HP);
+            Frames(60);
+            Assert.True(battle.IsSelectStatus(BattleStageSceneStatus.Play));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void DecliningTheContinueEndsTheBattleAndItsResultClearsNothing()
+        {
+            BattleStageScene battle = LoseStageFive();
+            int gem = Me.Money["gem"];
+            Active<ContinueDialog>().Giveup();
+            Assert.True(TheStart.RunUntil(() => battle.IsSelectStatus(BattleStageSceneStatus.GameOver)));
+            FinishResult(battle, "m_BackMapButton");
+            Assert.True(TheStart.RunUntil(() => Me.Battle == null, 600));
+            Assert.Equal(gem, Me.Money["gem"]);
+            Assert.DoesNotContain(5, Me.Stage(1)[2]);
+            Assert.Contains(5, Me.Stage(1)[1]);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void WithoutStaminaQuestStartIsRefusedTheDialogShowsAndNoBattleStarts()
+        {
+            MenuScene menu = BootToMenu(p => p.Stamina = 0);
+            OpenQuest(menu, top => top.OnNormalQuestClick());
+            QuestPrepareDialog prepare = PrepareStage(1, 1);
+            Assert.Equal("0/5", TextOf(prepare, "m_StaminaText"));
+            prepare.OnStartBattleStageClick("BattleStageScene");
+            Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null));
+            Assert.Contains("stamina", TextOf(Active<WarningDialog>(), "message"));
+            Frames(200);
+            Assert.Same(menu, Scene);
+            Assert.Null(Active<BattleStageScene>());
+            Assert.Null(Me.Battle);
+            Assert.Equal(0, Me.Stamina);
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void TheTowersFloorIsFoughtFromItsSceneAndTheBattleReturnsThereWithTheNextFloorOpen()
+        {
+            MenuScene menu = BootToMenu(p => p.Unlock["challenge"] = 1);
+            OpenQuest(menu, top => top.OnChallengerOfTowerClick());
+            Assert.True(TheStart.RunUntil(() => Scene is ChallengerOfTowerScene && Scene.gameObject.activeInHierarchy));
+            Frames(20);
+            Press(Scene, "m_StageSelectButtonManager/Quest_1/Button");
+            Assert.True(TheStart.RunUntil(() => Active<QuestPrepareDialog>() != null));
+            Frames(20);
+            Assert.Equal(StageName(QuestType.ChallengerOfTower, 1), TextOf(Active<QuestPrepareDialog>(), "m_StageNameText"));
+            BattleStageScene battle = StartBattle(Active<QuestPrepareDialog>());
+            Assert.Equal(BattleStageSceneMissionType.MissionSurviveTime, battle.BattleStageSceneMissionType);
+            SummonAndAuto();
+            FinishResult(battle, "m_BackBossButton");
+            Assert.Contains(1, Me.Stage(3)[2]);
+            battle.GoToMap();
+            Assert.True(TheStart.RunUntil(() => Scene is ChallengerOfTowerScene && Scene.gameObject.activeInHierarchy));
+            Frames(20);
+            Assert.NotNull(Scene.transform.Find("m_StageSelectButtonManager/Quest_2/Button"));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void AdventMapsListOnlyRunningEventsAndAnAdventBattleReturnsToItsMap()
+        {
+            MenuScene menu = BootToMenu();
+            Func<DateTime> clock = Server.Clock;
+            // Past every event's close date, the advent map list is empty.
+            Server.Clock = () => new DateTime(2100, 1, 1, 12, 0, 0);
+            try
+            {
+                OpenQuest(menu, top => top.OnAdventClick());
+                Assert.True(TheStart.RunUntil(() => Active<SelectMapDialog>() != null));
+                Frames(20);
+                Assert.Empty(Active<SelectMapDialog>().GetComponentsInChildren<Button>());
+                Active<SelectMapDialog>().OnHideClick();
+                Frames(30);
+            }
+            finally
+            {
+                Server.Clock = clock;
+            }
+            Active<QuestTopDialog>().OnAdventClick();
+            QuestPrepareDialog prepare = PrepareStage(2, 3);
+            Assert.Equal(StageName(QuestType.Advent, 3), TextOf(prepare, "m_StageNameText"));
+            BattleStageScene battle = StartBattle(prepare);
+            SummonAndAuto();
+            FinishResult(battle, "m_BackMapButton");
+            Assert.Contains(3, Me.Stage(4)[2]);
+            battle.GoToMap();
+            // Back on the menu's quest dialog, the advent maps open again with the event cleared.
+            Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Active<SelectMapDialog>() != null
+                && Active<SelectMapDialog>().transform.Find("m_MapSelectButtonManager/Map_2") != null));
+            Frames(20);
+            Assert.True(Active<SelectMapDialog>().transform.Find("m_MapSelectButtonManager/Map_2/Button/ClearImage").gameObject.activeSelf);
+            Assert.Equal(QuestType.Advent, PlayerData.Instance.GetTemporaryVariables().GetSelectedQuestType());
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void TheWeeksDefensiveBattleShowsItsRewardsIsFoughtAndReturnsToItsScene()
+        {
+            MenuScene menu = BootToMenu();
+            OpenQuest(menu, top => top.OnDefensiveBattleClick());
+            Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
+            Frames(20);
+            MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
+            int week = TimeKeeper.GetInstance().GetGameWeek();
+            MasterDefensiveBattleRecord record = master.GetMasterDefensiveBattleTable().Find(week);
+            Assert.Equal(master.GetMasterTextTable().GetText(record.text_id), TextOf(Scene, "m_TitleText"));
+            // The event's open stage (each event opens its first for a new player).
+            int stage = Me.Stage(5)[0].First(id => ((MasterDefensiveBattleStageRecord)BattleStageInfoManager.Instance.GetMasterQuestStageRecord(QuestType.DefensiveBattle, id)).defensive_id == record.defensive_id);
+            Press(Scene, "m_StageSelectButtonManager/Quest_" + stage + "/Button");
+            Assert.True(TheStart.RunUntil(() => Active<DefensePrepareDialog>() != null));
+            Frames(20);
+
+            // The reward table lists the week's rewards by score.
+            Active<DefensePrepareDialog>().OnRewardCheckButtonClick();
+            Assert.True(TheStart.RunUntil(() => Active<DefensiveInformationDialog>() != null));
+            Frames(20);
+            List<MasterDefensiveBattleRewardRecord> rewards = master.GetMasterDefensiveBattleRewardTable().FindAllbyWeekday(week).OrderBy(r => r.score).ToList();
+            Component rows = Active<DefensiveInformationDialog>().transform.Find("m_rewardListManager");
+            Assert.Equal(rewards.Count, rows.transform.childCount);
+            Assert.Equal(rewards[0].score.ToString(), TextOf(rows, "Reward0/Text"));
+            Assert.Equal(rewards[0].defense_point.ToString(), TextOf(rows, "Reward0/DefensePoint/DefensePointText"));
+            Active<DefensiveInformationDialog>().OnHideClick();
+            Frames(30);
+
+            BattleStageScene battle = StartBattle(Active<DefensePrepareDialog>());
+            Assert.Equal(BattleStageSceneMissionType.MissionDefendCastle, battle.BattleStageSceneMissionType);
+            SummonAndAuto();
+            FinishResult(battle, "m_BackCastleButton");
+            Assert.Contains(stage, Me.Stage(5)[2]);
+            battle.GoToMap();
+            Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
+            Frames(20);
+            Assert.NotNull(Scene.transform.Find("m_StageSelectButtonManager/Quest_" + (stage + 1) + "/Button"));
             Assert.Empty(errors);
         }
     }

@@ -35,23 +35,11 @@ namespace Game.Tests
         static MenuScene BootToMenu()
         {
             TheStart.Boot();
-            var logs = new List<string>();
-            Application.RegisterLogCallback((c, st, t) => { lock (logs) logs.Add(t + ": " + c + (t == LogType.Exception ? " " + st : "")); });
             int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
             TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
             try
             {
-                bool ok = TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000);
-                if (!ok) throw new Exception("PROBE scene=" + SceneBase.GetNowScene() + " solrano=" + SolranoPurchase.Instance.Initialized + " tut=" + TutorialManager.IsPlayingTutorial + " t=" + PlayerData.Instance.GetTutorialState() + " req=" + ApiConnector.Instance.GetRequestCount() + " dialogs=" + string.Join(",", DialogBase.DialogStack.Select(d => d.name)) + " pli=" + (PLPurchase.Instance != null) + " mgrs=" + UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().Length
-                    + " handlerIsSol=" + ReferenceEquals(typeof(PLPurchase).GetField("handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance), SolranoPurchase.Instance)
-                    + " inv=" + (typeof(PLPurchase).GetField("inventory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PLPurchase.Instance) != null)
-                    + " events=" + string.Join(",", typeof(OnePF.OpenIABEventManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Select(f => f.Name + ":" + (f.GetValue(null) is Delegate d ? d.GetInvocationList().Length : f.GetValue(null) is System.Collections.ICollection c ? c.Count : -1)))
-                    + " mgr=" + string.Join(";", UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().Select(m => string.Join(",", typeof(MonoBehaviour).Assembly.GetType("UnityEngine.MonoBehaviour").GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Where(f => f.FieldType == typeof(bool)).Select(f => f.Name + "=" + f.GetValue(m)))))
-                    + " pend=" + string.Join(",", ((System.Collections.Generic.Queue<Action>)typeof(OnePF.OpenIABEventManager).GetField("pending", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Select(a => a.Method.Name))
-                    + " frame=" + Time.frameCount
-                    + " inBeh=" + ((System.Collections.IList)typeof(PlayerLoop).GetField("s_behaviours", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Contains(UnityEngine.Object.FindObjectsOfType<OnePF.OpenIABEventManager>().First())
-                    + " nBeh=" + ((System.Collections.IList)typeof(PlayerLoop).GetField("s_behaviours", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Count
-                    + "\n" + string.Join("\n", logs.Take(60)));
+                Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
             }
             finally
             {

@@ -59,8 +59,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A new phone from the start to the menu with its news closed. The server holds the account as the
-        /// test makes it (past the tutorial, today's login bonus taken) from the phone's first call on: the
-        /// title's gameInit, which comes later, brings it to the phone.
+        /// test makes it (past the tutorial, today's login bonus taken, the mixes' explanations seen) from the
+        /// phone's first call on: the title's gameInit, which comes later, brings it to the phone.
         /// </summary>
         static MenuScene BootToMenu(Action<GameServer.PlayerState> account)
         {
@@ -84,6 +84,10 @@ namespace Game.Tests
                 lock (TheStart.Server.Game)
                 {
                     player.LoginDay = TheStart.Server.Game.Now();
+                    foreach (string seen in new[] { "SummonLevelUp", "SummonRankUp", "SummonLimitBreak" })
+                    {
+                        player.Flags[seen] = 1L;
+                    }
                     account(player);
                 }
                 Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
@@ -104,8 +108,7 @@ namespace Game.Tests
         static UnitTopDialog OpenUnitTop(MenuScene menu)
         {
             menu.OnUnitClick();
-            Assert.True(TheStart.RunUntil(() => Dialog<UnitTopDialog>() != null && Dialog<UnitTopDialog>().IsReady()));
-            return Dialog<UnitTopDialog>();
+            return Opened<UnitTopDialog>();
         }
 
         static T Opened<T>() where T : DialogBase
