@@ -1,6 +1,7 @@
 // Stand-in for the game's server (not the game's code): runs the server on its own, e.g.
-// `dotnet run --project stubs/GameServer -- --port 8080`, prints its base URL and serves until killed.
+// `dotnet run --project stubs/GameServer -- --port 8080 [--tutorial-done]`, prints its base URL and serves until killed.
 using System;
+using System.Linq;
 using System.Threading;
 
 namespace GameServer
@@ -10,9 +11,18 @@ namespace GameServer
         public static int Main(string[] args)
         {
             int port = 0;
-            if (args.Length == 2 && args[0] == "--port" && int.TryParse(args[1], out port) && port >= 0 && port < 65536) { }
-            else if (args.Length != 0) { Console.Error.WriteLine("usage: GameServer [--port N]"); return 2; }
+            bool tutorialDone = false;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[++i], out port) && port >= 0 && port < 65536) { }
+                else if (args[i] == "--tutorial-done") tutorialDone = true;
+                else { Console.Error.WriteLine("usage: GameServer [--port N] [--tutorial-done]"); return 2; }
+            }
             Server server = Server.Start(port);
+            // As the start's --tutorial-done: new players are past TutorialEventMaster's last step.
+            if (tutorialDone)
+                server.Game.NewPlayerTutorialState = MasterData.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "MasterData.json"))
+                    .Rows("TutorialEventMaster").Max(r => MasterData.I(r, "t_state")) / 10000 * 10000 + 10000;
             Console.WriteLine(server.BaseUrl);
             Console.Out.Flush();
             Thread.Sleep(Timeout.Infinite);

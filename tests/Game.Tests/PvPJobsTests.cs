@@ -21,6 +21,8 @@ namespace Game.Tests
         readonly List<string> errors = new List<string>();
         public PvPJobsTests(ITestOutputHelper output) { this.output = output; }
 
+        const int TutorialDone = 100000;
+
         static GameServer.Game Server { get { return TheStart.Server.Game; } }
 
         static T Active<T>() where T : Component
@@ -52,8 +54,18 @@ namespace Game.Tests
         {
             TheStart.Boot();
             Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + "\n" + (string.IsNullOrEmpty(stack) ? Environment.StackTrace : stack)); });
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
-            Frames(300);
+            // A new phone whose player is past the tutorial (a t_state above its last step).
+            int tutorialState = Server.NewPlayerTutorialState;
+            Server.NewPlayerTutorialState = TutorialDone;
+            try
+            {
+                Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
+                Frames(300);
+            }
+            finally
+            {
+                Server.NewPlayerTutorialState = tutorialState;
+            }
             ((TitleScene)SceneBase.GetNowScene()).GoToMenu();
             Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
             Frames(100);
@@ -113,6 +125,10 @@ namespace Game.Tests
             });
             Assert.Equal("Score: 60pt(Rank 1)", TextOf(scene, "NowScoreText"));
 
+            scene.OnClickPvPInfo();
+            Frames(60);
+            Active<PvPInformationDialog>().OnHideClick();
+            Frames(60);
             scene.OnClickAdmission();
             Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
             Frames(5);
@@ -126,7 +142,6 @@ namespace Game.Tests
             // the opponent's side is what pvpStart sent.
             Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && ((BattleStageScene)SceneBase.GetNowScene()).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
             BattleStageScene battle = (BattleStageScene)SceneBase.GetNowScene();
-            output.WriteLine("pvp scenes during battle: " + UnityEngine.Object.FindObjectsOfType<PvPScene>().Length + " " + (scene == null));
             Assert.True(battle.IsPvPMode);
             Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
             Assert.Equal(new[] { opponent.Summons[0].MasterId }, battle.EnemySpawnUnitContainerArray.Select(u => u.ID).ToArray());
@@ -157,40 +172,6 @@ namespace Game.Tests
             Assert.StartsWith("Score: 90pt", TextOf(scene, "NowScoreText"));
             Report();
             Assert.Empty(Errors());
-        }
-
-        [Theory]
-        [InlineData(5)]
-        [InlineData(6)]
-        [InlineData(7)]
-        [InlineData(8)]
-        public void Explore(int mode)
-        {
-            PvPScene scene = BootToPvP(() =>
-            {
-                var opp = NewOpponent();
-                Me.PvpScore = opp.PvpScore = 7000 + mode;
-                if (mode == 1) Call("unitOrganize", opp.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object>() } });
-                if (mode == 2) opp.Teddy[1] = 30;
-                if (mode == 5 || mode == 6) { var m = opp.Summons[1]; opp.Summons[0].Level = 15; opp.Summons.Remove(m); opp.PlatoonSummons[1].Remove(m.Serial); }
-                if (mode == 7 || mode == 8) { var m = Me.Summons[1]; Me.Summons[0].Level = 15; Me.Summons.Remove(m); Me.PlatoonSummons[1].Remove(m.Serial); }
-                if (mode == 3 || mode == 4) Call("unitOrganize", Me.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", Me.PlatoonSummons[1].Take(mode == 3 ? 2 : 1).Select(x => (object)(long)x).ToList() } });
-            });
-            scene.OnClickAdmission();
-            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
-            Frames(10);
-            Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
-            Assert.True(TheStart.RunUntil(() => BattleStageScene.BattleStageSceneInstance != null && SceneBase.GetNowScene() is BattleStageScene, 1000));
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            int frames = 0;
-            for (; frames < 30000 && BattleStageJudgmentBehaviour.Instance.JudgmentType == JudgmentType.Judgment; frames++)
-            {
-                PlayerLoop.RunFrame();
-                if (frames % 300 == 0 && false)
-                    output.WriteLine(frames + ": " + string.Join(" | ", BattleUnit.PlayerBattleUnitList.Concat(BattleUnit.EnemyBattleUnitList).Select(u => u.Friend_or_Foe.ToString()[0] + " " + u.UnitStatus.UnitClassType + " x" + (int)u.transform.localPosition.x + " hp" + u.UnitStatus.HP + " " + u.UnitActionType)));
-            }
-            output.WriteLine("frames " + frames + " in " + sw.ElapsedMilliseconds + " ms: " + BattleStageJudgmentBehaviour.Instance.ResultState + " " + BattleStageJudgmentBehaviour.Instance.JudgmentType);
-            Report();
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Game.Tests
         {
             Assert.True(TheStart.RunUntil(() => Message() == Text(key)), "the tutorial does not show " + key + " (" + Message() + ")");
             Active<TutorialUI>().TouchScreen();
-            Assert.True(TheStart.RunUntil(() => Message() != Text(key), 60), "DBG " + Message() + " proc=" + Active<TutorialUI>().IsProcessing + " all=" + Active<TutorialUI>().IsAllDisplayed + " scene=" + SceneBase.GetNowScene() + " play=" + TutorialManager.IsPlayingTutorial + " ts=" + Time.timeScale + " gts=" + GameSystem.Instance.TimeScale + " fade=" + FadeManager.Instance.IsDuringFade);
+            Assert.True(TheStart.RunUntil(() => Message() != Text(key), 60));
         }
 
         /// <summary>Starts the phone (a new one when null) with new players starting at tutorialState.</summary>

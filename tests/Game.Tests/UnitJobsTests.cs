@@ -147,7 +147,7 @@ namespace Game.Tests
             return UnitParametersManager.Instance.GetUnitParametersFromName(unit.UnitBaseRecord._UnitPrefabName).getParametersRecord(rarity, level);
         }
 
-        /// <summary>OK on the check: the request, the effect, then the result dialog, whose values are returned.</summary>
+        /// <summary>OK on the check: the request, the mix effect, then the result dialog.</summary>
         static UnitMixResultDialog ConfirmMix()
         {
             Opened<LevelUpCheckDialog>().OnClickDone();
