@@ -267,9 +267,10 @@ public class PvPScene : SceneBase
 					}
 				}
 
-				// When no player has a Facebook id, the callback is invoked directly so the three
-				// tabs are still built without any profile lookup.
-				if(id.Count != 0)
+				// When no player has a Facebook id, or this player is not logged in to Facebook (the
+				// lookup would fail, and a failed lookup drops the callback), the callback is invoked
+				// directly so the three tabs are still built without any profile lookup.
+				if(id.Count != 0 && FacebookManager.Instance.IsLogined)
 				{
 					FacebookManager.Instance.GetOtherInfo(id.ToArray(), onLoadOtherInfo);
 				}

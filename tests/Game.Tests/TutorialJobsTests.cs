@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -43,7 +42,7 @@ namespace Game.Tests
         {
             Assert.True(TheStart.RunUntil(() => Message() == Text(key)), "the tutorial does not show " + key + " (" + Message() + ")");
             Active<TutorialUI>().TouchScreen();
-            Assert.True(TheStart.RunUntil(() => Message() != Text(key), 60));
+            Assert.True(TheStart.RunUntil(() => Message() != Text(key)));
         }
 
         /// <summary>Starts the phone (a new one when null) with new players starting at tutorialState.</summary>
@@ -95,6 +94,10 @@ namespace Game.Tests
             // Asked to summon, the player calls beasts until the enemy's boss falls.
             Assert.True(TheStart.RunUntil(() => Message() == Text("DESCRIPTION_TUTORIAL03")));
             summons.SummonsButton(0);
+            // The party is MasterTutorialPlatoon's: hero, vehicle, then the summons.
+            MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
+            Assert.Equal(master.GetMasterUnitTable().Find(master.GetMasterTutorialPlatoonTable().list[2].unit_master_id).name,
+                battle.PlayerSummonerUnit.SummonedBattleUnitList.Single().name);
             Assert.True(TheStart.RunUntil(() => Message() == Text("DESCRIPTION_TUTORIAL04")));
             int frame = 0;
             Assert.True(TheStart.RunUntil(() =>
