@@ -283,6 +283,8 @@ namespace Game.Tests
                 DebugSystem debug = DebugSystem.Instance;
                 Assert.NotNull(debug);
                 Assert.False(debug.m_IsShowDebugMenu);
+                // The readout counts frames over real time (half a second at least).
+                System.Threading.Thread.Sleep(600);
                 Assert.True(TheStart.RunUntil(() => debug.transform.Find("m_FPS_Text").GetComponent<Text>().text.StartsWith("FPS : ")));
 
                 // The log console (middle click) shows what the recorder kept, newest first.
