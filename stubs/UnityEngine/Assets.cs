@@ -267,7 +267,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab's view, Resources/&lt;path&gt;.prefab (JSON), says what the path alone cannot:
         /// {"component": class name, "fields": {field: a value, a count of children (or a list of their views, null for an empty slot) for
-        /// a list or array of objects, or the view of the child made for an object field}, "children": {name: view of a child
+        /// a list or array of objects (blank placeholders for one of assets such as sprites), the view of the child made for
+        /// an object field, or the view of a [Serializable] field's object (also one its class makes)}, "children": {name: view of a child
         /// object, which may have no component}, "components": {class name: view of a further component on the
         /// same object}, "active": false for an object saved inactive, "position": [x, y, z] its local position}; an object field set to "@path" holds the
         /// object at that path below the prefab's root ("@" the root) instead of a child of its own. Undefined when there is none.

@@ -80,16 +80,6 @@ namespace Game.Tests
             return Active<PvPScene>();
         }
 
-        void Dump(GameObject go, int depth = 0)
-        {
-            var line = new string(' ', depth * 2) + go.name;
-            var components = go.GetComponents<Component>().Where(c => c != null && !(c is Transform)).ToArray();
-            if (components.Length > 0) line += " [" + string.Join(", ", components.Select(c => c.GetType().Name)) + "]";
-            foreach (Text text in components.OfType<Text>()) line += " \"" + text.text + "\"";
-            output.WriteLine(line);
-            foreach (Transform child in go.transform) if (child.gameObject.activeSelf) Dump(child.gameObject, depth + 1);
-        }
-
         /// <summary>
         /// Errors and exceptions logged, less one that is the game's as written: a list node
         /// (PvPUserNode, NewsNode) parents its own object to itself, which the engine refuses.
@@ -122,8 +112,24 @@ namespace Game.Tests
                 opponent = NewOpponent();
                 Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object> { (long)opponent.Summons[0].Serial } } });
                 Me.PvpScore = opponent.PvpScore = 60;
+                // Someone in the Champions league, listed under its tab.
+                GameServer.PlayerState champion = NewOpponent();
+                champion.PvpLeague = 6;
+                champion.PvpScore = 777;
             });
-            Assert.Equal("Score: 60pt(Rank 1)", TextOf(scene, "NowScoreText"));
+            Assert.StartsWith("Score: 60pt", TextOf(scene, "NowScoreText"));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<PvPUserNode>(), n => TextOf(n, "PointText") == "60");
+
+            // The tabs: the champions' list, no friends (not logged in to Facebook), the league again.
+            scene.OnClickChampions();
+            Frames(2);
+            Assert.Equal(new[] { "777" }, UnityEngine.Object.FindObjectsOfType<PvPUserNode>().Where(n => n.gameObject.activeInHierarchy).Select(n => TextOf(n, "PointText")).ToArray());
+            scene.OnClickFriends();
+            Frames(2);
+            Assert.Null(Active<PvPUserNode>());
+            scene.OnClickNowLeague();
+            Frames(2);
+            Assert.NotNull(Active<PvPUserNode>());
 
             scene.OnClickPvPInfo();
             Frames(60);
@@ -177,7 +183,8 @@ namespace Game.Tests
         [Fact]
         public void ASeasonsEndMovesTheLeagueAndPvPSceneShowsTheChange()
         {
-            DateTime later = DateTime.Now.AddDays(7);
+            Func<DateTime> clock = Server.Clock;
+            DateTime later = clock().AddDays(7);
             try
             {
                 PvPScene scene = BootToPvP(() =>
@@ -208,7 +215,7 @@ namespace Game.Tests
             }
             finally
             {
-                Server.Clock = () => DateTime.Now;
+                Server.Clock = clock;
             }
         }
 
@@ -225,7 +232,7 @@ namespace Game.Tests
             Frames(100);
 
             // The client's own check: the not-enough dialog, no pvpStart, no scene change.
-            Assert.NotNull(Active<WarningDialog>());
+            Assert.Equal("Not enough League tokens.", TextOf(Active<WarningDialog>(), "message"));
             Assert.Same(scene, SceneBase.GetNowScene());
             Assert.Null(Me.Battle);
             Assert.Equal(0, Me.PvpStamina);
@@ -233,7 +240,6 @@ namespace Game.Tests
             var refused = Assert.Throws<GameServer.ApiError>(() => Call("pvpStart", PlayerData.Instance.GetUserAccount().GetUUID()));
             Assert.Equal(500, refused.Status);
             Report();
-            Dump(Active<WarningDialog>().gameObject);
             Assert.Empty(Errors());
         }
     }

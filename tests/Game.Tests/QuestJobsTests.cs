@@ -117,7 +117,7 @@ namespace Game.Tests
         }
 
         /// <summary>The result screen, skipped through as a player taps it, until its way-back buttons show.</summary>
-        static BattleStageResultBehaviour FinishResult(BattleStageScene scene, string button)
+        static BattleStageResultBehaviour FinishResult(string button)
         {
             Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null, 12000));
             BattleStageResultBehaviour result = Active<BattleStageResultBehaviour>();
@@ -165,7 +165,7 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => BattleStageJudgmentBehaviour.Instance.ResultState != BattleStageResultState.None, 12000));
             Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
 
-            FinishResult(battle, "m_NextStageButton");
+            FinishResult("m_NextStageButton");
             // questResult granted what the battle picked up: the coins as gold, the chests' units or items.
             Assert.Null(Me.Battle);
             Assert.Contains(1, Me.Stage(1)[2]);
@@ -224,7 +224,7 @@ namespace Game.Tests
             int gem = Me.Money["gem"];
             Active<ContinueDialog>().Giveup();
             Assert.True(TheStart.RunUntil(() => battle.IsSelectStatus(BattleStageSceneStatus.GameOver)));
-            FinishResult(battle, "m_BackMapButton");
+            FinishResult("m_BackMapButton");
             Assert.True(TheStart.RunUntil(() => Me.Battle == null, 600));
             Assert.Equal(gem, Me.Money["gem"]);
             Assert.DoesNotContain(5, Me.Stage(1)[2]);
@@ -264,7 +264,7 @@ namespace Game.Tests
             BattleStageScene battle = StartBattle(Active<QuestPrepareDialog>());
             Assert.Equal(BattleStageSceneMissionType.MissionSurviveTime, battle.BattleStageSceneMissionType);
             SummonAndAuto();
-            FinishResult(battle, "m_BackBossButton");
+            FinishResult("m_BackBossButton");
             Assert.Contains(1, Me.Stage(3)[2]);
             battle.GoToMap();
             Assert.True(TheStart.RunUntil(() => Scene is ChallengerOfTowerScene && Scene.gameObject.activeInHierarchy));
@@ -298,7 +298,7 @@ namespace Game.Tests
             Assert.Equal(StageName(QuestType.Advent, 3), TextOf(prepare, "m_StageNameText"));
             BattleStageScene battle = StartBattle(prepare);
             SummonAndAuto();
-            FinishResult(battle, "m_BackMapButton");
+            FinishResult("m_BackMapButton");
             Assert.Contains(3, Me.Stage(4)[2]);
             battle.GoToMap();
             // Back on the menu's quest dialog, the advent maps open again with the event cleared.
@@ -342,7 +342,7 @@ namespace Game.Tests
             BattleStageScene battle = StartBattle(Active<DefensePrepareDialog>());
             Assert.Equal(BattleStageSceneMissionType.MissionDefendCastle, battle.BattleStageSceneMissionType);
             SummonAndAuto();
-            FinishResult(battle, "m_BackCastleButton");
+            FinishResult("m_BackCastleButton");
             Assert.Contains(stage, Me.Stage(5)[2]);
             battle.GoToMap();
             Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
