@@ -29,20 +29,7 @@ namespace Game.Tests
         /// </summary>
         static TitleScene BootToTitle(string persistent)
         {
-            PlayerData.Destroy();
-            TheStart.Boot(persistent);
-            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
-            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
-            try
-            {
-                // The first start in the test process also waits for the server's first (cold) replies.
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
-            }
-            finally
-            {
-                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
-            }
-            return (TitleScene)Scene;
+            return TheStart.BootToTitle(persistent);
         }
 
         /// <summary>A new phone from the start to the menu, whose news dialog opens first and is listed.</summary>

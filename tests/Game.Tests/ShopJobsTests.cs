@@ -18,8 +18,6 @@ namespace Game.Tests
         /// <summary>The data file the server stand-in serves (the game's master data).</summary>
         static readonly GameServer.MasterData Data = GameServer.MasterData.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "MasterData.json"));
 
-        /// <summary>The t_state of a player past the tutorial: that of the tutorial's last step.</summary>
-        static readonly int TutorialDone = Data.Rows("TutorialEventMaster").Max(r => GameServer.MasterData.I(r, "t_state"));
 
         static T Active<T>() where T : Component
         {
@@ -34,18 +32,7 @@ namespace Game.Tests
         /// <summary>A new phone, of a player past the tutorial, from the start to the menu and its news.</summary>
         static MenuScene BootToMenu()
         {
-            TheStart.Boot();
-            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
-            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
-            try
-            {
-                Assert.True(TheStart.RunUntil(() => Active<TitleScene>() != null && Active<TitleScene>().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
-            }
-            finally
-            {
-                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
-            }
-            Active<TitleScene>().GoToMenu();
+            TheStart.BootToTitle().GoToMenu();
             Assert.True(TheStart.RunUntil(() => Active<NewsDialog>() != null, 20000));
             return Active<MenuScene>();
         }

@@ -18,8 +18,6 @@ namespace Game.Tests
     public class SocialJobsTests
     {
         const int StartDashGift = 1003, StaminaCandy = 101;
-        /// <summary>A t_state past TutorialEventMaster's last step: the tutorial is over.</summary>
-        const int TutorialDone = 90000;
 
         static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
 
@@ -49,19 +47,7 @@ namespace Game.Tests
         /// </summary>
         static MenuScene BootToMenu()
         {
-            PlayerData.Destroy();
-            TheStart.Boot(Path.Combine(Path.GetTempPath(), "socialjobs-tests-" + Guid.NewGuid().ToString("N")));
-            int tutorialState = TheStart.Server.Game.NewPlayerTutorialState;
-            TheStart.Server.Game.NewPlayerTutorialState = TutorialDone;
-            try
-            {
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
-            }
-            finally
-            {
-                TheStart.Server.Game.NewPlayerTutorialState = tutorialState;
-            }
-            ((TitleScene)Scene).GoToMenu();
+            TheStart.BootToTitle().GoToMenu();
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy
                 && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0, 30000));
             Dialog<NewsDialog>().OnClickBack();

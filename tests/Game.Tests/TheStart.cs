@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -28,6 +29,28 @@ namespace Game.Tests
             PlayerLoop.RegisterScene("Main", PlayerHost.MainScene.Build);
             PlayerHost.MainScene.Build();
             return persistentDataPath;
+        }
+
+        /// <summary>
+        /// A new phone (or the one given) from the start to the title's buttons; a new account there is one the
+        /// server makes past every tutorial step, so the tutorial has nothing to replay.
+        /// </summary>
+        public static TitleScene BootToTitle(string persistentDataPath = null)
+        {
+            Boot(persistentDataPath);
+            int tutorialState = Server.Game.NewPlayerTutorialState;
+            Server.Game.NewPlayerTutorialState = 100000;
+            try
+            {
+                // The first start in the test process also waits for the server's first (cold) replies.
+                Assert.True(RunUntil(() => SceneBase.GetNowScene() is TitleScene
+                    && SceneBase.GetNowScene().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
+            }
+            finally
+            {
+                Server.Game.NewPlayerTutorialState = tutorialState;
+            }
+            return (TitleScene)SceneBase.GetNowScene();
         }
 
         /// <summary>Runs frames until the condition holds; false when it does not within the limit.</summary>
