@@ -63,7 +63,11 @@ namespace GameServer
         public PlayerState Player(string uuid)
         {
             PlayerState p;
-            return players.TryGetValue(uuid ?? "", out p) ? p : null;
+            // Tests read players while the server's threads answer requests (under the same lock).
+            lock (this)
+            {
+                return players.TryGetValue(uuid ?? "", out p) ? p : null;
+            }
         }
 
         /// <summary>Runs one API call and returns its `result`, with the blocks every reply carries.</summary>

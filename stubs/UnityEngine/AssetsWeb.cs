@@ -115,6 +115,8 @@ namespace UnityEngine
                             {
                                 ms.Write(buffer, 0, n);
                                 if (total > 0) m_progress = Math.Min(0.99f, (float)ms.Length / total.Value);
+                                // The body ends at its Content-Length, whether or not the connection signals its end.
+                                if (total.HasValue && ms.Length >= total.Value) break;
                             }
                         }
                         m_bytes = ms.ToArray();

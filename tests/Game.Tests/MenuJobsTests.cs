@@ -21,7 +21,7 @@ namespace Game.Tests
         /// </summary>
         const int TutorialDone = 100000;
 
-        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+        static SceneBase Scene { get { return TheStart.Scene; } }
 
         /// <summary>
         /// The program's start on the phone whose storage is the folder given, up to the title's buttons; a new

@@ -59,18 +59,18 @@ namespace Game.Tests
             Server.NewPlayerTutorialState = TutorialDone;
             try
             {
-                Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
+                Assert.True(TheStart.RunUntil(() => TheStart.Scene is TitleScene && TheStart.Scene.gameObject.activeInHierarchy, 3000));
                 Frames(300);
             }
             finally
             {
                 Server.NewPlayerTutorialState = tutorialState;
             }
-            ((TitleScene)SceneBase.GetNowScene()).GoToMenu();
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene && SceneBase.GetNowScene().gameObject.activeInHierarchy, 3000));
+            ((TitleScene)TheStart.Scene).GoToMenu();
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene && TheStart.Scene.gameObject.activeInHierarchy, 3000));
             Frames(100);
             if (beforeEnter != null) beforeEnter();
-            ((MenuScene)SceneBase.GetNowScene()).OnQuestClick();
+            ((MenuScene)TheStart.Scene).OnQuestClick();
             Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null, 600));
             Frames(30);
             Active<QuestTopDialog>().OnPvPClick();
@@ -146,8 +146,8 @@ namespace Game.Tests
 
             // The battle in PvP mode: both summoners are magic circles and summon by themselves;
             // the opponent's side is what pvpStart sent.
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is BattleStageScene && ((BattleStageScene)SceneBase.GetNowScene()).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
-            BattleStageScene battle = (BattleStageScene)SceneBase.GetNowScene();
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is BattleStageScene && ((BattleStageScene)TheStart.Scene).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
+            BattleStageScene battle = (BattleStageScene)TheStart.Scene;
             Assert.True(battle.IsPvPMode);
             Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
             Assert.Equal(new[] { opponent.Summons[0].MasterId }, battle.EnemySpawnUnitContainerArray.Select(u => u.ID).ToArray());
@@ -233,7 +233,7 @@ namespace Game.Tests
 
             // The client's own check: the not-enough dialog, no pvpStart, no scene change.
             Assert.Equal("Not enough League tokens.", TextOf(Active<WarningDialog>(), "message"));
-            Assert.Same(scene, SceneBase.GetNowScene());
+            Assert.Same(scene, TheStart.Scene);
             Assert.Null(Me.Battle);
             Assert.Equal(0, Me.PvpStamina);
             // The server refuses the same start on its own.

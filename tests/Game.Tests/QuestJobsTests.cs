@@ -24,7 +24,7 @@ namespace Game.Tests
 
         static GameServer.Game Server { get { return TheStart.Server.Game; } }
 
-        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+        static SceneBase Scene { get { return TheStart.Scene; } }
 
         /// <summary>The server's state of the player on this phone.</summary>
         static GameServer.PlayerState Me { get { return Server.Player(PlayerData.Instance.GetUserAccount().GetUUID()); } }

@@ -24,9 +24,9 @@ namespace Game.Tests
             // PlayerData is process-wide: a start is a new process, so the last test's player goes.
             PlayerData.Destroy();
             TheStart.Boot(persistent);
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is TitleScene
-                && SceneBase.GetNowScene().transform.Find("m_GoToMenuButton").gameObject.activeSelf));
-            return (TitleScene)SceneBase.GetNowScene();
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is TitleScene
+                && TheStart.Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
+            return (TitleScene)TheStart.Scene;
         }
 
         /// <summary>From the title to the menu, where the shop is.</summary>
@@ -34,7 +34,7 @@ namespace Game.Tests
         {
             string persistent = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
             BootToTitle(persistent).GoToMenu();
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene && SceneBase.GetNowScene().gameObject.activeInHierarchy));
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene && TheStart.Scene.gameObject.activeInHierarchy));
             return persistent;
         }
 
@@ -62,7 +62,7 @@ namespace Game.Tests
         /// </summary>
         static void BuyGemPack()
         {
-            Transform parent = SceneBase.GetNowScene().transform;
+            Transform parent = TheStart.Scene.transform;
             SolranoPurchase.Instance.WaitInit(parent);
             Assert.True(TheStart.RunUntil(() => SolranoPurchase.Instance.Initialized));
 
@@ -189,7 +189,7 @@ namespace Game.Tests
             Assert.True(loginButton.activeSelf);
 
             scene.GoToMenu();
-            Assert.True(TheStart.RunUntil(() => SceneBase.GetNowScene() is MenuScene));
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Game.Tests
     {
         const int StartDashGift = 1003, StaminaCandy = 101;
 
-        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+        static SceneBase Scene { get { return TheStart.Scene; } }
 
         static T Dialog<T>() where T : DialogBase
         {

@@ -20,7 +20,7 @@ namespace Game.Tests
     [Collection("PlayerLoop")]
     public class SystemJobsTests
     {
-        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+        static SceneBase Scene { get { return TheStart.Scene; } }
 
         static T Active<T>() where T : Component
         {

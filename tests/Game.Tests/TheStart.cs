@@ -32,6 +32,19 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The game's current scene; null while none is alive (a scene left from an earlier start compares equal
+        /// to null, as a destroyed object does in Unity).
+        /// </summary>
+        public static SceneBase Scene
+        {
+            get
+            {
+                SceneBase scene = SceneBase.GetNowScene();
+                return scene != null ? scene : null;
+            }
+        }
+
+        /// <summary>
         /// A new phone (or the one given) from the start to the title's buttons; a new account there is one the
         /// server makes past every tutorial step, so the tutorial has nothing to replay.
         /// </summary>
@@ -43,14 +56,13 @@ namespace Game.Tests
             try
             {
                 // The first start in the test process also waits for the server's first (cold) replies.
-                Assert.True(RunUntil(() => SceneBase.GetNowScene() is TitleScene
-                    && SceneBase.GetNowScene().transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
+                Assert.True(RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
             }
             finally
             {
                 Server.Game.NewPlayerTutorialState = tutorialState;
             }
-            return (TitleScene)SceneBase.GetNowScene();
+            return (TitleScene)Scene;
         }
 
         /// <summary>Runs frames until the condition holds; false when it does not within the limit.</summary>

@@ -21,7 +21,7 @@ namespace Game.Tests
         /// </summary>
         const int TutorialDone = 1000000;
 
-        static SceneBase Scene { get { return SceneBase.GetNowScene(); } }
+        static SceneBase Scene { get { return TheStart.Scene; } }
 
         static MasterDataManager Master { get { return PlayerData.Instance.GetMasterDataManager(); } }
 
