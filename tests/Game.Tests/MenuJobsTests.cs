@@ -84,7 +84,7 @@ namespace Game.Tests
                 TheStart.Boot(NewPhone());
                 PlayerHost.ServerSettings.PointAt(server.BaseUrl);
 
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_LoadProgressBar").gameObject.activeSelf, 20000));
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_LoadProgressBar").gameObject.activeSelf));
                 TitleScene title = (TitleScene)Scene;
                 Slider bar = title.transform.Find("m_LoadProgressBar").GetComponent<Slider>();
                 float shown = 0f;
@@ -94,7 +94,7 @@ namespace Game.Tests
                     shown = Math.Max(shown, bar.value);
                     captioned |= title.transform.Find("m_LoadABText0").gameObject.activeSelf;
                     return title.transform.Find("m_GoToMenuButton").gameObject.activeSelf;
-                }, 20000));
+                }));
 
                 // gameInit's rv was saved; the bar ran full and the download caption showed.
                 Assert.Contains("\"resourceVersion\":" + server.Game.ResourceVersion, PlayerPrefs.GetString(PlayerData.USERVERSIONDATA_KEY));

@@ -35,7 +35,7 @@ namespace Game.Tests
             return root.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
         }
 
-        static void Frames(int n) { TheStart.RunUntil(() => false, n); }
+        static void Frames(int n) { TheStart.Frames(n); }
 
         /// <summary>The server's state of the player on this phone.</summary>
         static GameServer.PlayerState Me
@@ -59,7 +59,7 @@ namespace Game.Tests
             Server.NewPlayerTutorialState = TutorialDone;
             try
             {
-                Assert.True(TheStart.RunUntil(() => TheStart.Scene is TitleScene && TheStart.Scene.gameObject.activeInHierarchy, 3000));
+                Assert.True(TheStart.RunUntil(() => TheStart.Scene is TitleScene && TheStart.Scene.gameObject.activeInHierarchy));
                 Frames(300);
             }
             finally
@@ -67,14 +67,14 @@ namespace Game.Tests
                 Server.NewPlayerTutorialState = tutorialState;
             }
             ((TitleScene)TheStart.Scene).GoToMenu();
-            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene && TheStart.Scene.gameObject.activeInHierarchy, 3000));
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene && TheStart.Scene.gameObject.activeInHierarchy));
             Frames(100);
             if (beforeEnter != null) beforeEnter();
             ((MenuScene)TheStart.Scene).OnQuestClick();
-            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null, 600));
+            Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null));
             Frames(30);
             Active<QuestTopDialog>().OnPvPClick();
-            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null, 1500));
+            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null));
             errors.RemoveAll(e => e.Contains("ListViewSystem.get_IntervalX")); // the menu's news list, not PvP
             Frames(5);
             return Active<PvPScene>();
@@ -136,7 +136,7 @@ namespace Game.Tests
             Active<PvPInformationDialog>().OnHideClick();
             Frames(60);
             scene.OnClickAdmission();
-            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
+            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null));
             Frames(5);
             PvPPrepareDialog prepare = Active<PvPPrepareDialog>();
             Assert.Equal("Bronze League", TextOf(prepare, "LeagueName"));
@@ -146,7 +146,7 @@ namespace Game.Tests
 
             // The battle in PvP mode: both summoners are magic circles and summon by themselves;
             // the opponent's side is what pvpStart sent.
-            Assert.True(TheStart.RunUntil(() => TheStart.Scene is BattleStageScene && ((BattleStageScene)TheStart.Scene).BattleStageSceneStatus != BattleStageSceneStatus.None, 1500));
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is BattleStageScene && ((BattleStageScene)TheStart.Scene).BattleStageSceneStatus != BattleStageSceneStatus.None));
             BattleStageScene battle = (BattleStageScene)TheStart.Scene;
             Assert.True(battle.IsPvPMode);
             Assert.Equal(BattleStageSceneMissionType.MissionReadyBattle, battle.BattleStageSceneMissionType);
@@ -154,9 +154,9 @@ namespace Game.Tests
             Assert.Equal(3, battle.PlayerSpawnUnitContainerArray.Length);
             Assert.Equal(4, Me.PvpStamina);
             Assert.Equal(opponent.Uuid, Me.Battle.OpponentUuid);
-            Assert.True(TheStart.RunUntil(() => BattleUnit.EnemyBattleUnitList.Any(u => u.UnitStatus.UnitClassType == UnitClassType.SummonBeast), 1500));
+            Assert.True(TheStart.RunUntil(() => BattleUnit.EnemyBattleUnitList.Any(u => u.UnitStatus.UnitClassType == UnitClassType.SummonBeast)));
 
-            Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null, 6000));
+            Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null));
             Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
             Frames(1);
             PvP_ResultUI result = Active<PvP_ResultUI>();
@@ -165,13 +165,13 @@ namespace Game.Tests
             Assert.Equal("10 Champion points", TextOf(result, "m_GetChampionPointText"));
 
             // pvpResult goes once the result UI has gone; then the way back to PvPScene.
-            Assert.True(TheStart.RunUntil(() => Me.Battle == null, 1000));
+            Assert.True(TheStart.RunUntil(() => Me.Battle == null));
             Assert.Equal(90, Me.PvpScore);
             Assert.Equal(10, Me.Money["champion_point"]);
             // The result screen offers the way back to the map, which for PvP is PvPScene.
-            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null && Active<BattleStageResultBehaviour>().transform.Find("m_BackMapButton").gameObject.activeSelf, 1500));
+            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null && Active<BattleStageResultBehaviour>().transform.Find("m_BackMapButton").gameObject.activeSelf));
             battle.GoToMap();
-            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null, 1500));
+            Assert.True(TheStart.RunUntil(() => Active<PvPScene>() != null && Active<PvPUserNode>() != null));
             Frames(5);
             scene = Active<PvPScene>();
             Assert.Equal("4/5", TextOf(scene, "Stamina"));
@@ -226,7 +226,7 @@ namespace Game.Tests
             Assert.Equal("0/5", TextOf(scene, "Stamina"));
 
             scene.OnClickAdmission();
-            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null, 300));
+            Assert.True(TheStart.RunUntil(() => Active<PvPPrepareDialog>() != null));
             Frames(10);
             Active<PvPPrepareDialog>().OnStartBattleStageClick("BattleStageScene");
             Frames(100);

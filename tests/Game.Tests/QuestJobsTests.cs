@@ -34,7 +34,7 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
-        static void Frames(int n) { TheStart.RunUntil(() => false, n); }
+        static void Frames(int n) { TheStart.Frames(n); }
 
         static string TextOf(Component root, string path)
         {
@@ -64,7 +64,7 @@ namespace Game.Tests
             Server.NewPlayerTutorialState = TutorialDone;
             try
             {
-                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 20000));
+                Assert.True(TheStart.RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
             }
             finally
             {
@@ -74,6 +74,8 @@ namespace Game.Tests
             ((TitleScene)Scene).GoToMenu();
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy));
             Frames(30);
+            // The menu's own request (menuEnter) brings the player block that setup changed.
+            Assert.True(TheStart.RunUntil(() => ApiConnector.Instance.GetRequestCount() == 0));
             return (MenuScene)Scene;
         }
 
@@ -119,14 +121,14 @@ namespace Game.Tests
         /// <summary>The result screen, skipped through as a player taps it, until its way-back buttons show.</summary>
         static BattleStageResultBehaviour FinishResult(string button)
         {
-            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null, 12000));
+            Assert.True(TheStart.RunUntil(() => Active<BattleStageResultBehaviour>() != null));
             BattleStageResultBehaviour result = Active<BattleStageResultBehaviour>();
             int frame = 0;
             Assert.True(TheStart.RunUntil(() =>
             {
                 if (++frame % 20 == 0) result.ResultSkip();
                 return result.transform.Find(button).gameObject.activeSelf;
-            }, 6000));
+            }));
             return result;
         }
 
@@ -148,13 +150,13 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Active<SummonSettingDialog>() != null && Active<SummonSettingDialog>().IsReady()));
             Press(Active<SummonSettingDialog>(), "m_PlatoonListView/PlatoonUnitPos0/UnitIcon/LevelUpMixIcon/Button");
             Active<SummonSettingDialog>().OnCompletionClick();
-            Assert.True(TheStart.RunUntil(() => Me.PlatoonSummons[0].Count == 2, 600));
+            Assert.True(TheStart.RunUntil(() => Me.PlatoonSummons[0].Count == 2));
             Assert.Equal(party.Skip(1), Me.PlatoonSummons[0]);
             prepare.OnVehicleSettingClick();
             Assert.True(TheStart.RunUntil(() => Active<VehicleSettingDialog>() != null && Active<VehicleSettingDialog>().IsReady()));
             Press(Active<VehicleSettingDialog>().GetComponentsInChildren<HeroUnitIcon>()[1], "VehiclePanel(Clone)/Button");
             Active<VehicleSettingDialog>().OnCompletionClick();
-            Assert.True(TheStart.RunUntil(() => Me.PlatoonVehicle[0] == 1102, 600));
+            Assert.True(TheStart.RunUntil(() => Me.PlatoonVehicle[0] == 1102));
 
             int gold = Me.Money["gold"];
             BattleStageScene battle = StartBattle(prepare);
@@ -162,7 +164,7 @@ namespace Game.Tests
             Assert.Equal("Vehicle01", battle.PlayerSummonerUnit.GetComponent<UnitInformation>().UnitName);
             Assert.Equal("MagicCircle00(Clone)", battle.EnemySummonerUnit.name);
             SummonAndAuto();
-            Assert.True(TheStart.RunUntil(() => BattleStageJudgmentBehaviour.Instance.ResultState != BattleStageResultState.None, 12000));
+            Assert.True(TheStart.RunUntil(() => BattleStageJudgmentBehaviour.Instance.ResultState != BattleStageResultState.None));
             Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
 
             FinishResult("m_NextStageButton");
@@ -194,7 +196,7 @@ namespace Game.Tests
             });
             OpenQuest(menu, top => top.OnNormalQuestClick());
             BattleStageScene battle = StartBattle(PrepareStage(2, 5));
-            Assert.True(TheStart.RunUntil(() => Active<ContinueDialog>() != null, 8000));
+            Assert.True(TheStart.RunUntil(() => Active<ContinueDialog>() != null));
             Assert.Equal(BattleStageResultState.SummonerHpEmpty, BattleStageJudgmentBehaviour.Instance.ResultState);
             Frames(20);
             return battle;
@@ -225,7 +227,7 @@ namespace Game.Tests
             Active<ContinueDialog>().Giveup();
             Assert.True(TheStart.RunUntil(() => battle.IsSelectStatus(BattleStageSceneStatus.GameOver)));
             FinishResult("m_BackMapButton");
-            Assert.True(TheStart.RunUntil(() => Me.Battle == null, 600));
+            Assert.True(TheStart.RunUntil(() => Me.Battle == null));
             Assert.Equal(gem, Me.Money["gem"]);
             Assert.DoesNotContain(5, Me.Stage(1)[2]);
             Assert.Contains(5, Me.Stage(1)[1]);

@@ -143,7 +143,7 @@ namespace Game.Tests
                 ApiConnector.apiBaseURL = "http://127.0.0.1:1/";
                 BuyGemPack();
                 Assert.True(TheStart.RunUntil(() => bought != null));
-                TheStart.RunUntil(() => false, 30);
+                TheStart.Frames(30);
             }
             finally
             {

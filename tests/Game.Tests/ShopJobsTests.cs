@@ -33,7 +33,7 @@ namespace Game.Tests
         static MenuScene BootToMenu()
         {
             TheStart.BootToTitle().GoToMenu();
-            Assert.True(TheStart.RunUntil(() => Active<NewsDialog>() != null, 20000));
+            Assert.True(TheStart.RunUntil(() => Active<NewsDialog>() != null));
             return Active<MenuScene>();
         }
 
@@ -44,7 +44,7 @@ namespace Game.Tests
 
         static ShopDialog ReadyShop()
         {
-            Assert.True(TheStart.RunUntil(() => Active<ShopDialog>() != null && Active<ShopDialog>().IsReady(), 600));
+            Assert.True(TheStart.RunUntil(() => Active<ShopDialog>() != null && Active<ShopDialog>().IsReady()));
             return Active<ShopDialog>();
         }
 
@@ -58,16 +58,16 @@ namespace Game.Tests
         {
             panel.OnClickEvent();
             PurchaseConfirmDialog confirm = Active<PurchaseConfirmDialog>();
-            TheStart.RunUntil(() => confirm.IsReady(), 60);
+            TheStart.RunUntil(() => confirm.IsReady());
             confirm.OnClickBuy();
         }
 
         static void BuyAndClose(ShopItemPanel panel)
         {
             Buy(panel);
-            Assert.True(TheStart.RunUntil(() => Active<PurchaseCompletionDialog>() != null, 600));
+            Assert.True(TheStart.RunUntil(() => Active<PurchaseCompletionDialog>() != null));
             Active<PurchaseCompletionDialog>().OnClickBack();
-            TheStart.RunUntil(() => Active<PurchaseCompletionDialog>() == null, 60);
+            TheStart.RunUntil(() => Active<PurchaseCompletionDialog>() == null);
         }
 
         [Fact]
@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.Equal("Not enough Gold.", TextOf(warning, "message"));
             Assert.Equal(1, ServerPlayer().Counters["shop"]);
             warning.OnClickOk();
-            TheStart.RunUntil(() => Active<WarningDialog>() == null, 60);
+            TheStart.RunUntil(() => Active<WarningDialog>() == null);
 
             // The gem shop's first item: Stamina candy for 10 gems.
             shop.OnClickTab((int)ShopType.Gem);
@@ -105,7 +105,7 @@ namespace Game.Tests
             Assert.Equal(1, items.GetItemCount(101));
 
             shop.OnClickClose();
-            TheStart.RunUntil(() => Active<ShopDialog>() == null, 60);
+            TheStart.RunUntil(() => Active<ShopDialog>() == null);
             Assert.Equal((gold - 300).ToString(), TextOf(menu, "m_HaveCoinText"));
             Assert.Equal((gems - 10).ToString(), TextOf(menu, "m_HaveGemText"));
         }
@@ -132,10 +132,10 @@ namespace Game.Tests
             Func<GachaGetResultDialog> summon = () =>
             {
                 GachaGetEffectDialog effect = null;
-                Assert.True(TheStart.RunUntil(() => (effect = Active<GachaGetEffectDialog>()) != null, 600));
+                Assert.True(TheStart.RunUntil(() => (effect = Active<GachaGetEffectDialog>()) != null));
                 effect.OnGachaOpenClick();
                 GachaGetResultDialog result = null;
-                Assert.True(TheStart.RunUntil(() => (result = Active<GachaGetResultDialog>()) != null && result.IsReady(), 600));
+                Assert.True(TheStart.RunUntil(() => (result = Active<GachaGetResultDialog>()) != null && result.IsReady()));
                 return result;
             };
             Action<int, GachaGetResultDialog> drew = (gachaId, result) =>
@@ -163,7 +163,7 @@ namespace Game.Tests
                     Active<WarningDialog>().OnClickOk();
                 }
                 result.OnBackClick();
-                TheStart.RunUntil(() => Active<GachaGetResultDialog>() == null, 60);
+                TheStart.RunUntil(() => Active<GachaGetResultDialog>() == null);
             }
 
             Assert.Equal(units + 4, player.Summons.Count);
@@ -190,14 +190,14 @@ namespace Game.Tests
             Assert.Equal(new[] { "×100", "×550", "×1", "×1" }, Panels(shop).Select(p => TextOf(p, "amount")));
 
             Buy(Panels(shop)[0]);
-            Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null, 600));
+            Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null));
             Assert.Equal("The purchase failed.", TextOf(Active<WarningDialog>(), "message"));
             Assert.Null(Active<PurchaseCompletionDialog>());
             Assert.Equal(gems, PlayerData.Instance.GetPlayer().GetHaveGem());
             Assert.Empty(ServerPlayer().Orders);
 
             Active<WarningDialog>().OnClickOk();
-            Assert.True(TheStart.RunUntil(() => Active<PurchaseConfirmDialog>() == null, 60));
+            Assert.True(TheStart.RunUntil(() => Active<PurchaseConfirmDialog>() == null));
         }
 
         [Fact]
@@ -219,7 +219,7 @@ namespace Game.Tests
             try
             {
                 Buy(pass);
-                TheStart.RunUntil(() => false, 30);
+                TheStart.Frames(30);
             }
             finally
             {

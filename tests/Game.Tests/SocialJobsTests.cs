@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             TheStart.BootToTitle().GoToMenu();
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy
-                && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0, 30000));
+                && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0));
             Dialog<NewsDialog>().OnClickBack();
             Assert.True(TheStart.RunUntil(() => Dialog<LoginBonusDialog>() != null && Dialog<WarningDialog>() != null));
             Dialog<WarningDialog>().OnClickOk();
@@ -171,7 +171,7 @@ namespace Game.Tests
 
             // A mission not reached yet shows its progress; pressing that does nothing.
             Press(rows()[2], "NoReceive/Button");
-            TheStart.RunUntil(() => false, 30);
+            TheStart.Frames(30);
             Assert.Null(Dialog<WarningDialog>());
 
             int candy = ServerPlayer().Item(StaminaCandy);

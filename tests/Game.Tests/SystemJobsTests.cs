@@ -27,7 +27,7 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
-        static void Frames(int n) { TheStart.RunUntil(() => false, n); }
+        static void Frames(int n) { TheStart.Frames(n); }
 
         static string NewPhone()
         {
@@ -107,7 +107,7 @@ namespace Game.Tests
                 try
                 {
                     // BootScene's gameInit: tried, and tried again twice after 10 s each, before the dialog.
-                    Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null, 8000));
+                    Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null));
                     Assert.Equal(3, silent.Attempts);
                     Assert.True(Scene is BootScene);
                     WarningDialog dialog = Active<WarningDialog>();
@@ -118,7 +118,7 @@ namespace Game.Tests
                     Assert.True(TheStart.RunUntil(() => SceneManager.Instance != null && SceneManager.Instance != before && Scene is BootScene));
                     Assert.Null(Active<WarningDialog>());
                     // The rebuilt start asks again.
-                    Assert.True(TheStart.RunUntil(() => silent.Attempts == 4, 2000));
+                    Assert.True(TheStart.RunUntil(() => silent.Attempts == 4));
                 }
                 finally
                 {
@@ -136,11 +136,11 @@ namespace Game.Tests
             PlayerHost.ServerSettings.PointAt(silent.Url);
             try
             {
-                Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null, 8000));
+                Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null));
                 // A harmless mistake: Retry while the server is still down goes through the three tries again.
                 Active<WarningDialog>().OnClickOk();
                 Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() == null));
-                Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null, 8000));
+                Assert.True(TheStart.RunUntil(() => Active<WarningDialog>() != null));
                 Assert.Equal(6, silent.Attempts);
 
                 // The server answers again at the same address; Retry sends gameInit once more and the boot goes on.
@@ -345,7 +345,7 @@ namespace Game.Tests
 
                 // Outside a battle the screen shake moves the editor's canvases.
                 Assert.True(ScreenShakeManager.Instance.RequestShake(ScreenShakeDirectionType.Horizontal, ScreenShakeStrengthType.Large, 1f));
-                Assert.True(TheStart.RunUntil(() => editor.ParentCanvas.transform.localPosition.x != 0f, 60));
+                Assert.True(TheStart.RunUntil(() => editor.ParentCanvas.transform.localPosition.x != 0f));
             });
         }
 

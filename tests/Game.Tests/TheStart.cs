@@ -55,8 +55,7 @@ namespace Game.Tests
             Server.Game.NewPlayerTutorialState = 100000;
             try
             {
-                // The first start in the test process also waits for the server's first (cold) replies.
-                Assert.True(RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf, 30000));
+                Assert.True(RunUntil(() => Scene is TitleScene && Scene.transform.Find("m_GoToMenuButton").gameObject.activeSelf));
             }
             finally
             {
@@ -65,10 +64,17 @@ namespace Game.Tests
             return (TitleScene)Scene;
         }
 
-        /// <summary>Runs frames until the condition holds; false when it does not within the limit.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+        /// <summary>How long a wait for a reply, a download or a scene may take, in real time.</summary>
+        public static readonly TimeSpan WaitLimit = TimeSpan.FromSeconds(60);
+
+        /// <summary>
+        /// Runs frames until the condition holds; false when it does not within WaitLimit of real time (the
+        /// replies and downloads arrive on the network's threads in real time, however fast the frames run).
+        /// </summary>
+        public static bool RunUntil(Func<bool> condition)
         {
-            for (int i = 0; i < maxFrames; i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; clock.Elapsed < WaitLimit; i++)
             {
                 if (condition())
                 {
@@ -82,6 +88,15 @@ namespace Game.Tests
                 }
             }
             return condition();
+        }
+
+        /// <summary>Runs the given number of frames (game time: 60 a second).</summary>
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                PlayerLoop.RunFrame();
+            }
         }
     }
 }

@@ -86,7 +86,7 @@ namespace Game.Tests
             // A summon while the text asks for a touch is refused: the battle stands paused.
             UnitFactoryController summons = Active<UnitFactoryController>();
             summons.SummonsButton(0);
-            TheStart.RunUntil(() => false, 30);
+            TheStart.Frames(30);
             Assert.Empty(battle.PlayerSummonerUnit.SummonedBattleUnitList);
             Assert.Equal(Text("DESCRIPTION_TUTORIAL02"), Message());
             Read("DESCRIPTION_TUTORIAL02");
@@ -104,7 +104,7 @@ namespace Game.Tests
             {
                 if (frame++ % 60 == 0) for (int i = 0; i < 3; i++) summons.SummonsButton(i);
                 return battle.IsSelectStatus(BattleStageSceneStatus.Clear);
-            }, 6000));
+            }));
             Read("DESCRIPTION_TUTORIAL05");
 
             // The menu: the quest button is highlighted over the black screen, then the quest dialog's buttons.
@@ -164,7 +164,7 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Active<LevelUpMixDialog>() == null));
             top.OnLevelupClick();
             Assert.True(TheStart.RunUntil(() => Active<LevelUpMixDialog>() != null && Active<LevelUpMixDialog>().IsReady()));
-            TheStart.RunUntil(() => false, 30);
+            TheStart.Frames(30);
             Assert.Null(Active<TutorialMixDialog>());
         }
     }

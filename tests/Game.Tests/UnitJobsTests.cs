@@ -198,7 +198,7 @@ namespace Game.Tests
             LevelUpMixDialog mix = Opened<LevelUpMixDialog>();
             UnitContainer dragon = Owned(104, 4);
             IconOf(mix, dragon).GetComponentInChildren<LongPressButton>().OnPointerDown(null);
-            Assert.True(TheStart.RunUntil(() => Dialog<SummonDetailsDialog>() != null, 100000));
+            Assert.True(TheStart.RunUntil(() => Dialog<SummonDetailsDialog>() != null));
             details = Opened<SummonDetailsDialog>();
             UnitParametersRecord record = Record(dragon, 4, 30);
             Assert.Equal(Name(104), TextOf(details, "m_NameText"));
