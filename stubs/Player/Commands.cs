@@ -92,11 +92,13 @@ namespace PlayerHost
             Input.FeedMouse(-1, false, false, at);
         }
 
+        /// <summary>`press NAME[#N]`: the first (Nth) active, interactable button whose object is named NAME.</summary>
         static void Press(string name)
         {
+            int nth = Nth(ref name);
             Button button = ActiveObjects().Where(go => go.name == name)
                 .SelectMany(go => go.GetComponents<Component>()).OfType<Button>()
-                .FirstOrDefault(b => b.enabled && b.interactable);
+                .Where(b => b.enabled && b.interactable).Skip(nth - 1).FirstOrDefault();
             if (button == null) Console.WriteLine("press: no active button " + name);
             else button.onClick.Invoke();
         }
@@ -108,10 +110,7 @@ namespace PlayerHost
             if (dot <= 0) { Console.WriteLine("call: give TYPE.METHOD [ARG...]"); return; }
             string typeName = args[0].Substring(0, dot), methodName = args[0].Substring(dot + 1);
             string[] values = args.Skip(1).ToArray();
-            // TYPE#N: the Nth of them on the screen (1 the first), as a person taps one panel of a list.
-            int hash = typeName.IndexOf('#'), nth;
-            if (hash <= 0 || !int.TryParse(typeName.Substring(hash + 1), out nth)) nth = 1;
-            else typeName = typeName.Substring(0, hash);
+            int nth = Nth(ref typeName);
 
             Component target = ActiveObjects().SelectMany(go => go.GetComponents<Component>())
                 .Where(c => c != null && c.GetType().Name == typeName && (!(c is Behaviour) || ((Behaviour)c).enabled)).Skip(nth - 1).FirstOrDefault();
@@ -150,6 +149,15 @@ namespace PlayerHost
                 return;
             }
             Console.WriteLine("call: " + problem);
+        }
+
+        /// <summary>NAME#N: the Nth of them on the screen (1 the first), as a person taps one panel of a list; NAME alone is the first.</summary>
+        static int Nth(ref string name)
+        {
+            int hash = name.IndexOf('#'), nth;
+            if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth)) return 1;
+            name = name.Substring(0, hash);
+            return nth;
         }
 
         /// <summary>The active objects as a tree: name, component types, and the text of each active Text.</summary>
