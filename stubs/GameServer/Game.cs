@@ -1,4 +1,4 @@
-// Stand-in for the game's server (not the game's code): the players kept in memory by uuid, the rules read
+// Stand-in for the game's server (not the game's code): the players kept by uuid (State.cs), the rules read
 // from the master data, and the blocks every reply carries. The API handlers are in Handlers.cs.
 using System;
 using System.Collections.Generic;
@@ -31,9 +31,8 @@ namespace GameServer
         const int MaxLevel = 100, LimitBreakMaxLevel = 150, MaxRarity = 6, PowerUpMaxLevel = 60, PresentDays = 30;
 
         readonly MasterData master;
-        readonly Dictionary<string, PlayerState> players = new Dictionary<string, PlayerState>();
+        readonly Dictionary<string, PlayerState> players;
         readonly Random random = new Random();
-        uint nextUserId = 1;
 
         /// <summary>The asset-bundle manifest: one offered bundle a line, "name hash".</summary>
         public readonly IList<string> Manifest;
@@ -43,10 +42,14 @@ namespace GameServer
         public int NewPlayerTutorialState;
         /// <summary>The server's clock (replaceable, e.g. to let a test pass a day).</summary>
         public Func<DateTime> Clock = () => DateTime.Now;
+        /// <summary>What the server keeps between its starts: `players` are its Players.</summary>
+        public readonly State State;
 
-        public Game(MasterData master, IList<string> manifest)
+        public Game(MasterData master, IList<string> manifest, State state)
         {
             this.master = master;
+            State = state;
+            players = state.Players;
             Manifest = manifest;
             ResourceVersion = (int)(MasterData.Hash(string.Join("\n", manifest)) % 999999) + 1;
         }
@@ -92,7 +95,7 @@ namespace GameServer
         {
             var p = new PlayerState
             {
-                Uuid = uuid ?? "", UserId = nextUserId++, Created = now, StaminaTime = now, PvpStaminaTime = now,
+                Uuid = uuid ?? "", UserId = State.NextUserId++, Created = now, StaminaTime = now, PvpStaminaTime = now,
                 Stamina = StartStamina, StaminaMax = StartStamina, PvpStamina = StartPvpStamina, PvpStaminaMax = StartPvpStamina,
                 SummonLimit = StartSummonLimit, TState = NewPlayerTutorialState, LastSeen = now,
             };

@@ -18,12 +18,10 @@ namespace GameServer
         /// <summary>The key the client holds before any reply gave it one (ApiConnector.EncryptionKey).</summary>
         public const string InitialKey = "YOUR_INITIAL_ENCRYPTION_KEY";
 
-        sealed class Session { public string Key = InitialKey, PreviousKey, Id = ""; }
-
         readonly HttpListener listener;
         readonly Thread thread;
-        readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
-        readonly string bundleDir;
+        readonly Dictionary<string, Session> sessions;
+        readonly string bundleDir, statePath;
 
         public readonly Game Game;
         public int Port { get; private set; }
@@ -38,18 +36,20 @@ namespace GameServer
 
         /// <summary>
         /// Starts serving on 127.0.0.1:port (0: a free port). The master data and the offered bundles are read
-        /// beside this assembly unless other paths are given.
+        /// beside this assembly unless other paths are given. With a state file, the players and sessions are
+        /// read from it and written to it after each call.
         /// </summary>
-        public static Server Start(int port = 0, string masterDataPath = null, string bundleDir = null)
+        public static Server Start(int port = 0, string masterDataPath = null, string bundleDir = null, string statePath = null)
         {
             string here = Path.GetDirectoryName(typeof(Server).Assembly.Location);
             return new Server(port, MasterData.Load(masterDataPath ?? Path.Combine(here, "MasterData.json")),
-                bundleDir ?? Path.Combine(here, "AssetBundles"));
+                bundleDir ?? Path.Combine(here, "AssetBundles"), statePath);
         }
 
-        Server(int port, MasterData master, string bundleDir)
+        Server(int port, MasterData master, string bundleDir, string statePath)
         {
             this.bundleDir = bundleDir;
+            this.statePath = statePath;
             for (int attempt = 0; ; attempt++)
             {
                 Port = port != 0 ? port : FreePort();
@@ -58,7 +58,8 @@ namespace GameServer
                 try { listener.Start(); break; }
                 catch (HttpListenerException) { listener.Close(); if (port != 0 || attempt >= 5) throw; }
             }
-            Game = new Game(master, Bundles().Select(b => b[0] + " " + b[1]).ToList());
+            Game = new Game(master, Bundles().Select(b => b[0] + " " + b[1]).ToList(), State.Load(statePath));
+            sessions = Game.State.Sessions;
             thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
             thread.Start();
         }
@@ -164,6 +165,7 @@ namespace GameServer
                 if (apiName == "gameInit" || session.Id == "") session.Id = NewToken(24);
                 session.PreviousKey = usedKey;
                 session.Key = NewToken(32);
+                Game.State.Save(statePath);
                 var inner = new Dictionary<string, object>
                 {
                     { "message", "" }, { "session_id", session.Id }, { "encryption_key", session.Key }, { "result", result },

@@ -34,7 +34,7 @@ namespace PlayerHost
             // Application.dataPath is the output folder, where Game's Resources/ and StreamingAssets/ are copied.
             PlayerLoop.Initialize(AppContext.BaseDirectory, data);
 
-            if (server == null) server = StartServerStandIn(tutorialDone);
+            if (server == null) server = StartServerStandIn(data, tutorialDone).BaseUrl;
             if (server != null) ServerSettings.PointAt(server);
 
             // Boot.Reboot's Application.LoadLevel("Main") builds the scene again through this registration.
@@ -48,17 +48,18 @@ namespace PlayerHost
         }
 
         /// <summary>
-        /// The in-process game-server stand-in (stubs/GameServer) on a free loopback port; its base URL. With
+        /// The in-process game-server stand-in (stubs/GameServer) on a free loopback port, keeping its players in
+        /// the phone's data folder (GameServer.json), so the phone's next start finds its account. With
         /// --tutorial-done its new players are past the tutorial's last step: a t_state in the ten-thousands after
         /// TutorialEventMaster's highest (TutorialManager finds a step by the ten-thousands of t_state).
         /// </summary>
-        static string StartServerStandIn(bool tutorialDone)
+        public static GameServer.Server StartServerStandIn(string data, bool tutorialDone)
         {
-            GameServer.Server started = GameServer.Server.Start();
+            GameServer.Server started = GameServer.Server.Start(statePath: Path.Combine(data, "GameServer.json"));
             if (tutorialDone)
                 started.Game.NewPlayerTutorialState = GameServer.MasterData.Load(Path.Combine(AppContext.BaseDirectory, "MasterData.json"))
                     .Rows("TutorialEventMaster").Max(r => GameServer.MasterData.I(r, "t_state")) / 10000 * 10000 + 10000;
-            return started.BaseUrl;
+            return started;
         }
     }
 }
