@@ -486,11 +486,12 @@ public class BattleEffectDriver
 
         // 自ユニットからターゲットを探すの関数を取得しておく
         var getInvolveUnits = BattleEffectFindUnits.GetInvolveUnitsMethod(findFromBattleUnitList);
-        // Without a BattleUnit creator, the control coroutine ends here. It never clears
-        // runningEffectControlCoroutine and never calls DestroyRequest.
+        // Without a BattleUnit creator, the control coroutine ends here and never calls
+        // DestroyRequest: the effect ends at its play time.
         if (false == findFromBattleUnitList)
         {
             // unitListを完走しない
+            runningEffectControlCoroutine = false;
             yield break;
         }
 

@@ -84,6 +84,7 @@ public class BattleEffectEditor : SingletonMonoBehaviour<BattleEffectEditor> {
             mockUnitObject.transform.SetParent(parentCanvas.transform, false);
             generatedUnit = mockUnitObject;
             unitBaseComponent = unitBase;
+            unitBase.SetUnitStatus(nowMockUnitData.UnitStatus);
             break;
         }
 

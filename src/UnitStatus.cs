@@ -89,11 +89,13 @@ public class UnitStatus
     #endregion
 
     #region master data
-    /// <summary>
-    /// Not serialized, so these skill IDs are lost whenever Unity serializes this object.
-    /// </summary>
+    [SerializeField]
     private int m_ActiveSkillID1;
+    [SerializeField]
     private int m_ActiveSkillID2;
+    /// <summary>
+    /// Not serialized, so this skill ID is lost whenever Unity serializes this object.
+    /// </summary>
     private int m_PassiveSkillID;
 
     [SerializeField]

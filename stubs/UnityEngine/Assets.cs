@@ -271,7 +271,8 @@ namespace UnityEngine
         /// an object field, or the view of a [Serializable] field's object (also one its class makes)}, "children": {name: view of a child
         /// object, which may have no component}, "components": {class name: view of a further component on the
         /// same object}, "active": false for an object saved inactive, "position": [x, y, z] its local position}; an object field set to "@path" holds the
-        /// object at that path below the prefab's root ("@" the root) instead of a child of its own. Undefined when there is none.
+        /// object at that path below the prefab's root ("@" the root) instead of a child of its own; a ScriptableObject field set to a
+        /// path holds that asset of Resources (e.g. "ScriptableObject/Effects/X"). Undefined when there is none.
         /// A view whose "component" is a ScriptableObject class (e.g. ScriptableObject/Effects/X.prefab naming
         /// BattleEffectParameters) makes that asset, its fields set as "fields" says.
         /// Resources/Templates/&lt;class&gt;.prefab is the view of every template object made for that class or a
@@ -371,6 +372,11 @@ namespace UnityEngine
                         if (setting.ValueKind == JsonValueKind.String && setting.GetString().StartsWith("@") && IsObjectType(ft))
                         {
                             s_links.Add(Tuple.Create(c, f, setting.GetString().Substring(1)));
+                            continue;
+                        }
+                        if (setting.ValueKind == JsonValueKind.String && typeof(ScriptableObject).IsAssignableFrom(ft))
+                        {
+                            f.SetValue(c, Resources.Load(setting.GetString(), ft)); // a reference to an asset
                             continue;
                         }
                         Type element = ft.IsArray ? ft.GetElementType()

@@ -338,14 +338,39 @@ namespace Game.Tests
                 Assert.NotNull(editor.GeneratedUnit);
                 Assert.Same(editor.ParentCanvas.transform, editor.GeneratedUnit.transform.parent);
                 editor.StartEffect(5);
-                editor.StartEffect(0);
-                editor.StartEffect();
+                editor.StartEffect(1);
                 Frames(1);
                 Assert.Single(editor.ParentCanvas.transform.Cast<Transform>());
 
                 // Outside a battle the screen shake moves the editor's canvases.
                 Assert.True(ScreenShakeManager.Instance.RequestShake(ScreenShakeDirectionType.Horizontal, ScreenShakeStrengthType.Large, 1f));
                 Assert.True(TheStart.RunUntil(() => editor.ParentCanvas.transform.localPosition.x != 0f));
+            });
+        }
+
+        [Fact]
+        public void TheEffectEditorPlaysItsEffectAssetAndItsSampleUnitsSkillOnTheUnitEachForItsPlayTime()
+        {
+            BootDevelopmentBuild(() =>
+            {
+                BootToTitle();
+                DebugSystem.Instance.Menu();
+                MenuButton("BattleEffectEditor").CreateDebugFrontPrefab();
+                Frames(2);
+                BattleEffectEditor editor = BattleEffectEditor.BattleEffectEditorInstance;
+                Transform canvas = editor.ParentCanvas.transform;
+                // The sample unit's skill is a record of the master data.
+                Assert.Equal("Effect_skill_11", editor.GeneratedUnit.GetComponent<UnitBase>().GetActiveSkill(0).resource_key);
+
+                // Each plays once the unit's skill animation (a second) completes, for its 0.3 s, then ends.
+                foreach (Action play in new Action[] { editor.StartEffect, () => editor.StartEffect(0) })
+                {
+                    play();
+                    Frames(70);
+                    Assert.NotNull(canvas.GetComponentInChildren<EffectBehaviour>());
+                    Frames(30);
+                    Assert.Null(canvas.GetComponentInChildren<EffectBehaviour>());
+                }
             });
         }
 
