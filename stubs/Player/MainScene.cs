@@ -22,8 +22,9 @@ namespace PlayerHost
         }
 
         // A setting `member=value` sets a field or property (any access) of the first component of the row
-        // that has it; `@path` is the object at that path (or its component of the member's type, or for a
-        // list or array a comma-separated list of such); `active=` and `tag=` apply to the object itself.
+        // that has it (`a.b`: member b of the [Serializable] object in its field a); `@path` is the object at
+        // that path (or its component of the member's type, or for a list or array a comma-separated list of
+        // such); `active=` and `tag=` apply to the object itself.
         // Every singleton has an object of its own, since RemoveInstance destroys the whole object.
         // Not here: TimeKeeper makes itself (root "/TimeKeeper", kept across loads) on first use, so a copy in
         // the scene would survive Reboot's LoadLevel next to the new one; the EventSystem and the scenes are
@@ -73,7 +74,26 @@ namespace PlayerHost
             new Row("DragonSummonerSystem",                       "DragonSummonerSystem"),
             new Row("ScreenShakeManager",                         "ScreenShakeManager"),
             new Row("UnitParametersManager",                      "UnitParametersManager"),
-            new Row("BattleStageInfoManager",                     "BattleStageInfoManager"),
+            // The passive skills' table (PassiveSkillValue), levels 1 to 4. Killers and the critical, attack and defense
+            // boosts are full multipliers (1.0 no change); critical healing heals that share of a critical's damage and
+            // hastings adds that many seconds to each skill gauge; the strikes' hit probabilities are percents (rolled 1 to
+            // 99), their durations and the poison's interval seconds, its damage scale the share of the attack a tick deals.
+            new Row("BattleStageInfoManager",                     "BattleStageInfoManager",
+                    "_PassiveSkillValue.m_KillerLv1=1.25", "_PassiveSkillValue.m_KillerLv2=1.5", "_PassiveSkillValue.m_KillerLv3=1.75", "_PassiveSkillValue.m_KillerLv4=2",
+                    "_PassiveSkillValue.m_CriticalHealingLv1=0.1", "_PassiveSkillValue.m_CriticalHealingLv2=0.2", "_PassiveSkillValue.m_CriticalHealingLv3=0.3", "_PassiveSkillValue.m_CriticalHealingLv4=0.4",
+                    "_PassiveSkillValue.m_CriticalHastingsStrikeLv1=1", "_PassiveSkillValue.m_CriticalHastingsStrikeLv2=2", "_PassiveSkillValue.m_CriticalHastingsStrikeLv3=3", "_PassiveSkillValue.m_CriticalHastingsStrikeLv4=4",
+                    "_PassiveSkillValue.m_CriticalBoostLv1=1.1", "_PassiveSkillValue.m_CriticalBoostLv2=1.2", "_PassiveSkillValue.m_CriticalBoostLv3=1.3", "_PassiveSkillValue.m_CriticalBoostLv4=1.4",
+                    "_PassiveSkillValue.m_AttackBoostLv1=1.1", "_PassiveSkillValue.m_AttackBoostLv2=1.2", "_PassiveSkillValue.m_AttackBoostLv3=1.3", "_PassiveSkillValue.m_AttackBoostLv4=1.4",
+                    "_PassiveSkillValue.m_DefenseBoostLv1=1.1", "_PassiveSkillValue.m_DefenseBoostLv2=1.2", "_PassiveSkillValue.m_DefenseBoostLv3=1.3", "_PassiveSkillValue.m_DefenseBoostLv4=1.4",
+                    "_PassiveSkillValue.m_HitProbabilityPoisonStrikeLv1=10", "_PassiveSkillValue.m_HitProbabilityPoisonStrikeLv2=20", "_PassiveSkillValue.m_HitProbabilityPoisonStrikeLv3=30", "_PassiveSkillValue.m_HitProbabilityPoisonStrikeLv4=40",
+                    "_PassiveSkillValue.m_HitProbabilityFreezeStrikeLv1=10", "_PassiveSkillValue.m_HitProbabilityFreezeStrikeLv2=20", "_PassiveSkillValue.m_HitProbabilityFreezeStrikeLv3=30", "_PassiveSkillValue.m_HitProbabilityFreezeStrikeLv4=40",
+                    "_PassiveSkillValue.m_HitProbabilityWeakStrikeLv1=10", "_PassiveSkillValue.m_HitProbabilityWeakStrikeLv2=20", "_PassiveSkillValue.m_HitProbabilityWeakStrikeLv3=30", "_PassiveSkillValue.m_HitProbabilityWeakStrikeLv4=40",
+                    "_PassiveSkillValue.m_HitProbabilityKnockbackStrikeLv1=10", "_PassiveSkillValue.m_HitProbabilityKnockbackStrikeLv2=20", "_PassiveSkillValue.m_HitProbabilityKnockbackStrikeLv3=30", "_PassiveSkillValue.m_HitProbabilityKnockbackStrikeLv4=40",
+                    "_PassiveSkillValue.m_DurationPoisonStrikeLv1=2", "_PassiveSkillValue.m_DurationPoisonStrikeLv2=3", "_PassiveSkillValue.m_DurationPoisonStrikeLv3=4", "_PassiveSkillValue.m_DurationPoisonStrikeLv4=5",
+                    "_PassiveSkillValue.m_DurationFreezeStrikeLv1=2", "_PassiveSkillValue.m_DurationFreezeStrikeLv2=3", "_PassiveSkillValue.m_DurationFreezeStrikeLv3=4", "_PassiveSkillValue.m_DurationFreezeStrikeLv4=5",
+                    "_PassiveSkillValue.m_DurationWeakStrikeLv1=2", "_PassiveSkillValue.m_DurationWeakStrikeLv2=3", "_PassiveSkillValue.m_DurationWeakStrikeLv3=4", "_PassiveSkillValue.m_DurationWeakStrikeLv4=5",
+                    "_PassiveSkillValue.m_DamageIntervalPoisonStrikeLv1=1", "_PassiveSkillValue.m_DamageIntervalPoisonStrikeLv2=1", "_PassiveSkillValue.m_DamageIntervalPoisonStrikeLv3=1", "_PassiveSkillValue.m_DamageIntervalPoisonStrikeLv4=1",
+                    "_PassiveSkillValue.m_DamageScalePoisonStrikeLv1=0.1", "_PassiveSkillValue.m_DamageScalePoisonStrikeLv2=0.2", "_PassiveSkillValue.m_DamageScalePoisonStrikeLv3=0.3", "_PassiveSkillValue.m_DamageScalePoisonStrikeLv4=0.4"),
             new Row("SystemUICanvas",                             "Canvas SystemUICanvasManager",       "systemUICanvas=@SystemUICanvas", "commonParent=@SystemUICanvas/Common", "systemDialogParent=@SystemUICanvas/SystemDialog"),
             new Row("SystemUICanvas/Common",                      ""),
             new Row("SystemUICanvas/SystemDialog",                ""),

@@ -35,12 +35,17 @@ namespace PlayerHost
             catch (TargetInvocationException e) { throw e.InnerException ?? e; }
         }
 
-        /// <summary>A setter for a field or a writable property of any access, looked up the base chain.</summary>
+        /// <summary>
+        /// A setter for a field or a writable property of any access, looked up the base chain; "a.b" is member b
+        /// of the object that field a holds (a [Serializable] class, as a scene file nests its values).
+        /// </summary>
         public static Action<object> Setter(object target, string member, out Type type)
         {
+            int dot = member.IndexOf('.');
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
-                FieldInfo f = t.GetField(member, AnyInstance);
+                FieldInfo f = t.GetField(dot < 0 ? member : member.Substring(0, dot), AnyInstance);
+                if (f != null && dot > 0) return Setter(f.GetValue(target), member.Substring(dot + 1), out type);
                 if (f != null) { type = f.FieldType; return v => f.SetValue(target, v); }
                 PropertyInfo p = t.GetProperty(member, AnyInstance);
                 if (p != null && p.GetSetMethod(true) != null) { type = p.PropertyType; return v => p.SetValue(target, v); }

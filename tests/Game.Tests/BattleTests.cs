@@ -198,6 +198,36 @@ namespace Game.Tests
             Assert.Equal(HitJudgmentType.Damage, attacker.Impact(target, ImpactType.Sword, AbnormalStateType.None, CalculationType.FixingDamage, 100000, 1f, 0f, 0f, 0f, CalculationType.None, 0f));
         }
 
+        /// <summary>A normal attack's hit, with the same rolls (critical or not) each time: the HP it takes.</summary>
+        static int NormalHit(BattleUnit attacker, BattleUnit target)
+        {
+            UnityEngine.Random.seed = 1;
+            int hp = target.UnitStatus.HP;
+            Assert.Equal(HitJudgmentType.Damage, attacker.Impact(target, ImpactType.Sword, AbnormalStateType.None, CalculationType.NormalDamage, 0, 1f, 0f, 0f, 0f, CalculationType.None, 0f));
+            return hp - target.UnitStatus.HP;
+        }
+
+        [Fact]
+        public void AnAttackBoostPassiveRaisesItsSidesHitsByTheSceneMainsValue()
+        {
+            // Advent "Roost Summit" from the start: its Beast003 (rarity 3) brings AttackBoostLv1 to the enemies' side.
+            TheStart.BootToTitle().GoToMenu();
+            Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception) errors.Add(message + "\n" + stack); });
+            Assert.True(TheStart.RunUntil(() => TheStart.Scene is MenuScene && TheStart.Scene.gameObject.activeInHierarchy));
+            QuestJobsTests.OpenQuest((MenuScene)TheStart.Scene, top => top.OnAdventClick());
+            BattleStageScene battle = QuestJobsTests.StartBattle(QuestJobsTests.PrepareStage(2, 3));
+            Func<BattleUnit> boosted = () => battle.EnemySummonerUnit.SummonedBattleUnitList.Find(u => u.UnitStatus.PassiveSkillType == PassiveSkillType.AttackBoostLv1);
+            Assert.True(TheStart.RunUntil(() => boosted() != null));
+
+            // Its hit on the player's summoner, then the same hit with no boost on its side.
+            int withBoost = NormalHit(boosted(), battle.PlayerSummonerUnit);
+            battle.GetPassiveSkillTeamOrganizedData().GetSelectPassiveSkillTypeTeamList(Friend_or_Foe.Enemy).Remove(PassiveSkillType.AttackBoostLv1);
+            int without = NormalHit(boosted(), battle.PlayerSummonerUnit);
+            Assert.True(without > 1);
+            Assert.True(withBoost > without, withBoost + " with the boost, " + without + " without");
+            Assert.Empty(errors);
+        }
+
         [Fact]
         public void ClearWhenTheStagesEnemiesAreGone()
         {

@@ -80,7 +80,7 @@ namespace Game.Tests
         }
 
         /// <summary>The quest menu's button for a quest type, as the menu's Quest button opens it.</summary>
-        static void OpenQuest(MenuScene menu, Action<QuestTopDialog> click)
+        internal static void OpenQuest(MenuScene menu, Action<QuestTopDialog> click)
         {
             menu.OnQuestClick();
             Assert.True(TheStart.RunUntil(() => Active<QuestTopDialog>() != null));
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         /// <summary>A map of the map dialog, then a stage of its list: the stage's prepare dialog.</summary>
-        static QuestPrepareDialog PrepareStage(int mapId, int stageId)
+        internal static QuestPrepareDialog PrepareStage(int mapId, int stageId)
         {
             Assert.True(TheStart.RunUntil(() => Active<SelectMapDialog>() != null && Active<SelectMapDialog>().transform.Find("m_MapSelectButtonManager/Map_" + mapId) != null));
             Press(Active<SelectMapDialog>(), "m_MapSelectButtonManager/Map_" + mapId + "/Button");
@@ -101,7 +101,7 @@ namespace Game.Tests
         }
 
         /// <summary>Start on the prepare dialog: questStart, then the battle, sped up as the player can (x4).</summary>
-        static BattleStageScene StartBattle(QuestPrepareDialog prepare)
+        internal static BattleStageScene StartBattle(QuestPrepareDialog prepare)
         {
             prepare.OnStartBattleStageClick("BattleStageScene");
             Assert.True(TheStart.RunUntil(() => Scene is BattleStageScene && Scene.gameObject.activeInHierarchy
