@@ -80,7 +80,9 @@ namespace GameServer
             p.Presents.RemoveAll(g => g.End < now);
             var r = new Dictionary<string, object>();
             p = Handle(api, p, request, body, now, r);
-            if (!r.ContainsKey("p")) r["p"] = p.Block(); // facebookGet's own `p` is its inheritance data
+            // The player block, but not with tutorial's reply: that call saves only t_state and flags (sent below),
+            // and the views it returns to keep the units they hold (facebookGet's own `p` is its inheritance data).
+            if (!r.ContainsKey("p") && api != "tutorial") r["p"] = p.Block();
             r["items"] = p.Items.ToDictionary(i => i.Key.ToString(CultureInfo.InvariantCulture), i => (object)i.Value);
             r["t_state"] = p.TState;
             r["badge"] = Badge(p, now);

@@ -101,7 +101,8 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy
                 && Dialog<NewsDialog>() != null && Dialog<NewsDialog>().GetComponentsInChildren<NewsNode>().Length > 0));
             Dialog<NewsDialog>().OnClickBack();
-            Assert.True(TheStart.RunUntil(() => Dialog<NewsDialog>() == null));
+            // The menu's menuEnter, sent when the news closes, has its reply (its player block) in before a dialog opens.
+            Assert.True(TheStart.RunUntil(() => Dialog<NewsDialog>() == null && ApiConnector.Instance.GetRequestCount() == 0));
             return (MenuScene)Scene;
         }
 
@@ -354,6 +355,35 @@ namespace Game.Tests
             Assert.True(Shown(arousal, "arousalUnitInfo/NoMaterial"));
             Assert.False(Shown(arousal, "arousalButton"));
             Assert.Equal(150, ServerPlayer().Money["gold"]);
+        }
+
+        // ---- issue 22: a mix right after its first-time explanation ----
+
+        [Fact]
+        public void AfterTheFirstTimeExplanationTheLevelUpListLeavesOutTheBaseAndALevelUpSucceeds()
+        {
+            MenuScene menu = BootToMenu(p =>
+            {
+                foreach (string k in GameServer.PlayerState.UnlockKeys) p.Unlock[k] = 1;
+                p.Flags["SummonLevelUp"] = 0L;
+            });
+            OpenUnitTop(menu).OnLevelupClick();
+            LevelUpMixDialog mix = Opened<LevelUpMixDialog>();
+            TutorialMixDialog explanation = Opened<TutorialMixDialog>();
+            explanation.OnClickBack();
+            Assert.True(TheStart.RunUntil(() => explanation == null && ApiConnector.Instance.GetRequestCount() == 0));
+            Assert.Equal(1L, ServerPlayer().Flags["SummonLevelUp"]);
+
+            // The base picked from the list is no material of its own; another one levels it up.
+            UnitContainer goblin = Listed(mix).First(u => u.ID == 101);
+            Tap(IconOf(mix, goblin));
+            Assert.DoesNotContain(Listed(mix), u => u.SerialID == goblin.SerialID);
+            Tap(IconOf(mix, Listed(mix).First(u => u.ID == 102)));
+            mix.OnLevelupClick();
+            UnitMixResultDialog result = ConfirmMix();
+            int level = 5 + Master.GetMasterCompositionTable().Find(0).levelup_level;
+            Assert.Equal(level.ToString(), TextOf(result, "m_LevelText"));
+            Assert.Equal(level, ServerPlayer().FindSummon(goblin.SerialID).Level);
         }
 
         // ---- issue 13: the hero's and the vehicles' power-ups ----
