@@ -189,6 +189,7 @@ namespace GameServer
                 else AddItem(p, d.MasterId, d.Value);
             }
             foreach (string k in new[] { "d_enemys", "d_boss", "g_treasure", "v_skill", "s_unit" }) p.Count(k, Math.Max(0, Int(b, k)));
+            if (battle.QuestType == 5) DefenseScore(p, Math.Max(0, Int(b, "atk_damage")), now);
             if (Int(b, "result_state") == 1)
             {
                 p.MoveStage(battle.QuestType, battle.StageId, 2);
@@ -203,6 +204,21 @@ namespace GameServer
             }
             p.Battle = null;
             r["overflow"] = overflow;
+        }
+
+        /// <summary>
+        /// A defensive battle scores the damage the client reports; each game day keeps its best. A threshold of
+        /// DefensiveBattleRewardMaster for the day's weekday (week 8: Saturday and Sunday, as the information
+        /// dialog lists them) pays its defense_point when the day's best first reaches it: once a game day.
+        /// </summary>
+        void DefenseScore(PlayerState p, int score, DateTime now)
+        {
+            DateTime day = PlayerState.GameDay(now);
+            int best = p.DefenseScores.GetValueOrDefault(day), week = PlayerState.GameWeek(day);
+            p.DefenseScores[day] = Math.Max(best, score);
+            p.Money["defense_point"] += master.Rows("DefensiveBattleRewardMaster")
+                .Where(x => (I(x, "week") == week || week >= 6 && I(x, "week") == 8) && I(x, "score") > best && I(x, "score") <= score)
+                .Sum(x => I(x, "defense_point"));
         }
 
         // ---- PvP: the champion tournament among the players this server knows ----
@@ -295,8 +311,6 @@ namespace GameServer
             var row = PvpRow(p.PvpLeague);
             p.PvpScore = Math.Max(0, p.PvpScore + I(row, win ? "win_point" : "lose_point"));
             p.Money["champion_point"] = Math.Max(0, p.Money["champion_point"] + I(row, win ? "win_champions_point" : "lose_champions_point"));
-            PlayerState e = Player(p.Battle.OpponentUuid);
-            if (!win && e != null && e != p) e.DefenseScore++;
             if (win) p.Count("pvp_win");
             p.Battle = null;
             Rank();

@@ -45,7 +45,7 @@ namespace GameServer
         public string Uuid;
         public uint UserId;
         public string Name = "", FacebookId = "";
-        public int FacebookLogin, Stamina, StaminaMax, DefenseScore, PvpScore, PvpLeague = 1, PvpRank, PvpStamina, PvpStaminaMax;
+        public int FacebookLogin, Stamina, StaminaMax, PvpScore, PvpLeague = 1, PvpRank, PvpStamina, PvpStaminaMax;
         public int LoginNum, SummonLimit, LoginBonusDay, TState;
         /// <summary>The currencies, by their `p` names: gold, gem, friend_point, champion_point, defense_point.</summary>
         public Dictionary<string, int> Money = Wallets.ToDictionary(w => w, w => 0);
@@ -54,6 +54,8 @@ namespace GameServer
         /// <summary>The PvP season the score counts for (its Monday), and the league change its end made (1 up, 2 down) until pvpEnter reports it.</summary>
         public DateTime PvpSeason;
         public int PvpLeagueChange;
+        /// <summary>The best defensive battle score of each game day (GameDay).</summary>
+        public Dictionary<DateTime, int> DefenseScores = new Dictionary<DateTime, int>();
 
         public Dictionary<string, int[][]> Stages = new Dictionary<string, int[][]>(); // key -> n, s, c
         public Dictionary<string, int> Unlock = new Dictionary<string, int>();
@@ -124,6 +126,12 @@ namespace GameServer
                 info[i] = i == to ? info[i].Union(new[] { stageId }).OrderBy(x => x).ToArray() : info[i].Where(x => x != stageId).ToArray();
         }
 
+        /// <summary>The client's game day: it changes at 05:00 (TimeKeeper.GetGameTime).</summary>
+        public static DateTime GameDay(DateTime t) { return t.AddHours(-5).Date; }
+
+        /// <summary>A day's weekday as TimeKeeper.GetGameWeek numbers it: Monday 1 to Sunday 7.</summary>
+        public static int GameWeek(DateTime day) { return ((int)day.DayOfWeek + 6) % 7 + 1; }
+
         public Unit FindSummon(ulong serial) { return Summons.FirstOrDefault(u => u.Serial == serial); }
 
         public void RemoveSummons(ICollection<ulong> serials)
@@ -137,6 +145,7 @@ namespace GameServer
         /// <summary>The player block `p` (ApiComponent copies it onto Player and the unit lists).</summary>
         public Dictionary<string, object> Block()
         {
+            DateTime today = GameDay(LastSeen); // the request's day: Call sets LastSeen before it answers
             var stageInfo = new Dictionary<string, object>();
             foreach (var s in Stages)
                 stageInfo[s.Key] = new Dictionary<string, object> { { "n", s.Value[0] }, { "s", s.Value[1] }, { "c", s.Value[2] } };
@@ -144,7 +153,11 @@ namespace GameServer
             {
                 { "user_id", UserId }, { "facebook_id", FacebookId }, { "facebook_login", FacebookLogin }, { "name", Name },
                 { "stamina", Stamina }, { "stamina_max", StaminaMax }, { "stamina_time", StaminaTime },
-                { "bgm_volume", BgmVolume }, { "se_volume", SeVolume }, { "defense_score", DefenseScore },
+                { "bgm_volume", BgmVolume }, { "se_volume", SeVolume },
+                { "defense_score", DefenseScores.GetValueOrDefault(today) },
+                // The last seven days' scores by GameWeek (index 0 unused); -1 for a day without one.
+                { "week_defense_score", Enumerable.Range(0, 8).Select(w => DefenseScores.Where(s => s.Key > today.AddDays(-7) && s.Key <= today
+                    && GameWeek(s.Key) == w).Select(s => s.Value).DefaultIfEmpty(-1).Max()).ToList() },
                 { "pvp_score", PvpScore }, { "pvp_league", PvpLeague }, { "pvp_rank", PvpRank },
                 { "pvp_stamina", PvpStamina }, { "pvp_stamina_max", PvpStaminaMax },
                 { "login_day", LoginDay }, { "login_num", LoginNum }, { "summon_limit", SummonLimit }, { "login_bonus_day", LoginBonusDay },

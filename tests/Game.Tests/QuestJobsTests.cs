@@ -312,22 +312,29 @@ namespace Game.Tests
             Assert.Empty(errors);
         }
 
-        [Fact]
-        public void TheWeeksDefensiveBattleShowsItsRewardsIsFoughtAndReturnsToItsScene()
+        /// <summary>The quest menu's defensive battle: the day's event, and the prepare dialog of its open stage.</summary>
+        static int PrepareDefense(MenuScene menu)
         {
-            MenuScene menu = BootToMenu();
             OpenQuest(menu, top => top.OnDefensiveBattleClick());
             Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
             Frames(20);
             MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
-            int week = TimeKeeper.GetInstance().GetGameWeek();
-            MasterDefensiveBattleRecord record = master.GetMasterDefensiveBattleTable().Find(week);
+            MasterDefensiveBattleRecord record = master.GetMasterDefensiveBattleTable().Find(TimeKeeper.GetInstance().GetGameWeek());
             Assert.Equal(master.GetMasterTextTable().GetText(record.text_id), TextOf(Scene, "m_TitleText"));
             // The event's open stage (each event opens its first for a new player).
             int stage = Me.Stage(5)[0].First(id => ((MasterDefensiveBattleStageRecord)BattleStageInfoManager.Instance.GetMasterQuestStageRecord(QuestType.DefensiveBattle, id)).defensive_id == record.defensive_id);
             Press(Scene, "m_StageSelectButtonManager/Quest_" + stage + "/Button");
             Assert.True(TheStart.RunUntil(() => Active<DefensePrepareDialog>() != null));
             Frames(20);
+            return stage;
+        }
+
+        [Fact]
+        public void TheWeeksDefensiveBattleShowsItsRewardsIsFoughtAndReturnsToItsScene()
+        {
+            int stage = PrepareDefense(BootToMenu());
+            MasterDataManager master = PlayerData.Instance.GetMasterDataManager();
+            int week = TimeKeeper.GetInstance().GetGameWeek();
 
             // The reward table lists the week's rewards by score.
             Active<DefensePrepareDialog>().OnRewardCheckButtonClick();
@@ -350,6 +357,34 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
             Frames(20);
             Assert.NotNull(Scene.transform.Find("m_StageSelectButtonManager/Quest_" + (stage + 1) + "/Button"));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void ADefensiveClearKeepsItsScoreForTheDayAndTheWeekAndPaysTheDefensePointsOfTheThresholdsPassed()
+        {
+            int stage = PrepareDefense(BootToMenu());
+            Assert.Equal("0", TextOf(Active<DefensePrepareDialog>(), "m_DefensiveBestScoreText"));
+            Assert.Equal("-1", TextOf(Active<DefensePrepareDialog>(), "m_DefensiveRemainingChallengeText"));
+            int points = PlayerData.Instance.GetPlayer().GetDefensePoint();
+            BattleStageScene battle = StartBattle(Active<DefensePrepareDialog>());
+            SummonAndAuto();
+            FinishResult("m_BackCastleButton");
+            Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
+            // The damage total that questResult sent (the result screen adds up the units' damage).
+            int damage = battle.RefResultData.m_AttackDamageList.Sum();
+            var rewards = PlayerData.Instance.GetMasterDataManager().GetMasterDefensiveBattleRewardTable().FindAllbyWeekday(TimeKeeper.GetInstance().GetGameWeek());
+            Assert.Equal(points + rewards.Where(r => r.score <= damage).Sum(r => r.defense_point), PlayerData.Instance.GetPlayer().GetDefensePoint());
+
+            // Back at the castle, the stage's prepare dialog shows the battle's score as today's best and this weekday's.
+            battle.GoToMap();
+            Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
+            Frames(20);
+            Press(Scene, "m_StageSelectButtonManager/Quest_" + stage + "/Button");
+            Assert.True(TheStart.RunUntil(() => Active<DefensePrepareDialog>() != null));
+            Frames(20);
+            Assert.Equal(damage.ToString(), TextOf(Active<DefensePrepareDialog>(), "m_DefensiveBestScoreText"));
+            Assert.Equal(damage.ToString(), TextOf(Active<DefensePrepareDialog>(), "m_DefensiveRemainingChallengeText"));
             Assert.Empty(errors);
         }
     }
