@@ -108,6 +108,8 @@ namespace Game.Tests
                 && ((BattleStageScene)Scene).IsSelectStatus(BattleStageSceneStatus.Play)));
             TimeScaleControlUI.Instance.SetBattleStageTimeScaleChange();
             TimeScaleControlUI.Instance.SetBattleStageTimeScaleChange();
+            // The battle's rolls (criticals, the enemies' choices) the same each run, as the battle runs in game time.
+            UnityEngine.Random.seed = 1;
             return (BattleStageScene)Scene;
         }
 
