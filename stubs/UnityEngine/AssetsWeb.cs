@@ -20,6 +20,10 @@ namespace UnityEngine
         readonly int? m_cacheVersion;
         volatile bool m_done;
         volatile float m_progress;
+        // What the game sees of the two: taken once a frame (See).
+        int m_seenFrame = -1;
+        bool m_seenDone;
+        float m_seenProgress;
         byte[] m_bytes;
         string m_error;
         CancellationTokenSource m_cts;
@@ -53,11 +57,11 @@ namespace UnityEngine
         public static string EscapeURL(string s, Encoding e) { return s == null ? null : HttpUtility.UrlEncode(s, e ?? Encoding.UTF8); }
 
         public string url { get { return m_url; } }
-        public bool isDone { get { return m_done; } }
-        public float progress { get { return m_progress; } }
-        public string error { get { return m_done ? m_error : null; } }
-        public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }
-        public string text { get { return m_done ? AssetFactory.DecodeText(m_bytes) : ""; } }
+        public bool isDone { get { See(); return m_seenDone; } }
+        public float progress { get { See(); return m_seenProgress; } }
+        public string error { get { return isDone ? m_error : null; } }
+        public byte[] bytes { get { return isDone && m_bytes != null ? m_bytes : new byte[0]; } }
+        public string text { get { return isDone ? AssetFactory.DecodeText(m_bytes) : ""; } }
 
         public Texture2D texture { get { return m_texture ?? (m_texture = (Texture2D)AssetFactory.Placeholder(typeof(Texture2D), LastSegment(m_url))); } }
         public Texture2D textureNonReadable { get { return texture; } }
@@ -67,7 +71,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_done || m_error != null || m_bytes == null) return null;
+                if (!isDone || m_error != null || m_bytes == null) return null;
                 return m_bundle ?? (m_bundle = new AssetBundle(LastSegment(m_url), m_bytes));
             }
         }
@@ -129,6 +133,19 @@ namespace UnityEngine
             catch (HttpRequestException ex) { m_error = ex.InnerException != null ? ex.InnerException.Message : ex.Message; }
             catch (Exception ex) { m_error = ex.Message; }
             finally { Complete(); }
+        }
+
+        /// <summary>
+        /// The fetch runs on another thread, but the game sees isDone and progress change only between frames and
+        /// together, as Unity updates a WWW: progress is 1 in the frame that isDone turns true, never 0.99 read
+        /// just before it (a loop that reads progress, then isDone, would keep the 0.99).
+        /// </summary>
+        void See()
+        {
+            if (m_seenFrame == Time.frameCount) return;
+            m_seenFrame = Time.frameCount;
+            m_seenDone = m_done;
+            m_seenProgress = m_seenDone ? 1f : m_progress;
         }
 
         void Complete()
