@@ -237,6 +237,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABattleWhoseTimeRunsOutShowsTheTimeUpOffersAContinueAndTheContinueGivesTimeBack()
+        {
+            MenuScene menu = BootToMenu();
+            // Stage 1's limit, as the client read it, cut to 12 s: the time runs out with the boss alive and no summons.
+            MasterQuestStageRecord stage = BattleStageInfoManager.Instance.GetMasterQuestStageRecord(QuestType.NormalQuest, 1);
+            float limit = stage.limit_time;
+            stage.limit_time = 12;
+            try
+            {
+                OpenQuest(menu, top => top.OnNormalQuestClick());
+                BattleStageScene battle = StartBattle(PrepareStage(1, 1));
+                bool timeUp = false;
+                Assert.True(TheStart.RunUntil(() =>
+                {
+                    timeUp |= UnityEngine.Object.FindObjectsOfType<EffectBehaviour>().Any(e => e.name.StartsWith("Effect_time_up") && e.gameObject.activeInHierarchy);
+                    return Active<ContinueDialog>() != null;
+                }));
+                Assert.True(timeUp);
+                Assert.Equal(BattleStageResultState.Timeup, BattleStageJudgmentBehaviour.Instance.ResultState);
+                Frames(20);
+                Active<ContinueDialog>().Continue();
+                Assert.True(TheStart.RunUntil(() => Active<ContinueDialog>() == null && battle.IsSelectStatus(BattleStageSceneStatus.Play)));
+                Assert.True(battle.TimeLeft > 0);
+                Frames(60);
+                Assert.True(battle.IsSelectStatus(BattleStageSceneStatus.Play));
+            }
+            finally
+            {
+                stage.limit_time = limit;
+            }
+            Assert.Empty(errors);
+        }
+
+        [Fact]
         public void WithoutStaminaQuestStartIsRefusedTheDialogShowsAndNoBattleStarts()
         {
             MenuScene menu = BootToMenu(p => p.Stamina = 0);
