@@ -152,7 +152,8 @@ namespace Game.Tests
             Assert.True(TheStart.RunUntil(() => Active<SummonSettingDialog>() != null && Active<SummonSettingDialog>().IsReady()));
             Press(Active<SummonSettingDialog>(), "m_PlatoonListView/PlatoonUnitPos0/UnitIcon/LevelUpMixIcon/Button");
             Active<SummonSettingDialog>().OnCompletionClick();
-            Assert.True(TheStart.RunUntil(() => Me.PlatoonSummons[0].Count == 2));
+            // The player waits out the loading effect: the reply's platoons land before the vehicle dialog opens.
+            Assert.True(TheStart.RunUntil(() => Me.PlatoonSummons[0].Count == 2 && ApiConnector.Instance.GetRequestCount() == 0));
             Assert.Equal(party.Skip(1), Me.PlatoonSummons[0]);
             prepare.OnVehicleSettingClick();
             Assert.True(TheStart.RunUntil(() => Active<VehicleSettingDialog>() != null && Active<VehicleSettingDialog>().IsReady()));
