@@ -216,7 +216,7 @@ public class ApiConnector : MonoBehaviour {
 		public override void OnNext( ConnectionQueueTask prev ){
 			base.OnNext(prev);
 			if( prev!=null ){
-				var type = prev.GetConnectionEffectType();
+				var type = GetConnectionEffectType();
 				connection.SetConnectionEffectType(type);
 			}
 		}
