@@ -169,7 +169,7 @@ public class AssetBundleLoadTasks
 					if( ext == ".png" )
 					{
 						// 特別扱い
-						if( filename.IndexOf( "atlas" ) > 0  )
+						if( filename.IndexOf( "atlas" ) >= 0  )
 						{
 							tasklist.Add(m.LoadAllAssetsASync<Sprite>(assetBundleName, assetName));
 						}else{
