@@ -841,7 +841,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
             }
 
             AssetBundle assetBundle = found.GetAssetBundle();
-            var req = assetBundle.LoadAssetAsync<T>(assetName);
+            var req = assetBundle.LoadAssetWithSubAssetsAsync<T>(assetName);
 
             while (!req.isDone)
             {

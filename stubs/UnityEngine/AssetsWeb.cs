@@ -264,6 +264,12 @@ namespace UnityEngine
             return a != null ? new[] { a } : new T[0];
         }
 
+        /// <summary>A stand-in asset has no sub-assets: the request holds the asset alone.</summary>
+        public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) where T : Object
+        {
+            return LoadAssetAsync<T>(name);
+        }
+
         /// <summary>The non-empty lines; an empty bundle (such as a manifest of no bundles) names its manifest.</summary>
         public string[] GetAllAssetNames()
         {
