@@ -25,10 +25,13 @@ public class AssetDependenceChecker : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        // Start overwrites the type and path set by AddComponent, so those arguments never take
-        // effect once Start runs.
-        assetType = AssetType.MultipleSprite;
-        targetAssetPath = "Graphics/Texture/UI/icon_atlas";
+        // Start applies the default type and path only when no path was set by AddComponent
+        // or the inspector.
+        if (string.IsNullOrEmpty(targetAssetPath))
+        {
+            assetType = AssetType.MultipleSprite;
+            targetAssetPath = "Graphics/Texture/UI/icon_atlas";
+        }
         dependenciesAssets = new List<Object>();
         dependenciesObject = new List<Object>();
 
