@@ -187,9 +187,9 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 	/// </summary>
 	public bool CheckPlayBGMPath(string path)
 	{
-		// Only the last requested BGM path is remembered and it is never cleared here, so the same
-		// track cannot be requested again even after StopBGM until a different path is played.
-		if (m_PlayBGM_Path == path)
+		// Only the last requested BGM path is remembered; a repeat of it is suppressed only while
+		// a BGM player is still playing, so a stopped or unloaded track can be requested again.
+		if (m_PlayBGM_Path == path && IsBGMPlaying())
 		{
 			// 既に同じ曲が再生されている場合は true(再生出来ない)を返す
 			return true;
@@ -197,6 +197,22 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
 
 		// 細かいので配列にはせずに一つの要素で格納して、 false(再生出来る)を返す
 		m_PlayBGM_Path = path;
+		return false;
+	}
+
+	/// <summary>
+	/// 登録されたBGMのAudioPlayerが再生中かを返す
+	/// </summary>
+	private bool IsBGMPlaying()
+	{
+		for (int i = 0; i < m_AudioPlayerList.Count; i++)
+		{
+			if (m_AudioPlayerList[i].AudioPlayerType == AudioPlayerType.BGM && m_AudioPlayerList[i].AudioSource.isPlaying)
+			{
+				return true;
+			}
+		}
+
 		return false;
 	}
 

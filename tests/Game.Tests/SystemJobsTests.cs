@@ -212,6 +212,11 @@ namespace Game.Tests
                 Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy));
             });
             Assert.DoesNotContain(played, l => l.StartsWith("AudioSource BGM:"));
+            // Stopped, the same music asked for again plays again.
+            AudioPlayer.StopBGM();
+            Assert.False(bgm.isPlaying);
+            AudioPlayer.PlayBGM("BGM_main");
+            Assert.True(TheStart.RunUntil(() => bgm.isPlaying));
 
             // A button's sound at the SE volume; pressed twice in one frame (a harmless mistake) it sounds once.
             ((MenuScene)Scene).OnSettingClick();
