@@ -105,6 +105,7 @@ public class BackplateBehaviour : MonoBehaviour
 		// グレースケールが有効になっていない場合は以下の処理は行わない
 		if (!m_IsBackplateObjectStore)
 		{
+			BackplateManager.Instance.RemoveBackplateBehaviour(this);
 			return;
 		}
 
