@@ -144,7 +144,10 @@ public static class BattleEffectFindUnits {
     }
 
     public static GetInvolveUnitsDelegate GetInvolveUnitsMethod(bool findFromBattleUnitList) {
-        // Always returns the BattleUnit search whatever the flag is.
+        // Returns the BattleUnit search, or the UnitBase search when the flag is false.
+        if (!findFromBattleUnitList) {
+            return GetInvolveUnitBases;
+        }
         return GetInvolveBattleUnits;
     }
 
