@@ -5,7 +5,7 @@ public static class BattleEffectMoveCoroutines {
     public static IEnumerator Normal(BattleEffectDriver driver) {
         Vector3 effectLocalPosition = Vector3.zero;
         Vector3 moveDir = (Vector3)driver.EffectElement.MoveDir;
-        // Only the position is mirrored. The rotation below uses the unmirrored MoveDir.
+        // Both the position and the rotation below use the mirrored MoveDir.
         moveDir.x *= driver.FlipX;
 
         while (true) {
@@ -13,7 +13,7 @@ public static class BattleEffectMoveCoroutines {
             // elapsed time.
             effectLocalPosition += moveDir * driver.PixelsPerFrame;
             driver.EffectLocalPosition = effectLocalPosition;
-            driver.EffectLocalRotaiton = Quaternion.FromToRotation(Vector3.right, (Vector3)driver.EffectElement.MoveDir);
+            driver.EffectLocalRotaiton = Quaternion.FromToRotation(Vector3.right, moveDir);
             yield return null;
         }
     }
