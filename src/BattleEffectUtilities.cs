@@ -84,7 +84,7 @@ public static class BattleEffectUtilities
 		if ( null == unitInformation.CenterRectTransform )
 		{
 			// 通常座標を返す.
-			return unitInformation.transform.localPosition * unitScale;
+			return unitInformation.transform.localPosition;
 		}
 		
 		// 中心座標の取得.
