@@ -297,9 +297,9 @@ public class BattleStageResultBehaviour : MonoBehaviour
                     {
                         // Every pass recounts all effects from zero, so an effect that has ended
                         // is counted again each frame. The loop exits only when all of them report
-                        // ended in the same pass. If setupItemEffect returned null for any drop,
-                        // this call would throw.
-                        if (openBGEffectList[index].IsAnimatorEnd(hashTreasureSummon) == true) // このループはドロップアイテムエフェクトを繰り返し終了チェックするようになっているので、終了したら終了済みエフェクト数水増し。
+                        // ended in the same pass. A null entry from setupItemEffect counts as
+                        // ended.
+                        if (openBGEffectList[index] == null || openBGEffectList[index].IsAnimatorEnd(hashTreasureSummon) == true) // このループはドロップアイテムエフェクトを繰り返し終了チェックするようになっているので、終了したら終了済みエフェクト数水増し。
                         {
                             bgEffectExitCount++;
                         }
@@ -321,7 +321,7 @@ public class BattleStageResultBehaviour : MonoBehaviour
                         }
                         for (int index = 0; index < bgEffectCount; ++index)
                         {
-                            openBGEffectList[index].AnimationSeekEnd();
+                            if (openBGEffectList[index] != null) openBGEffectList[index].AnimationSeekEnd();
                         }
 
                         yield return StartCoroutine(ChestWaitCoroutine((int)halfSecond, null)); // SEは鳴らさずにウェイトのみ取る
@@ -785,8 +785,11 @@ public class BattleStageResultBehaviour : MonoBehaviour
                 break;
         }
 
-        // If no effect object was created, this line throws. Callers therefore rely on the drop
-        // type being Item or Unit with valid data.
+        // If no effect object was created, null is returned to the caller.
+        if (dropItemEffectObject == null)
+        {
+            return null;
+        }
         return dropItemEffectObject.GetComponent<EffectBehaviour>();
     }
 }
