@@ -1180,6 +1180,7 @@ public class BattleStageScene : SceneBase
 		if (null != SingletonMonoBehaviour<BattleStagePvP_TopUI>.Instance)
 		{
 			EnemySummonerUnit.RegistHPGauge(SingletonMonoBehaviour<BattleStagePvP_TopUI>.Instance.EnemyHP_Gauge, true, HPGaugeDestroyType.None);
+			PlayerSummonerUnit.RegistHPGauge(SingletonMonoBehaviour<BattleStagePvP_TopUI>.Instance.PlayerHP_Gauge, true, HPGaugeDestroyType.None);
 		}
 
 		// Tutorial hides the timer, speed and auto-play controls. IsAutoPlay therefore reads

@@ -155,6 +155,10 @@ namespace Game.Tests
             Assert.Equal(4, Me.PvpStamina);
             Assert.Equal(opponent.Uuid, Me.Battle.OpponentUuid);
             Assert.True(TheStart.RunUntil(() => BattleUnit.EnemyBattleUnitList.Any(u => u.UnitStatus.UnitClassType == UnitClassType.SummonBeast)));
+            // The top UI's gauges show both summoners' HP.
+            BattleStagePvP_TopUI top = SingletonMonoBehaviour<BattleStagePvP_TopUI>.Instance;
+            Assert.Equal(battle.EnemySummonerUnit.UnitStatus.MaxHP, top.EnemyHP_Gauge.maxValue);
+            Assert.Equal(battle.PlayerSummonerUnit.UnitStatus.MaxHP, top.PlayerHP_Gauge.maxValue);
 
             Assert.True(TheStart.RunUntil(() => Active<PvP_ResultUI>() != null));
             Assert.Equal(BattleStageResultState.Clear, BattleStageJudgmentBehaviour.Instance.ResultState);
