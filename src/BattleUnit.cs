@@ -1300,9 +1300,8 @@ public class BattleUnit : UnitBase
             case PassiveSkillType.CriticalHealingLv3:
             case PassiveSkillType.CriticalHealingLv4:
                 // The heal is damage multiplied by the passive's value. With a value of 0.1, a
-                // 500-damage critical heals 50. Note that it heals targetUnit, the unit that was
-                // hit.
-                Healing(targetUnit, (int)(damage * PassiveSkillValue.Instance.GetSelectPassiveSkillValue(UnitStatus.PassiveSkillType)));
+                // 500-damage critical heals 50. Note that it heals this unit, the attacker.
+                Healing(this, (int)(damage * PassiveSkillValue.Instance.GetSelectPassiveSkillValue(UnitStatus.PassiveSkillType)));
                 break;
             default:
                 break;

@@ -225,6 +225,14 @@ namespace Game.Tests
             int without = NormalHit(boosted(), battle.PlayerSummonerUnit);
             Assert.True(without > 1);
             Assert.True(withBoost > without, withBoost + " with the boost, " + without + " without");
+
+            // A critical-healing passive: a critical normal hit heals the attacker by the scene Main's share (0.1) of it.
+            BattleUnit attacker = boosted();
+            attacker.UnitStatus.PassiveSkillType = PassiveSkillType.CriticalHealingLv1;
+            Set(attacker.UnitStatus, "m_CP", 100f); // every roll is a critical
+            attacker.UnitStatus.HP = 1;
+            int damage = NormalHit(attacker, battle.PlayerSummonerUnit);
+            Assert.Equal(1 + (int)(damage * 0.1f), attacker.UnitStatus.HP);
             Assert.Empty(errors);
         }
 
