@@ -15,6 +15,9 @@ public class BlockGauge : MonoBehaviour
     [SerializeField]
     private int m_maxValue = 0;
 
+    //ゲージ表示が一度でも反映されたか
+    private bool m_gaugeApplied = false;
+
     void Start()
     {
         //構築されたことを反映
@@ -68,7 +71,7 @@ public class BlockGauge : MonoBehaviour
     private void updateGauge(int value, int maxValue)
     {
         //値に変更が無ければ何もしない
-        if (value == this.value && maxValue == this.maxValue) return;
+        if (m_gaugeApplied && value == this.value && maxValue == this.maxValue) return;
 
         //最小値と最大値で制限をかける
         int newValue = value;
@@ -93,5 +96,6 @@ public class BlockGauge : MonoBehaviour
 
         m_value = newValue;
         m_maxValue = maxValue;
+        m_gaugeApplied = true;
     }
 }
