@@ -163,8 +163,8 @@ public class ConnectionEffectManager : SingletonMonoBehaviour<ConnectionEffectMa
             {
                 int tinyWait = 15 - (int)effectCount;
 
-                // A new show request during this wait sets the flag again, but this coroutine
-                // still turns the object off.
+                // A new show request during this wait sets the flag again, and this coroutine
+                // then leaves the object on for that request.
                 while (0 < --tinyWait)
                 {
                     yield return null;
@@ -172,7 +172,10 @@ public class ConnectionEffectManager : SingletonMonoBehaviour<ConnectionEffectMa
             }
         }
         // エフェクトオブジェクトの表示をオフにします。
-        m_ConnectionEffectObjectList[typeIndex].SetActive(false);
+        if (!m_EffectShowFlagList[typeIndex])
+        {
+            m_ConnectionEffectObjectList[typeIndex].SetActive(false);
+        }
     }
 
     /// <summary>

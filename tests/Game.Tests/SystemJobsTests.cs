@@ -98,6 +98,22 @@ namespace Game.Tests
         // ---- network errors ----
 
         [Fact]
+        public void TheLoadingEffectAskedForAgainWithinItsShortestShowingStaysUpUntilTheNewRequestEnds()
+        {
+            BootToTitle();
+            GameObject loading = ConnectionEffectManager.Instance.transform.Find("Effect_loading").gameObject;
+            ApiConnector.Instance.LoadingShow(true, ConnectionEffectType.Effect_loading);
+            Frames(2);
+            ApiConnector.Instance.LoadingShow(false, ConnectionEffectType.Effect_loading);
+            Frames(2);
+            ApiConnector.Instance.LoadingShow(true, ConnectionEffectType.Effect_loading);
+            Frames(20);
+            Assert.True(loading.activeSelf);
+            ApiConnector.Instance.LoadingShow(false, ConnectionEffectType.Effect_loading);
+            Assert.True(TheStart.RunUntil(() => !loading.activeSelf));
+        }
+
+        [Fact]
         public void WhereNothingAnswersARequestIsTriedThreeTimesThenGivingUpReboots()
         {
             using (var silent = new SilentPort())
