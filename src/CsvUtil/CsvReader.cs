@@ -159,9 +159,9 @@ namespace CsvUtil
             string s = dictionary[column];
             try
             {
-                // float.Parse uses the current culture, so the decimal separator it expects
-                // depends on the device settings. Any parse failure gives 0f.
-                float v = float.Parse(s);
+                // float.Parse uses the invariant culture, so a dot is the decimal separator
+                // whatever the device settings. Any parse failure gives 0f.
+                float v = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
                 return v;
             }
             catch (Exception)
