@@ -30,6 +30,7 @@ public class DebugSystem : SingletonMonoBehaviour<DebugSystem>
     [SerializeField]Transform m_DebugScrollViewContent;
 
     private bool F_DebugLogConsole;
+    private bool m_WasConsoleMultiTouch;
 
     public bool m_IsShowDebugMenu
     {
@@ -120,13 +121,15 @@ public class DebugSystem : SingletonMonoBehaviour<DebugSystem>
 
     private void ShowDebugButton()
     {
-        // Three or more fingers, or a middle mouse release, flips the console every frame this
-        // holds, so a held touch toggles it repeatedly.
-        if (Input.touchCount >= 3 || Input.GetMouseButtonUp(2))
+        // Three or more fingers going down, or a middle mouse release, flips the console once;
+        // a held touch does not toggle it again until the fingers are lifted.
+        bool consoleMultiTouch = Input.touchCount >= 3;
+        if ((consoleMultiTouch && !m_WasConsoleMultiTouch) || Input.GetMouseButtonUp(2))
         {
             F_DebugLogConsole = !F_DebugLogConsole;
             m_DebugLogConsole.SetActive(F_DebugLogConsole);
         }
+        m_WasConsoleMultiTouch = consoleMultiTouch;
 
 
         if (m_DebugMenuButton.activeSelf && !m_DebugMenu.activeSelf)
