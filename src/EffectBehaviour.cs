@@ -319,9 +319,9 @@ public class EffectBehaviour : MonoBehaviour {
 				for (int layerIndex = 0; layerIndex < layerCount; ++layerIndex)
 				{
 					AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(layerIndex);
-					// Restarts each layer's current state with the state length as the offset,
+					// Restarts each layer's current state at normalized time 1,
 					// which moves it to the end in one step.
-					animator.Play(info.fullPathHash, layerIndex, info.length);
+					animator.Play(info.fullPathHash, layerIndex, 1f);
 				}
 			}
 		}
@@ -472,6 +472,7 @@ public class EffectBehaviour : MonoBehaviour {
 		//アニメーションのタイムスケール
 		if (m_AnimationList != null) {
 			for (int i = 0; i < m_AnimationList.Count; ++i) {
+				if (m_AnimationList[i] == null) continue;
 				// Enumerating an Animation gives its AnimationStates, so every clip on it gets the
 				// scaled speed.
 				foreach (AnimationState state in m_AnimationList [i]) {
