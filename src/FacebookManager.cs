@@ -847,9 +847,11 @@ public class FacebookManager : MonoBehaviour
 			LoadingShow(true);
 			
 			// The capture is written asynchronously, so this polls once per frame until the file
-			// appears.
-			while (!File.Exists(fullPath))
+			// appears and its size stops changing between frames.
+			long lastLength = -1;
+			while (!File.Exists(fullPath) || lastLength <= 0 || new FileInfo(fullPath).Length != lastLength)
 			{
+				lastLength = File.Exists(fullPath) ? new FileInfo(fullPath).Length : -1;
 				yield return null;
 			}
 			
