@@ -281,12 +281,14 @@ public abstract class ListViewSystem : MonoBehaviour {
 
         if(this.scrollType == ScrollType.Horizontal) {
             scrollRect.horizontal = true;
+            scrollRect.vertical = false;
             // One page plus one extra column of grid.row slots covers a partly scrolled page. For
             // example, 3 columns by 4 rows make 12 + 4 = 16 slots.
             createCount = grid.column * grid.row + grid.row;
         }
         if(this.scrollType == ScrollType.Vertical) {
             scrollRect.vertical = true;
+            scrollRect.horizontal = false;
             // Same idea with an extra row: 12 + 3 = 15 slots.
             createCount = grid.column * grid.row + grid.column;
         }
