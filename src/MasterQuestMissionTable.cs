@@ -44,9 +44,9 @@ public class MasterQuestMissionTable : MasterTable<MasterQuestMissionRecord>
             int mission_content_type = data.GetInt(3);
             int map_id = data.GetInt(4);
             int rarity = data.GetInt(5);
-            int enemy_count = data.GetInt(5);
-            var quest_id_symbol = data.GetString(5);
-            string description = data.GetString(5);
+            int enemy_count = data.GetInt(6);
+            var quest_id_symbol = data.GetString(7);
+            string description = data.GetString(8);
 
             MasterQuestMissionRecord record = new MasterQuestMissionRecord(
                                                quest_mission_id,
