@@ -265,11 +265,18 @@ namespace NetworkHelper
 					}
 				};
 				WarningDialog.Args args = new WarningDialog.Args(PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("BUTTON_RETRY"), PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("BUTTON_ERRORGIVEUP"), PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText("ERROR_NOINTERNET"), true);
-				// With no parent no dialog is shown, and nothing else resumes the request on this
-				// path.
+				// With no parent no dialog is shown, so the request is given up and finished here.
 				if (this.parent != null)
 				{
 					WarningDialog.ShowDialog(this.parent, onHide, args, DialogBase.DialogAnimeType.None);
+				}
+				else
+				{
+					if (this.OnErrorEvent != null)
+					{
+						this.OnErrorEvent();
+					}
+					this.FinishConnect();
 				}
 			}
 		}
