@@ -103,7 +103,7 @@ public class PVMain : MonoBehaviour
 
 		// SkeletonAnimationを使用しているかの判定
 		var skeletonAnimance = prefabInstance.GetComponentInChildren<SkeletonAnimation> ();
-		if (null != skeletonAnimance) 
+		if (null != skeletonAnimance && 0 < skeletonAnimance.skeleton.Data.Animations.Items.Length) 
 		{
 			var aniamtions = skeletonAnimance.skeleton.Data.Animations.Items;	//スパインのアニメーション情報の配列
 			var num = aniamtions.Length;										//アニメーションの数

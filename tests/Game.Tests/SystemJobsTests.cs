@@ -336,7 +336,7 @@ namespace Game.Tests
                 Assert.True(battle == null);
                 Assert.False(debug.m_IsShowDebugMenu);
 
-                // The prefab viewer lists the editor's Spine units; Next shows the next one, its combo box has no animation to offer.
+                // The prefab viewer lists the editor's Spine units; Next shows the next one; having no animation to offer, its combo box is hidden.
                 debug.Menu();
                 MenuButton("PVMain").CreateDebugFrontPrefab();
                 Frames(2);
@@ -349,8 +349,7 @@ namespace Game.Tests
                 Transform shown = viewer.PrefabRoot.transform.GetChild(0);
                 Assert.Equal(Path.GetFileNameWithoutExtension(viewer.TargetInformationLabel.text) + "(Clone)", shown.name);
                 Assert.NotNull(shown.GetComponent<SkeletonAnimation>());
-                Assert.True(viewer.TargetComboBox.gameObject.activeSelf);
-                Assert.Equal(0, viewer.TargetComboBox.SelectedIndex);
+                Assert.False(viewer.TargetComboBox.gameObject.activeSelf);
 
                 // The effect editor makes its sample unit; a skill slot the unit does not have is not played.
                 MenuButton("BattleEffectEditor").CreateDebugFrontPrefab();
