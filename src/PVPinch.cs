@@ -34,6 +34,7 @@ public class PVPinch {
 	private bool UpdateTouch(int idx)
 	{
 		if (Input.touchCount <= idx) {
+			isPress [idx] = false;
 			return false;
 		}
 
