@@ -325,7 +325,8 @@ public class PlayerAutoContorlUI : SingletonMonoBehaviour<PlayerAutoContorlUI>
 						// The retreat stops once the hero is SeriousInjuryBackQuantity past the
 						// line, the target dies, or the left limit of the stage is reached, e.g.
 						// with the line at 500 it walks left until x reaches 100.
-						while(summonerUnit.transform.localPosition.x > forward - SeriousInjuryBackQuantity &&
+						while(!this.IsAutoCoroutineBreak() &&
+						      summonerUnit.transform.localPosition.x > forward - SeriousInjuryBackQuantity &&
 						      targetUnit.UnitActionType != UnitActionType.Die && 
 						      summonerUnit.transform.localPosition.x > SingletonMonoBehaviour<BattleStageBackground>.Instance.UnitLeftMoveLimit.localPosition.x)
 						{
@@ -340,7 +341,8 @@ public class PlayerAutoContorlUI : SingletonMonoBehaviour<PlayerAutoContorlUI>
 				{
 					if(summonerUnit.transform.localPosition.x > forward && isBackMove)
 					{
-						while(summonerUnit.transform.localPosition.x > forward - 100f &&
+						while(!this.IsAutoCoroutineBreak() &&
+						      summonerUnit.transform.localPosition.x > forward - 100f &&
 						      targetUnit.UnitActionType != UnitActionType.Die && 
 						      summonerUnit.transform.localPosition.x > SingletonMonoBehaviour<BattleStageBackground>.Instance.UnitLeftMoveLimit.localPosition.x)
 						{
@@ -351,7 +353,8 @@ public class PlayerAutoContorlUI : SingletonMonoBehaviour<PlayerAutoContorlUI>
 					}
 					else if(isBackMove)
 					{
-						while(summonerUnit.transform.localPosition.x < forward - 100f &&
+						while(!this.IsAutoCoroutineBreak() &&
+						      summonerUnit.transform.localPosition.x < forward - 100f &&
 						      targetUnit.UnitActionType != UnitActionType.Die)
 						{
 							battleStageScene.InputPlayerSummonerUnitMove(InputPlayerMoveControlType.RightMove);
