@@ -160,7 +160,7 @@ public class ReceiveBoxDialog : DialogBase
                     foreach (api_json.present_data present in PresentAPIList)
                     {
                         api_json.present_data datas = present;
-                        if (datas.f_id != string.Empty)
+                        if (datas != null && datas.f_id != string.Empty)
                         {
                             FacebookInfo fbInfo = fbInfoList.Find(f => f.Id == datas.f_id);
                             if (fbInfo != null)
@@ -178,7 +178,7 @@ public class ReceiveBoxDialog : DialogBase
 
             foreach (api_json.present_data pre in PresentAPIList)
             {
-                if (pre.f_id != string.Empty)
+                if (pre != null && pre.f_id != string.Empty)
                 {
                     idList.Add(pre.f_id);
                 }
@@ -348,14 +348,19 @@ public class ReceiveBoxDialog : DialogBase
             connectState = STATE.CONNECT;
         };
 
-        // Serial ids are taken in list order, including any entry that was null when the list was
+        // Serial ids are taken in list order, skipping any entry that was null when the list was
         // drawn.
-        int[] serialIdList = new int[PresentAPIList.Count];
+        List<int> serialIds = new List<int>();
 
-        for (int i = 0; i < serialIdList.Length; i++)
+        for (int i = 0; i < PresentAPIList.Count; i++)
         {
-            serialIdList[i] = PresentAPIList[i].serial_id;
+            if (PresentAPIList[i] != null)
+            {
+                serialIds.Add(PresentAPIList[i].serial_id);
+            }
         }
+
+        int[] serialIdList = serialIds.ToArray();
 
         ApiConnector ApiConn = ApiConnector.Instance;
         ApiConn.AddConnection(new NetworkHelper.PresentReceiveConnection(transform, onComplete, serialIdList));
