@@ -123,7 +123,7 @@ public class ShopDialog : DialogBase
 	/// <summary>
 	/// コンテンツパネル
 	/// </summary>
-	private List<ShopItemPanel> shopItemPanel;
+	private List<ShopItemPanel> shopItemPanel = new List<ShopItemPanel>();
 
 	/// <summary>
 	/// タイトルテキスト.
@@ -233,7 +233,7 @@ public class ShopDialog : DialogBase
 
 		// Before the shop info response has arrived, shopDataList holds no entries for the
 		// selected tab, so only tabs, balances and title are refreshed.
-		if (!shopDataList.ContainsKey(this.currentSelect))
+		if (null == shopDataList || !shopDataList.ContainsKey(this.currentSelect))
 		{
 			return;
 		}
