@@ -33,7 +33,7 @@ public class TutorialUI : SingletonMonoBehaviour<TutorialUI>
 	private UnitInformation			guideCircle				= null;
 	public bool IsDisplay
 	{
-		get { return (bool)messageBoxRoot; }
+		get { return (bool)messageBoxRoot && messageBoxRoot.activeSelf; }
 	}
 
 	public bool IsAllDisplayed
