@@ -361,7 +361,7 @@ public class UnitContainer
         PassiveSkillType passiveSkillType = unitParamRecord._PassiveSkillType;
 
         //-------------- 召喚士ユニットの場合は各項目のレベルに応じたパラメータを適用
-        if(_unitType == UnitType.SummonerUnit){
+        if(unitType == UnitType.SummonerUnit){
             HeroUnitRecord unitRecord = _record as HeroUnitRecord;
             if(null != unitRecord){
                 Debug.Log(
