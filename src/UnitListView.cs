@@ -96,9 +96,12 @@ public class UnitListView : ListViewSystem
     //データの並び替え
     int CompareIcon(UnitIconData a, UnitIconData b)
     {
-        // Null first: a null a sorts before any b, even if b is null too.
-        if (a == null) return -1;
-        if (b == null) return 1;
+        // Null or empty icons first; two of them compare as equal.
+        bool aEmpty = a == null || a.Data == null;
+        bool bEmpty = b == null || b.Data == null;
+        if (aEmpty && bEmpty) return 0;
+        if (aEmpty) return -1;
+        if (bEmpty) return 1;
 
         //レアリティの降順
         if (a.Data.UnitBaseRecord._Rarity > b.Data.UnitBaseRecord._Rarity) return -1;
