@@ -502,9 +502,8 @@ public class UnitPlatoon
     /// <param name="summonBeastsShortenFlag">if set to <c>true</c> 指定配列を空詰めする</param>
     public static UnitPlatoon CreateInstance(QuestType questType, UnitContainer vehicleUnit, UnitContainer[] summonBeastUnitContainerArray, bool summonBeastsShortenFlag)
     {
-        // The questType argument is not forwarded; QuestType.None and a null hero are passed
-        // instead.
-        return CreateInstance(QuestType.None, null, vehicleUnit, summonBeastUnitContainerArray, summonBeastsShortenFlag);
+        // The questType argument is forwarded with a null hero.
+        return CreateInstance(questType, null, vehicleUnit, summonBeastUnitContainerArray, summonBeastsShortenFlag);
     }
 
     //-----------------------------------------------------------------------
@@ -575,8 +574,8 @@ public class UnitPlatoon
     /// </summary>
     public static bool EqualsPlatoon(UnitPlatoon a, UnitPlatoon b)
     {
-        // True when either the vehicle or the summons match, not both.
-        return (EqualsVehicle(a, b) || EqualsBattleUnits(a, b));
+        // True only when both the vehicle and the summons match.
+        return (EqualsVehicle(a, b) && EqualsBattleUnits(a, b));
     }
 
     //-----------------------------------------------------------------------
