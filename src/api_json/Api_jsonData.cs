@@ -115,14 +115,14 @@ namespace api_json
 		/// <param name="info">Info.</param>
 		public stage_info( stage_info info )
 		{
-			// The new arrays are likewise dropped for info's arrays, so both instances share the
-			// same data.
+			// The new arrays are filled with copies of info's values, so the two instances do not
+			// share data.
 			n  = new int[ info.n.Length ];
 			s  = new int[ info.s.Length ];
 			c  = new int[ info.c.Length ];
-			this.n  = info.n;
-			this.s  = info.s;
-			this.c  = info.c;
+			Array.Copy( info.n, this.n, info.n.Length );
+			Array.Copy( info.s, this.s, info.s.Length );
+			Array.Copy( info.c, this.c, info.c.Length );
 		}
 		
 	}
