@@ -901,7 +901,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
                     string textKey = actionParameters[0];
                     string iconFaceName = actionParameters[1];
                     bool lastTouchEnable = "0" != actionParameters[2];
-                    float.TryParse(actionParameters[3], out textSpeed);
+                    float.TryParse(actionParameters[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out textSpeed);
 
                     IEnumerator ienumerator = TutorialUI.DisplayMessage(SingletonMonoBehaviour<SystemUICanvasManager>.Instance.CommonParent
                         , PlayerData.Instance.GetMasterDataManager().GetMasterTextTable().GetText(textKey)
@@ -940,7 +940,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
                 {
                     int guideNo = 0;
                     float positionX = 0;
-                    if(!float.TryParse(actionParameters[0], out positionX))
+                    if(!float.TryParse(actionParameters[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out positionX))
                     {
                         Debug.LogError("[TUTORIAL] SHOW_MOVEGUIDEのパラメーター0の値がおかしいっす！");
                     }
@@ -1072,7 +1072,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             case ActionType.WAIT:
                 {
                     float waitSecond = 0;
-                    if(!float.TryParse(actionParameters[0], out waitSecond))
+                    if(!float.TryParse(actionParameters[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out waitSecond))
                     {
                         Debug.LogError(string.Format("ウェイト時間のパラメーターが正しくありません[{0}]", actionParameters[0]));
                     }
@@ -1104,7 +1104,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
                 {
                     float fadeTime = 0.0f;
                     Color fadeColor = Color.white;
-                    float.TryParse(actionParameters[1], out fadeTime);
+                    float.TryParse(actionParameters[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fadeTime);
                     System.Reflection.PropertyInfo colorProperty = typeof(Color).GetProperty(actionParameters[2]);
                     if(null != colorProperty)
                     {
