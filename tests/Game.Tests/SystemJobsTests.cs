@@ -98,6 +98,22 @@ namespace Game.Tests
         // ---- network errors ----
 
         [Fact]
+        public void TheLoadingEffectAskedForAgainWithinItsShortestShowingStaysUpUntilTheNewRequestEnds()
+        {
+            BootToTitle();
+            GameObject loading = ConnectionEffectManager.Instance.transform.Find("Effect_loading").gameObject;
+            ApiConnector.Instance.LoadingShow(true, ConnectionEffectType.Effect_loading);
+            Frames(2);
+            ApiConnector.Instance.LoadingShow(false, ConnectionEffectType.Effect_loading);
+            Frames(2);
+            ApiConnector.Instance.LoadingShow(true, ConnectionEffectType.Effect_loading);
+            Frames(20);
+            Assert.True(loading.activeSelf);
+            ApiConnector.Instance.LoadingShow(false, ConnectionEffectType.Effect_loading);
+            Assert.True(TheStart.RunUntil(() => !loading.activeSelf));
+        }
+
+        [Fact]
         public void WhereNothingAnswersARequestIsTriedThreeTimesThenGivingUpReboots()
         {
             using (var silent = new SilentPort())
@@ -212,6 +228,11 @@ namespace Game.Tests
                 Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Scene.gameObject.activeInHierarchy));
             });
             Assert.DoesNotContain(played, l => l.StartsWith("AudioSource BGM:"));
+            // Stopped, the same music asked for again plays again.
+            AudioPlayer.StopBGM();
+            Assert.False(bgm.isPlaying);
+            AudioPlayer.PlayBGM("BGM_main");
+            Assert.True(TheStart.RunUntil(() => bgm.isPlaying));
 
             // A button's sound at the SE volume; pressed twice in one frame (a harmless mistake) it sounds once.
             ((MenuScene)Scene).OnSettingClick();
@@ -315,7 +336,7 @@ namespace Game.Tests
                 Assert.True(battle == null);
                 Assert.False(debug.m_IsShowDebugMenu);
 
-                // The prefab viewer lists the editor's Spine units; Next shows the next one, its combo box has no animation to offer.
+                // The prefab viewer lists the editor's Spine units; Next shows the next one; having no animation to offer, its combo box is hidden.
                 debug.Menu();
                 MenuButton("PVMain").CreateDebugFrontPrefab();
                 Frames(2);
@@ -328,8 +349,7 @@ namespace Game.Tests
                 Transform shown = viewer.PrefabRoot.transform.GetChild(0);
                 Assert.Equal(Path.GetFileNameWithoutExtension(viewer.TargetInformationLabel.text) + "(Clone)", shown.name);
                 Assert.NotNull(shown.GetComponent<SkeletonAnimation>());
-                Assert.True(viewer.TargetComboBox.gameObject.activeSelf);
-                Assert.Equal(0, viewer.TargetComboBox.SelectedIndex);
+                Assert.False(viewer.TargetComboBox.gameObject.activeSelf);
 
                 // The effect editor makes its sample unit; a skill slot the unit does not have is not played.
                 MenuButton("BattleEffectEditor").CreateDebugFrontPrefab();
