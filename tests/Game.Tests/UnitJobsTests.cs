@@ -156,7 +156,7 @@ namespace Game.Tests
             return Opened<UnitMixResultDialog>();
         }
 
-        // ---- issue 12: the unit lists and a unit's details ----
+        // ---- the unit lists and a unit's details ----
 
         [Fact]
         public void TheUnitListsShowTheSummonsInTheCodesOrderAndTheDetailsComeFromTheMasterTables()
@@ -211,7 +211,7 @@ namespace Game.Tests
             Assert.Equal(Master.GetMasterTextTable().GetText(Master.GetMasterPassiveSkillTable().Find(record._PassiveSkillID).display_name), TextOf(details, "passiveNameText"));
         }
 
-        // ---- issue 12: the three mixes ----
+        // ---- the three mixes ----
 
         [Fact]
         public void ALevelUpSpendsTheMaterialsGoldConsumesThemAndShowsTheNewLevel()
@@ -357,7 +357,7 @@ namespace Game.Tests
             Assert.Equal(150, ServerPlayer().Money["gold"]);
         }
 
-        // ---- issue 22: a mix right after its first-time explanation ----
+        // ---- a mix right after its first-time explanation ----
 
         [Fact]
         public void AfterTheFirstTimeExplanationTheLevelUpListLeavesOutTheBaseAndALevelUpSucceeds()
@@ -386,7 +386,7 @@ namespace Game.Tests
             Assert.Equal(level, ServerPlayer().FindSummon(goblin.SerialID).Level);
         }
 
-        // ---- issue 13: the hero's and the vehicles' power-ups ----
+        // ---- the hero's and the vehicles' power-ups ----
 
         static HeroTopDialog OpenHeroTop(MenuScene menu)
         {
