@@ -1,5 +1,5 @@
 // Stand-in for DraneLin.ExternalAds, the game's wrapper around its ad network SDK (not included).
-// Written for this project from the callers (DraneLin/_ExternalCore.cs, TimeKeeper.cs): it shows nothing,
+// Written for this project from the callers (DraneLin/_ExternalCore.cs, PlayerData.cs): it shows nothing,
 // each call logs one line.
 using UnityEngine;
 
