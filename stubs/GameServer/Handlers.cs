@@ -69,7 +69,7 @@ namespace GameServer
                     var flags = b.ContainsKey("flags") ? b["flags"] as Dictionary<string, object> : null;
                     if (b.ContainsKey("flags") && b["flags"] != null && flags == null) throw new ApiError(500, "the request's flags is not an object");
                     foreach (var f in flags ?? new Dictionary<string, object>())
-                        p.Flags[f.Key] = f.Value is long ? f.Value : (object)(long)Int(flags, f.Key);
+                        p.Flags[f.Key] = f.Value is long ? f.Value : (long)Int(flags, f.Key);
                     break;
                 case "newsInfoGet": r["news"] = News(now); break;
             }
@@ -483,10 +483,10 @@ namespace GameServer
                 {
                     // A draw weighs each of the gacha's rows by its weight column (1 when it has none).
                     int total = gacha.Sum(g => Math.Max(1, I(g, "weight"))), roll = random.Next(total);
-                    var g2 = gacha.First(g => (roll -= Math.Max(1, I(g, "weight"))) < 0);
-                    unit = I(g2, "unit_master_id");
-                    rarity = I(g2, "rarity");
-                    level = I(g2, "level");
+                    var drawn = gacha.First(g => (roll -= Math.Max(1, I(g, "weight"))) < 0);
+                    unit = I(drawn, "unit_master_id");
+                    rarity = I(drawn, "rarity");
+                    level = I(drawn, "level");
                 }
                 serials.Add(AddUnit(p, unit, rarity, level).Serial);
             }

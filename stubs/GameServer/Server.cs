@@ -1,5 +1,5 @@
 // Stand-in for the game's server and its asset-bundle storage (not the game's server code): HTTP on
-// 127.0.0.1, the client's envelope and cipher with the key rotation (shared/gaps/data-network.md section 4),
+// 127.0.0.1, the client's envelope and cipher with the key rotation,
 // and the bundle storage AssetBundleManager reads.
 using System;
 using System.Collections.Generic;

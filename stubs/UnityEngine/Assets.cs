@@ -174,7 +174,7 @@ namespace UnityEngine
                 if (asset != null && type.IsAssignableFrom(asset)) return MakeAsset(asset, last, view);
             }
             // An untyped load under Sounds/ (Sounds/BGM|SE|Voice) is a sound; elsewhere a prefab.
-            if (type == typeof(Object)) return (Object)ReadText(path) ?? Resolve(cache, path, path.StartsWith("Sounds/") ? typeof(AudioClip) : typeof(GameObject));
+            if (type == typeof(Object)) return ReadText(path) ?? Resolve(cache, path, path.StartsWith("Sounds/") ? typeof(AudioClip) : typeof(GameObject));
             if (type == typeof(GameObject))
             {
                 JsonElement view = ReadView(path);

@@ -152,7 +152,6 @@ namespace UnityEngine
             get
             {
                 // Only the z rotation matters for this 2D game; x and y are derived the standard way.
-                double sinr = 2 * (w * x + y * z), cosr = 1 - 2 * (x * x + y * y);
                 double sinp = 2 * (w * x - y * z);
                 double ex = Math.Abs(sinp) >= 1 ? Math.PI / 2 * Math.Sign(sinp) : Math.Asin(sinp);
                 double ey = Math.Atan2(2 * (w * y + z * x), 1 - 2 * (x * x + y * y));

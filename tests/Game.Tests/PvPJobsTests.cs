@@ -110,11 +110,11 @@ namespace Game.Tests
             {
                 // The opponent (nearest in score) sends one summon into PvP against the player's three.
                 opponent = NewOpponent();
-                Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", 2L }, { "unitType", 1L }, { "i", new List<object> { (long)opponent.Summons[0].Serial } } });
+                Call("unitOrganize", opponent.Uuid, new Dictionary<string, object> { { "questType", (long)QuestType.PvP }, { "unitType", (long)UnitType.BattleUnit }, { "i", new List<object> { (long)opponent.Summons[0].Serial } } });
                 Me.PvpScore = opponent.PvpScore = 60;
                 // Someone in the Champions league, listed under its tab.
                 GameServer.PlayerState champion = NewOpponent();
-                champion.PvpLeague = 6;
+                champion.PvpLeague = (int)LeagueType.Champions;
                 champion.PvpScore = 777;
             });
             Assert.StartsWith("Score: 60pt", TextOf(scene, "NowScoreText"));
@@ -210,7 +210,7 @@ namespace Game.Tests
                 Assert.Equal("Silver League", TextOf(scene, "LeagueTitleText"));
                 Assert.Equal("Promotion at 105pt", TextOf(scene, "PromotionScoreText"));
                 Assert.StartsWith("Score: 0pt", TextOf(scene, "NowScoreText"));
-                Assert.Equal(2, Me.PvpLeague);
+                Assert.Equal((int)LeagueType.Silver, Me.PvpLeague);
 
                 // Shown once: the next entry reports no change.
                 Assert.Equal(0L, Convert.ToInt64(Call("pvpEnter", PlayerData.Instance.GetUserAccount().GetUUID())["l_change_state"]));

@@ -173,8 +173,8 @@ namespace Game.Tests
             FinishResult("m_NextStageButton");
             // questResult granted what the battle picked up: the coins as gold, the chests' units or items.
             Assert.Null(Me.Battle);
-            Assert.Contains(1, Me.Stage(1)[2]);
-            Assert.Contains(2, Me.Stage(1)[0]);
+            Assert.Contains(1, Me.Stage((int)QuestType.NormalQuest)[2]);
+            Assert.Contains(2, Me.Stage((int)QuestType.NormalQuest)[0]);
             Assert.Equal(gold + BattleStageCoinBehaivour.Instance.GetCoinCount, Me.Money["gold"]);
             Assert.True(BattleStageCoinBehaivour.Instance.GetCoinCount > 0);
 
@@ -194,8 +194,8 @@ namespace Game.Tests
         {
             MenuScene menu = BootToMenu(p =>
             {
-                for (int stage = 1; stage <= 4; stage++) p.MoveStage(1, stage, 2);
-                p.MoveStage(1, 5, 0);
+                for (int stage = 1; stage <= 4; stage++) p.MoveStage((int)QuestType.NormalQuest, stage, 2);
+                p.MoveStage((int)QuestType.NormalQuest, 5, 0);
             });
             OpenQuest(menu, top => top.OnNormalQuestClick());
             BattleStageScene battle = StartBattle(PrepareStage(2, 5));
@@ -232,8 +232,8 @@ namespace Game.Tests
             FinishResult("m_BackMapButton");
             Assert.True(TheStart.RunUntil(() => Me.Battle == null));
             Assert.Equal(gem, Me.Money["gem"]);
-            Assert.DoesNotContain(5, Me.Stage(1)[2]);
-            Assert.Contains(5, Me.Stage(1)[1]);
+            Assert.DoesNotContain(5, Me.Stage((int)QuestType.NormalQuest)[2]);
+            Assert.Contains(5, Me.Stage((int)QuestType.NormalQuest)[1]);
             Assert.Empty(errors);
         }
 
@@ -304,7 +304,7 @@ namespace Game.Tests
             Assert.Equal(BattleStageSceneMissionType.MissionSurviveTime, battle.BattleStageSceneMissionType);
             SummonAndAuto();
             FinishResult("m_BackBossButton");
-            Assert.Contains(1, Me.Stage(3)[2]);
+            Assert.Contains(1, Me.Stage((int)QuestType.ChallengerOfTower)[2]);
             battle.GoToMap();
             Assert.True(TheStart.RunUntil(() => Scene is ChallengerOfTowerScene && Scene.gameObject.activeInHierarchy));
             Frames(20);
@@ -338,7 +338,7 @@ namespace Game.Tests
             BattleStageScene battle = StartBattle(prepare);
             SummonAndAuto();
             FinishResult("m_BackMapButton");
-            Assert.Contains(3, Me.Stage(4)[2]);
+            Assert.Contains(3, Me.Stage((int)QuestType.Advent)[2]);
             battle.GoToMap();
             // Back on the menu's quest dialog, the advent maps open again with the event cleared.
             Assert.True(TheStart.RunUntil(() => Scene is MenuScene && Active<SelectMapDialog>() != null
@@ -359,7 +359,7 @@ namespace Game.Tests
             MasterDefensiveBattleRecord record = master.GetMasterDefensiveBattleTable().Find(TimeKeeper.GetInstance().GetGameWeek());
             Assert.Equal(master.GetMasterTextTable().GetText(record.text_id), TextOf(Scene, "m_TitleText"));
             // The event's open stage (each event opens its first for a new player).
-            int stage = Me.Stage(5)[0].First(id => ((MasterDefensiveBattleStageRecord)BattleStageInfoManager.Instance.GetMasterQuestStageRecord(QuestType.DefensiveBattle, id)).defensive_id == record.defensive_id);
+            int stage = Me.Stage((int)QuestType.DefensiveBattle)[0].First(id => ((MasterDefensiveBattleStageRecord)BattleStageInfoManager.Instance.GetMasterQuestStageRecord(QuestType.DefensiveBattle, id)).defensive_id == record.defensive_id);
             Press(Scene, "m_StageSelectButtonManager/Quest_" + stage + "/Button");
             Assert.True(TheStart.RunUntil(() => Active<DefensePrepareDialog>() != null));
             Frames(20);
@@ -389,7 +389,7 @@ namespace Game.Tests
             Assert.Equal(BattleStageSceneMissionType.MissionDefendCastle, battle.BattleStageSceneMissionType);
             SummonAndAuto();
             FinishResult("m_BackCastleButton");
-            Assert.Contains(stage, Me.Stage(5)[2]);
+            Assert.Contains(stage, Me.Stage((int)QuestType.DefensiveBattle)[2]);
             battle.GoToMap();
             Assert.True(TheStart.RunUntil(() => Scene is DefensiveBattleScene && Scene.gameObject.activeInHierarchy));
             Frames(20);

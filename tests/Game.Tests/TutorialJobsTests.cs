@@ -155,8 +155,8 @@ namespace Game.Tests
             Assert.Same(Active<TutorialMixDialog>(), DialogBase.GetTopDialog());
             Active<TutorialMixDialog>().OnClickBack();
             Assert.True(TheStart.RunUntil(() => Active<TutorialMixDialog>() == null));
-            Assert.Equal(1L, ServerPlayer().Flags["SummonLevelUp"]);
-            Assert.Equal(0L, ServerPlayer().Flags["SummonRankUp"]);
+            Assert.Equal((long)TutorialFlagValue.ON, ServerPlayer().Flags["SummonLevelUp"]);
+            Assert.Equal((long)TutorialFlagValue.OFF, ServerPlayer().Flags["SummonRankUp"]);
             Assert.Equal((int)TutorialFlagValue.ON, PlayerData.Instance.GetTutorialFlag(TutorialFlagKey.SummonLevelUp));
 
             // Once seen, the level-up mix opens without it.

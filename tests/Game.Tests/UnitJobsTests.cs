@@ -86,7 +86,7 @@ namespace Game.Tests
                     player.LoginDay = TheStart.Server.Game.Now();
                     foreach (string seen in new[] { "SummonLevelUp", "SummonRankUp", "SummonLimitBreak" })
                     {
-                        player.Flags[seen] = 1L;
+                        player.Flags[seen] = (long)TutorialFlagValue.ON;
                     }
                     account(player);
                 }
@@ -365,14 +365,14 @@ namespace Game.Tests
             MenuScene menu = BootToMenu(p =>
             {
                 foreach (string k in GameServer.PlayerState.UnlockKeys) p.Unlock[k] = 1;
-                p.Flags["SummonLevelUp"] = 0L;
+                p.Flags["SummonLevelUp"] = (long)TutorialFlagValue.OFF;
             });
             OpenUnitTop(menu).OnLevelupClick();
             LevelUpMixDialog mix = Opened<LevelUpMixDialog>();
             TutorialMixDialog explanation = Opened<TutorialMixDialog>();
             explanation.OnClickBack();
             Assert.True(TheStart.RunUntil(() => explanation == null && ApiConnector.Instance.GetRequestCount() == 0));
-            Assert.Equal(1L, ServerPlayer().Flags["SummonLevelUp"]);
+            Assert.Equal((long)TutorialFlagValue.ON, ServerPlayer().Flags["SummonLevelUp"]);
 
             // The base picked from the list is no material of its own; another one levels it up.
             UnitContainer goblin = Listed(mix).First(u => u.ID == 101);
