@@ -100,10 +100,10 @@ public class AchievementDialog : DialogBase
 			// デイリーChecker
 			for( int i=0; i<TabBtn.Length; ++i )
 			{
-				// Tab index doubles as the achievement term; index 4 gets no completion marker.
+				// Tab index doubles as the achievement term; the Login tab gets no completion marker.
 				Effect[i].SetActive(false);
 
-				if (i == 4)
+				if (i == (int)AchievementType.Login)
 					continue;
 
 				// Assumes every achievement id exists in the master table; a missing record would
@@ -194,8 +194,8 @@ public class AchievementDialog : DialogBase
 			Arrow.SetActive(true);
 			
 			float itemOffeset = ICON_INTERVAL;	
-			int   column = 1;
-			int   row = 4;
+			int   column = COLUMN_NUM;
+			int   row = ROW_NUM;
 			
 			AchievementSelectableEvent selectEvent = new AchievementSelectableEvent(OnSelectUAchievementReceive);
 			List<AchievementContainer> data = new List<AchievementContainer>();

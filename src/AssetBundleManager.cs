@@ -79,14 +79,14 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 
     string GetPlatformName()
     {
-        // Platforms 3 and any unknown value both map to WebGL.
+        // WEBGL and any unknown value both map to WebGL.
         switch (PlayerData.Instance.GetPlatform())
         {
-            case 1:
+            case ApiConnector.PlatformType.ANDROID:
                 return "Android";
-            case 2:
+            case ApiConnector.PlatformType.IOS:
                 return "iOS";
-            case 3:
+            case ApiConnector.PlatformType.WEBGL:
                 return "WebGL";
             default:
                 return "WebGL";
@@ -530,8 +530,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
                         castAssets.Add(castAsset);
                     }
                 }
-                T[] retAsset = castAssets.ToArray();
-                return retAsset; //　console用
+                return castAssets.ToArray(); //　console用
             }
 
             AssetBundle bundle = cache.GetAssetBundle();

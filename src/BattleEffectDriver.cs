@@ -355,12 +355,12 @@ public class BattleEffectDriver
                         sortingLayerType = SortingLayerType.Game;
                         sortingOrder = Screen.height - (int)rootCreatorTransform.localPosition.y + effectElement.DrawPriorityOffset;
                         // Sortingステータスを自分の親から引き継ぐ
-                        if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, 8))
+                        if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, (int)BattleEffectTakeoverType.SortingLayerType))
                         {
                             // Sorting Layer を引き受ける
                             sortingLayerType = takeoverData.SortingLayerType;
                         }
-                        if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, 16))
+                        if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, (int)BattleEffectTakeoverType.SortingOrder))
                         {
                             // Sorting Orderを引き受ける
                             sortingOrder = takeoverData.SortingOrder;
@@ -461,7 +461,7 @@ public class BattleEffectDriver
         UnitInformation moveTargetUnitInformation = null;
         Friend_or_Foe effectTargetFriend_or_Foe = Friend_or_Foe.None;
         float effectTargetsClearInterval = effectElement.EffectTargetsClearInterval * Application.targetFrameRate;
-        float lifeTime = (float)effectElement.EffectLifeTime * Application.targetFrameRate;
+        float lifeTime = effectElement.EffectLifeTime * Application.targetFrameRate;
         BattleEffectCollisionType effectRangeType = effectElement.EffectCollisionType;
         UnitBase targetsLeaveUnit = null;
         BattleEffectGenerateTimming genChildrenTimming = effectElement.GenChildrenTimming;
@@ -817,8 +817,8 @@ public class BattleEffectDriver
                 GenerateChildren(BattleEffectGenerateTimming.Hit, genChildrenTimming, new BattleEffectTakeoverData(EffectPosition, EffectRotation, hitPos, sortingLayerType, sortingOrder));
 
 
-                // Hitting the unit this effect was aimed at ends the effect. The child timing bit
-                // with value 4 is cleared first, so the Destroyed generation that follows does not
+                // Hitting the unit this effect was aimed at ends the effect. The Destroyed child
+                // timing bit is cleared first, so the Destroyed generation that follows does not
                 // also fire for it.
                 if (
                     (null != moveTarget)
@@ -828,7 +828,7 @@ public class BattleEffectDriver
                     // ターゲットを見つけて攻撃する系の場合はターゲットに攻撃したらエフェクトを終了させる処理を行います。
                     mainLoopAlive = false;
                     // 追尾攻撃系では衝突後に何かを出すと微妙な絵になったので出さないことにした。
-                    genChildrenTimming &= ~(BattleEffectGenerateTimming)4;
+                    genChildrenTimming &= ~BattleEffectGenerateTimming.Destroyed;
                     break;
                 }
 
@@ -1163,17 +1163,17 @@ public class BattleEffectDriver
             else
             {
                 // Takeoverの位置情報を引き受ける
-                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, 1))
+                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, (int)BattleEffectTakeoverType.Position))
                 {
                     newPosition += takeoverData.Position;
                 }
                 // Takeoverの回転情報を引き受ける
-                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, 2))
+                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, (int)BattleEffectTakeoverType.Rotation))
                 {
                     newRotation = takeoverData.Rotation;
                 }
                 // Takeoverのオフセット情報を引き受ける
-                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, 4))
+                if (0 != GameUtilityS.SamplingBit((int)effectElement.TakeoverTypeSet, (int)BattleEffectTakeoverType.InternalOffset))
                 {
                     newPosition += takeoverData.InternalOffset;
                 }

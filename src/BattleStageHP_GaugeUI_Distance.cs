@@ -80,19 +80,19 @@ public class BattleStageHP_GaugeUI_Distance : SingletonMonoBehaviour<BattleStage
 		}
 		// Every 120 units of x gap count as 1 m, rounded up: a gap of 250 gives 3 and a gap of
 		// -250 gives -2.
-		float fWorkValue = Mathf.Ceil((enemySummonerUnit.FrontPointPosition.x - battleStageScene.PlayerSummonerUnit.FrontPointPosition.x) / 120f);
+		float distance = Mathf.Ceil((enemySummonerUnit.FrontPointPosition.x - battleStageScene.PlayerSummonerUnit.FrontPointPosition.x) / 120f);
 		// The UI is touched only when the rounded distance changes.
-		if (m_beforeDistance == fWorkValue)
+		if (m_beforeDistance == distance)
 		{
 			return;
 		}
-		m_beforeDistance = fWorkValue;
-		if (fWorkValue == 0f)
+		m_beforeDistance = distance;
+		if (distance == 0f)
 		{
 			// まったく同じ座標にいる場合
 			setActive(false);
 		}
-		else if (0f < fWorkValue)
+		else if (0f < distance)
 		{
 			// 右側にいる場合
 			setActive(true);
@@ -106,7 +106,7 @@ public class BattleStageHP_GaugeUI_Distance : SingletonMonoBehaviour<BattleStage
 			m_DistanceGuide_Transform.localScale = new Vector3(-1f, 1f, 1f);
 		}
 		// Shows the magnitude only; direction comes from the guide's scale.
-		m_DistanceText.text =  ((int)Mathf.Abs(fWorkValue)) + "m";
+		m_DistanceText.text =  ((int)Mathf.Abs(distance)) + "m";
 	}
 
 	/// <summary>

@@ -315,10 +315,10 @@ public class BattleStageInfoContainer
         // Builds a quest record with fixed PvP values (300-second limit, PvP BGM) so code reading
         // stage data works the same for PvP.
         MasterQuestStageRecord masterQuestStageRecord = new MasterQuestStageRecord(
-   (int)stageID,
+   stageID,
    masterPvPRecord.name,//Name
    1,//Difficulty
-   (int)0,//FriendEnergy
+   0,//FriendEnergy
    masterPvPRecord.text_id,//Help
    "BattleStageBG_001",//BG
    "pvp_back_bg",//BGFarname
@@ -328,11 +328,11 @@ public class BattleStageInfoContainer
    "BGM_boss1",//BossBGM
    string.Empty,//BossScream
    (int)QuestType.PvP,//QuestType
-   (int)0,//MapID
-   (int)0,//MapInternalID
-   (int)6,//BattleStageSceneMissionType (MissionReadyBattle)
-   (int)0,//ClearConditionType
-   (int)0,//CastleDefendDifficulty
+   0,//MapID
+   0,//MapInternalID
+   (int)BattleStageSceneMissionType.MissionReadyBattle,//BattleStageSceneMissionType
+   0,//ClearConditionType
+   0,//CastleDefendDifficulty
    string.Empty//PortalPrefabName
    );
         this.masterQuestStageRecord = masterQuestStageRecord;

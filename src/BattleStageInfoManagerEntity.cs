@@ -140,7 +140,7 @@ public class BattleStageInfoManagerEntity
                 for (int i = 0; i < pvpCount; i++)
                 {
                     //とりあえずpvpテーブルからMasterQuestStageRecordを作って。
-                    records.Add(new MasterQuestStageRecord(pvpRecords[i].pvp_master_id, pvpRecords[i].name, 0, 0, pvpRecords[i].text_id, "BattleStageBG_001", "pvp_back_bg", "pvp_front_bg", 300, "BGM_pvp", "BGM_boss1", string.Empty, 2, 0, 0, 6, 3, 0, string.Empty));
+                    records.Add(new MasterQuestStageRecord(pvpRecords[i].pvp_master_id, pvpRecords[i].name, 0, 0, pvpRecords[i].text_id, "BattleStageBG_001", "pvp_back_bg", "pvp_front_bg", 300, "BGM_pvp", "BGM_boss1", string.Empty, (int)QuestType.PvP, 0, 0, (int)BattleStageSceneMissionType.MissionReadyBattle, 3, 0, string.Empty));
                 }
                 break;
 

@@ -405,7 +405,7 @@ public class BattleStageJudgmentBehaviour : SingletonMonoBehaviour<BattleStageJu
 						{
 
 								// ラスボスを消滅させる
-								if (slowCounter == (int)Application.targetFrameRate)
+								if (slowCounter == Application.targetFrameRate)
 								{
 										StartCoroutine(battleStageScene.EnemySummonerUnit.SummonedBattleUnitDieCoroutine(1f));
 										yield return null;
@@ -416,7 +416,7 @@ public class BattleStageJudgmentBehaviour : SingletonMonoBehaviour<BattleStageJu
 						else if (m_JudgmentType == JudgmentType.GameOver || m_JudgmentType == JudgmentType.Continue)
 						{
 								// （１秒たった時）タイムアップ演出表示
-								if (slowCounter == (int)Application.targetFrameRate)
+								if (slowCounter == Application.targetFrameRate)
 								{
 										// On a timeout loss, the time-up popup is shown once, and
 										// only if this mission type kept one.
@@ -431,7 +431,7 @@ public class BattleStageJudgmentBehaviour : SingletonMonoBehaviour<BattleStageJu
 												// If the player summoner is still alive after the
 												// battle ends, wait one more second's frames, then
 												// force its death.
-												for (int i = 0; i < (int)Application.targetFrameRate; i++)
+												for (int i = 0; i < Application.targetFrameRate; i++)
 												{
 														yield return null;
 												}

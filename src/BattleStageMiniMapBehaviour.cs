@@ -36,7 +36,7 @@ public class BattleStageMiniMapBehaviour : SingletonMonoBehaviour<BattleStageMin
         BattleStageScene battleStageScene = BattleStageScene.BattleStageSceneInstance;
 
         // 最大召喚ユニット数
-        m_EnemySummonedGauge.maxValue = (int)battleStageScene.EnemySpawnUnitContainerArray.Length;
+        m_EnemySummonedGauge.maxValue = battleStageScene.EnemySpawnUnitContainerArray.Length;
 
         // ボスユニット位置の把握
         List<UnitStatus> unitStatusList = new List<UnitStatus>();

@@ -202,7 +202,7 @@ public class BattleStageResultBehaviour : MonoBehaviour
                         }
 
                         // 開封後に召喚されるドロップアイテムエフェクトを実行する処理
-                        openBGEffectList.Add(setupItemEffect((dropItemList[0] as BattleStageDropItem), m_TreasureChestsList[2].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[0], m_TreasureChestsList[2].transform));
                         break;
 
                     case 2:
@@ -230,12 +230,12 @@ public class BattleStageResultBehaviour : MonoBehaviour
                         }
 
                         // 開封後に召喚されるドロップアイテムエフェクトを実行する処理
-                        openBGEffectList.Add(setupItemEffect((dropItemList[0] as BattleStageDropItem), m_TreasureChestsList[1].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[0], m_TreasureChestsList[1].transform));
                         if (m_ResultSkip == false) // スキップが選択されていない場合
                         {
                             yield return StartCoroutine(ChestWaitCoroutine((int)halfSecond, "SFX_treasure_open"));
                         }
-                        openBGEffectList.Add(setupItemEffect((dropItemList[1] as BattleStageDropItem), m_TreasureChestsList[3].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[1], m_TreasureChestsList[3].transform));
                         break;
 
                     case 3:
@@ -267,17 +267,17 @@ public class BattleStageResultBehaviour : MonoBehaviour
                         }
 
                         // 開封後に召喚されるドロップアイテムエフェクトを実行する処理
-                        openBGEffectList.Add(setupItemEffect((dropItemList[0] as BattleStageDropItem), m_TreasureChestsList[0].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[0], m_TreasureChestsList[0].transform));
                         if (m_ResultSkip == false) // スキップが選択されていない場合
                         {
                             yield return StartCoroutine(ChestWaitCoroutine((int)halfSecond, "SFX_treasure_open"));
                         }
-                        openBGEffectList.Add(setupItemEffect((dropItemList[1] as BattleStageDropItem), m_TreasureChestsList[2].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[1], m_TreasureChestsList[2].transform));
                         if (m_ResultSkip == false) // スキップが選択されていない場合
                         {
                             yield return StartCoroutine(ChestWaitCoroutine((int)halfSecond, "SFX_treasure_open"));
                         }
-                        openBGEffectList.Add(setupItemEffect((dropItemList[2] as BattleStageDropItem), m_TreasureChestsList[4].transform));
+                        openBGEffectList.Add(setupItemEffect(dropItemList[2], m_TreasureChestsList[4].transform));
                         break;
 
                     // More than three drops shows no chests. The effect lists stay empty, so the
@@ -544,8 +544,8 @@ public class BattleStageResultBehaviour : MonoBehaviour
             // end state.
             if (m_ResultSkip)
             {
-                var sucratchobj = mvpEffect.transform.Find("Mvp").gameObject;
-                var anim = sucratchobj.GetComponent<Animator>();
+                var mvpObject = mvpEffect.transform.Find("Mvp").gameObject;
+                var anim = mvpObject.GetComponent<Animator>();
                 anim.Play("End");
             }
         }

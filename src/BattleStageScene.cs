@@ -851,26 +851,26 @@ public class BattleStageScene : SceneBase
 			currentQuestType == QuestType.DefensiveBattle ||
 			currentQuestType == QuestType.ChallengerOfTower
 			) {
-			// Before the battle starts, the entry equal to this stageID is moved from infoBy.n
-			// into infoBy.s and infoBy.s is re-sorted. For example, s {2}, n {3,5} and stageID 3
+			// Before the battle starts, the entry equal to this stageID is moved from stageInfo.n
+			// into stageInfo.s and stageInfo.s is re-sorted. For example, s {2}, n {3,5} and stageID 3
 			// give s {2,3} and n {5}. Ids that are not in n are left as they are.
-			api_json.stage_info infoBy = PlayerData.Instance.GetPlayer().GetStageInfoByQuestType(currentQuestType);
+			api_json.stage_info stageInfo = PlayerData.Instance.GetPlayer().GetStageInfoByQuestType(currentQuestType);
 			List<int> cleared = new List<int>(battleStageNum);
-			for(int i = 0; i < infoBy.s.Length; ++i) {
-				cleared.Add( infoBy.s[i] );
+			for(int i = 0; i < stageInfo.s.Length; ++i) {
+				cleared.Add( stageInfo.s[i] );
 			}
 			List<int> stays = new List<int>(battleStageNum);
-			for(int i = 0; i < infoBy.n.Length; ++i) {
-				if(stageID == infoBy.n[i]) {
+			for(int i = 0; i < stageInfo.n.Length; ++i) {
+				if(stageID == stageInfo.n[i]) {
 					cleared.Add(stageID);
 				}
 				else{
-					stays.Add(infoBy.n[i]);
+					stays.Add(stageInfo.n[i]);
 				}
 			}
 			cleared.Sort();
-			infoBy.n = stays.ToArray();
-			infoBy.s = cleared.ToArray();
+			stageInfo.n = stays.ToArray();
+			stageInfo.s = cleared.ToArray();
 		}
 	}
 
@@ -922,7 +922,7 @@ public class BattleStageScene : SceneBase
 					if(spawnDropItemListList[drop_spawn_no] == null) {
 						spawnDropItemListList[drop_spawn_no] = new List<api_json.drop_item>();
 					}
-					spawnDropItemListList[drop_spawn_no].Add( (api_json.drop_item)drop_item );
+					spawnDropItemListList[drop_spawn_no].Add( drop_item );
 				}
 			}
 		}
@@ -1952,26 +1952,26 @@ public class BattleStageScene : SceneBase
 					sceneInstance.CurrentQuestType == QuestType.DefensiveBattle ||
 					sceneInstance.CurrentQuestType == QuestType.ChallengerOfTower
 					) {
-					// On a clear, the entry equal to stageID is moved from infoBy.s into infoBy.c
-					// and infoBy.c is re-sorted. For example, c {1,2}, s {3,4} and stageID 3 give
+					// On a clear, the entry equal to stageID is moved from stageInfo.s into stageInfo.c
+					// and stageInfo.c is re-sorted. For example, c {1,2}, s {3,4} and stageID 3 give
 					// c {1,2,3} and s {4}. This edits the local player record, not a copy.
-					api_json.stage_info infoBy = PlayerData.Instance.GetPlayer().GetStageInfoByQuestType(sceneInstance.CurrentQuestType);
+					api_json.stage_info stageInfo = PlayerData.Instance.GetPlayer().GetStageInfoByQuestType(sceneInstance.CurrentQuestType);
 					List<int> cleared = new List<int>(battleStageNum);
-					for(int i = 0; i < infoBy.c.Length; ++i) {
-						cleared.Add( infoBy.c[i] );
+					for(int i = 0; i < stageInfo.c.Length; ++i) {
+						cleared.Add( stageInfo.c[i] );
 					}
 					List<int> stays = new List<int>(battleStageNum);
-					for(int i = 0; i < infoBy.s.Length; ++i) {
-						if(stageID == infoBy.s[i]) {
+					for(int i = 0; i < stageInfo.s.Length; ++i) {
+						if(stageID == stageInfo.s[i]) {
 							cleared.Add(stageID);
 						}
 						else{
-							stays.Add(infoBy.s[i]);
+							stays.Add(stageInfo.s[i]);
 						}
 					}
 					cleared.Sort();
-					infoBy.c = cleared.ToArray();
-					infoBy.s = stays.ToArray();
+					stageInfo.c = cleared.ToArray();
+					stageInfo.s = stays.ToArray();
 				}
 			}
 			// A nonzero overflow delays onSubComplete until the warning dialog is hidden, so the

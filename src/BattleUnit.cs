@@ -869,19 +869,19 @@ public class BattleUnit : UnitBase
         // 生成
         StartCoroutine(BattleEffectGenerator.GenerateEffect(activeSkillData.resource_key, gameObject));
 
-        var _mobHitEffectBottom = Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_skill_initiate_bottom")) as GameObject;
-        _mobHitEffectBottom.transform.parent = BattleStageScene.BattleStageSceneInstance.UnitCanvas.transform;
-        _mobHitEffectBottom.transform.localPosition = this.transform.localPosition;
-        _mobHitEffectBottom.transform.localScale = new Vector3(1, 1, 1);
+        var skillInitiateEffectBottom = Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_skill_initiate_bottom")) as GameObject;
+        skillInitiateEffectBottom.transform.parent = BattleStageScene.BattleStageSceneInstance.UnitCanvas.transform;
+        skillInitiateEffectBottom.transform.localPosition = this.transform.localPosition;
+        skillInitiateEffectBottom.transform.localScale = new Vector3(1, 1, 1);
         // Both burst halves use Screen.height + 1 - y, one more than the unit's own order. The
         // bottom half goes to the background layer and the top half to the game layer, so they
         // sandwich the unit.
-        GameUtility.SetSortingLayer(_mobHitEffectBottom, SortingLayerType.Background, Screen.height + 1 + (int)-_mobHitEffectBottom.transform.localPosition.y);
-        var _mobHitEffectTop = Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_skill_initiate_top")) as GameObject;
-        _mobHitEffectTop.transform.parent = BattleStageScene.BattleStageSceneInstance.UnitCanvas.transform;
-        _mobHitEffectTop.transform.localPosition = this.transform.localPosition;
-        _mobHitEffectTop.transform.localScale = new Vector3(1, 1, 1);
-        GameUtility.SetSortingLayer(_mobHitEffectTop, SortingLayerType.Game, Screen.height + 1 + (int)-_mobHitEffectTop.transform.localPosition.y);
+        GameUtility.SetSortingLayer(skillInitiateEffectBottom, SortingLayerType.Background, Screen.height + 1 + (int)-skillInitiateEffectBottom.transform.localPosition.y);
+        var skillInitiateEffectTop = Instantiate(ResourceLoader.Load("Prefabs/Effects/Effect_skill_initiate_top")) as GameObject;
+        skillInitiateEffectTop.transform.parent = BattleStageScene.BattleStageSceneInstance.UnitCanvas.transform;
+        skillInitiateEffectTop.transform.localPosition = this.transform.localPosition;
+        skillInitiateEffectTop.transform.localScale = new Vector3(1, 1, 1);
+        GameUtility.SetSortingLayer(skillInitiateEffectTop, SortingLayerType.Game, Screen.height + 1 + (int)-skillInitiateEffectTop.transform.localPosition.y);
     }
 
     /// <summary>ユニットの通常・コアHPゲージ・上部のHPゲージ表示更新.</summary>
@@ -1265,8 +1265,7 @@ public class BattleUnit : UnitBase
         // then just myValue * influenceValue, with no defense reduction.
         float targetDefense = targetValue * targetParsent;
         // 計算結果のダメージ.
-        int damage = (int)(oneDamage * (1.0f - targetDefense));
-        return damage;
+        return (int)(oneDamage * (1.0f - targetDefense));
     }
 
     /// <summary>クリティカル発動に反応するスキル.</summary>

@@ -27,7 +27,7 @@ public class Boot : SingletonMonoBehaviour<Boot>
         {
             // The second argument's meaning is not shown. A path that fails to load makes
             // Instantiate throw, and the remaining paths are skipped.
-            GameObject obj = GameObject.Instantiate(ReplacementResources.XLoad<GameObject>(m_CreateGameObjectFullPathList[i], true)) as GameObject;
+            GameObject obj = GameObject.Instantiate(ReplacementResources.XLoad<GameObject>(m_CreateGameObjectFullPathList[i], true));
             obj.name = Path.GetFileNameWithoutExtension(m_CreateGameObjectFullPathList[i]);
         }
 

@@ -76,10 +76,10 @@ public class ConnectionEffectManager : SingletonMonoBehaviour<ConnectionEffectMa
         }
 
         // 表示するかどうか
-        bool isRefCountZero = 0 < m_EffectShowRefCount[checkType];
+        bool isShowRequested = 0 < m_EffectShowRefCount[checkType];
 
         // 表示参照が1つ以上ある
-        if (isRefCountZero)
+        if (isShowRequested)
         {
             // 要求された表示要求のエフェクトが表示中であれば、表示要求は処理を行う必要はありません。
             if (m_EffectShowFlagList[checkType])

@@ -139,8 +139,7 @@ namespace CsvUtil
             string s = dictionary[column];
             try
             {
-                int v = int.Parse(s);
-                return v;
+                return int.Parse(s);
             }
             catch (Exception)
             {
@@ -161,8 +160,7 @@ namespace CsvUtil
             {
                 // float.Parse uses the invariant culture, so a dot is the decimal separator
                 // whatever the device settings. Any parse failure gives 0f.
-                float v = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
-                return v;
+                return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
