@@ -98,7 +98,7 @@ public class EvolutionMixDialog : DialogBase
 		int rowNum = ROW_NUM;
 
 		// Mix data with one material slot; UpdateView reads its cost.
-		evolutionMixData = new EvolutionMixData( 1 );
+		evolutionMixData = new EvolutionMixData( MATERIAL_NUM );
 
 		LevelUpMixDialog.SelectableEvent	localHandler	= new LevelUpMixDialog.SelectableEvent(
 			evolutionMixData ,
@@ -277,28 +277,28 @@ public class EvolutionMixDialog : DialogBase
 		this.evolUnitInfo.Set(mixData.BaseUnitData, mixData.MaterialData[0], listView, MixType.Evolution);
 		
 		this.cost.text = mixData.Cost + " Gold";
-		// rc is false only when both slots are filled and the cost is more than the gold shown.
-		// Example: cost 5000 with 3000 gold gives false, which disables the button and shows the
-		// gold warning.
-		bool rc = !(
+		// canEvolve is false only when both slots are filled and the cost is more than the gold
+		// shown. Example: cost 5000 with 3000 gold gives false, which disables the button and shows
+		// the gold warning.
+		bool canEvolve = !(
 			mixData.BaseUnitData != null &&
 			mixData.MaterialData[0] != null &&
 			mixData.Cost > int.Parse(haveGold.text) );
 
 		Color color = this.evolButton.colors.normalColor;
 		
-		if (!rc)
+		if (!canEvolve)
 		{
 			color = this.evolButton.colors.disabledColor;
 		}
 
-		this.NoughGold.SetActive(!rc);
+		this.NoughGold.SetActive(!canEvolve);
 
 		// The button appears only when both base and material are chosen, even if there is not
 		// enough gold.
 		this.evolButton.gameObject.SetActive(mixData.BaseUnitData != null && mixData.MaterialData[0] != null);
 
-		this.evolButton.enabled = rc;
+		this.evolButton.enabled = canEvolve;
 		this.evolButton.image.color = color;
 	}
 

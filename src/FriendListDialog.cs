@@ -515,7 +515,7 @@ public class FriendListDialog : DialogBase
 			string userID = FacebookManager.Instance.MyInfo.Id;
 
 			// Sent as zero with the user id and access token.
-			int	localflg0_6 = 0;
+			int	linkMode = 0;
 
 			string accessToken = FacebookManager.Instance.UserAccessToken;
 
@@ -545,7 +545,7 @@ public class FriendListDialog : DialogBase
 				this.transform,
 				callback ,
 				userID ,
-				localflg0_6 ,
+				linkMode ,
 				accessToken
 			) );
 			#endregion

@@ -38,8 +38,8 @@ public class FriendNode : ListViewItem {
 	/// A non-friend data object arrives as null here, which empties the row.
 	/// </summary>
 	public override void  Set(ListViewItemData newData) {
-		FriendNodeData test = newData as FriendNodeData;
-		SetupView(test);
+		FriendNodeData friendData = newData as FriendNodeData;
+		SetupView(friendData);
 	}
 	public override bool Visible {
 		get{ return(visible); }
@@ -99,10 +99,9 @@ public class FriendNode : ListViewItem {
 
 		data = newData;
 
-		// Despite its name, this flag is true when the row does hold data.
-		bool isempty = !(IsEmpty());
+		bool hasData = !(IsEmpty());
 
-		if (isempty) {
+		if (hasData) {
 
 			FacebookInfo facebookInfo = newData.Data.Info;
 
@@ -145,7 +144,7 @@ public class FriendNode : ListViewItem {
 
 		// Shows the row content only when data is present, so empty rows in a pooled list stay
 		// blank.
-		friendListObj.SetActive(isempty);
+		friendListObj.SetActive(hasData);
 
 	}
 

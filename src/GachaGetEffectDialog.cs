@@ -70,9 +70,9 @@ public class GachaGetEffectDialog : DialogBase
 		gachaOpen.SetActive(value: true);
 		// BGM is only lowered here, never raised; the volume passed in through Args is what
 		// GachaGetResultDialog.OnBackClick restores.
-		if (SingletonMonoBehaviour<AudioManager>.Instance.BGM_Volume > 0.2f)
+		if (SingletonMonoBehaviour<AudioManager>.Instance.BGM_Volume > BGM_VOLUME)
 		{
-			SingletonMonoBehaviour<AudioManager>.Instance.BGM_Volume = 0.2f;
+			SingletonMonoBehaviour<AudioManager>.Instance.BGM_Volume = BGM_VOLUME;
 		}
 	}
 
@@ -115,7 +115,7 @@ public class GachaGetEffectDialog : DialogBase
 		// One unit of rarity 4 or higher is enough to switch the whole draw to the rarity effect.
 		for (int i = 0; i < unitContainer.Length; i++)
 		{
-			if (unitContainer[i].UnitStatus.Rarity >= 4)
+			if (unitContainer[i].UnitStatus.Rarity >= GACHA_RARITY)
 			{
 				currentEffect = EffectType.Effect_gacha_open_rarity;
 				break;
@@ -206,8 +206,7 @@ public class GachaGetEffectDialog : DialogBase
 
 	private void ActiveEffect(Transform parent, EffectType type, bool active)
 	{
-		// EffectType.None (0) is never loaded or removed.
-		if (type != 0)
+		if (type != EffectType.None)
 		{
 			if (active)
 			{

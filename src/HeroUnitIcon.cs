@@ -136,14 +136,14 @@ public class HeroUnitIcon : ListViewItem {
 	private void SetupView(HeroUnitIconData newData) {
 		data = newData;
 
-		bool isempty = !(IsEmpty());
+		bool hasData = !(IsEmpty());
 
-		if (isempty) {
+		if (hasData) {
 			var vehicleTexture = ReplacementResources.XLoad<Sprite> ("Graphics/Texture/UI/UnitIcon/" + data.Data.UnitBaseRecord._UnitPrefabName);
 			vehicleImage.sprite = vehicleTexture;
 		}
 
-		vehicleImage.gameObject.SetActive(isempty);
+		vehicleImage.gameObject.SetActive(hasData);
 		// The panel frame stays visible even when the icon is empty.
 		panelImage.gameObject.SetActive(true);
 	}

@@ -160,15 +160,15 @@ public class LevelUpMixDialog : DialogBase {
 	private void LevelUpButtonEnable( bool enable )
 	{
 		ColorBlock colors = levelUpButton.colors;
-		Color level = colors.normalColor;
+		Color color = colors.normalColor;
 
 		if ( !enable ) {
-			level = colors.disabledColor;
+			color = colors.disabledColor;
 		}
 
 		// Disabling the component stops clicks, and the tint shows the state because the color is
 		// applied by hand.
-		levelUpButton.image.color = level;
+		levelUpButton.image.color = color;
 		levelUpButton.enabled = enable;
 	}
 

@@ -67,8 +67,8 @@ public class LoginBonusDialog : DialogBase {
 			if (addedBonusRecord.days == Today) {
 				// Only today's slot gets the effect clone. Update dereferences CheckClone, so a
 				// day with no match, or an early return, leaves it null.
-				Transform HoleEffective = transform.FindChild ("Effect_login_get");
-				CheckClone = Instantiate(HoleEffective.gameObject);
+				Transform loginGetEffect = transform.FindChild ("Effect_login_get");
+				CheckClone = Instantiate(loginGetEffect.gameObject);
 				CheckClone.name = "Effect_login_get";
 				CheckClone.transform.SetParent(BonusTs,false);
 				Transform CheckGet = CheckClone.transform.Find ("Check");
@@ -148,8 +148,7 @@ public class LoginBonusDialog : DialogBase {
 	public string GetLoginGetText(string name, int amount){
 		// テキストを取得
 		MasterTextTable textTable = PlayerData.Instance.GetMasterDataManager().GetMasterTextTable();
-		string text = name + " x " + amount.ToString() + System.Environment.NewLine + textTable.GetText("DESCRIPTION_RECEIVELOGINBONUS");
-		return text;
+		return name + " x " + amount.ToString() + System.Environment.NewLine + textTable.GetText("DESCRIPTION_RECEIVELOGINBONUS");
 	}
 
 }

@@ -267,8 +267,7 @@ internal class MapSelectButtonManager : MonoBehaviour
         TimeSpan ai = DateTime.Parse(aR.close) - now;
         TimeSpan bi = DateTime.Parse(bR.close) - now;
 
-        int sort = ai.CompareTo(bi);
-        return sort;
+        return ai.CompareTo(bi);
     }
 
     private bool isAdventOpenNow(int advent_id)
@@ -300,18 +299,18 @@ internal class MapSelectButtonManager : MonoBehaviour
             int select_id = int.Parse(Regex.Replace(m_MapSelectBtnObjList[i].name, m_StageSelectButtonName, string.Empty));
             MasterAdventRecord adventRecord = masterAdventTable.Find(select_id);
 
-            TimeSpan on = DateTime.Parse(adventRecord.close) - TimeKeeper.GetInstance().GetNow();
+            TimeSpan timeLeft = DateTime.Parse(adventRecord.close) - TimeKeeper.GetInstance().GetNow();
 
             // Past the close time the text shows zero instead of a negative span.
-            if (on.CompareTo(TimeSpan.Zero) < 0)
+            if (timeLeft.CompareTo(TimeSpan.Zero) < 0)
             {
-                on = TimeSpan.Zero;
+                timeLeft = TimeSpan.Zero;
             }
 
             GameObject obj = m_MapSelectBtnObjList[i].transform.FindChild("Button").gameObject;
             GameObject text = obj.transform.FindChild("TimeLimitText").gameObject;
 
-            text.GetComponent<Text>().text = UIUtility.GetTimeSpanText(on);
+            text.GetComponent<Text>().text = UIUtility.GetTimeSpanText(timeLeft);
         }
     }
 
@@ -334,7 +333,7 @@ internal class MapSelectButtonManager : MonoBehaviour
                 return;
             }
 
-            m_MapSelectBtnObjList[instanceCount] = GameObject.Instantiate(go) as GameObject;
+            m_MapSelectBtnObjList[instanceCount] = GameObject.Instantiate(go);
             // The name carries the select id; click handling and time updates parse it back.
             m_MapSelectBtnObjList[instanceCount].name = m_StageSelectButtonName + m_showSelectIDList[instanceCount].select_id;
             m_MapSelectBtnObjList[instanceCount].transform.SetParent(m_ButtonParentTransform, true);
@@ -503,7 +502,7 @@ internal class MapSelectButtonManager : MonoBehaviour
 
                     // Overshoot is clamped to -50 before switching to Select so the resting spot
                     // is exact.
-                    if (m_MapSelectBtnObjList[instanceCount].transform.localPosition.x < -50.0f)
+                    if (m_MapSelectBtnObjList[instanceCount].transform.localPosition.x < -MOVE_RANGE_HORIZONTAL)
                     {
                         ps.x = -MOVE_RANGE_HORIZONTAL;
                         m_MapSelectBtnObjList[instanceCount].transform.localPosition = ps;
