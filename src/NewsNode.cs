@@ -193,7 +193,7 @@ public class NewsNode : ListViewItem
         // default clone name.
         var go = ReplacementResources.XLoad(NODE_PREFAB_PATH, false) as GameObject;
 
-        var newObject = GameObject.Instantiate(go) as GameObject;
+        var newObject = GameObject.Instantiate(go);
 
         if (!string.IsNullOrEmpty(objectName))
         {

@@ -76,10 +76,10 @@ public class NotificationObserver : SingletonMonoBehaviour<NotificationObserver>
 	 */
 	protected virtual void LocalNotificationAllRegister()
 	{
-		int s = 60;
-		// m is 30 minutes (1800 s) per point still needed. Example: stamina 7 of 10 gives 3 × 1800
-		// = 5400 s.
-		int m = s * 30;
+		int secondsPerMinute = 60;
+		// secondsPerStamina is 30 minutes (1800 s) per point still needed. Example: stamina 7 of
+		// 10 gives 3 × 1800 = 5400 s.
+		int secondsPerStamina = secondsPerMinute * 30;
 		Player player = PlayerData.Instance.GetPlayer();
 
 		int seconds = 0;
@@ -98,8 +98,8 @@ public class NotificationObserver : SingletonMonoBehaviour<NotificationObserver>
 		int maxPvPStamina = 10;							// 課金があるスタミナはこれからじゃないとよめないから
 		int needPvPStamina = maxPvPStamina - currentPvPStamina;
 
-		seconds = needStamina * m;
-		pvpSeconds = needPvPStamina * m;
+		seconds = needStamina * secondsPerStamina;
+		pvpSeconds = needPvPStamina * secondsPerStamina;
 
 		// スタミナ回復通知
 		// 【X残り時間】

@@ -160,13 +160,13 @@ public class PVMain : MonoBehaviour
 			return;
 		}
 
-		var aniamtionName = this.SpineAnimation.skeleton.Data.Animations.Items [((int)TargetComboBox.SelectedIndex) - 1].Name;
+		var aniamtionName = this.SpineAnimation.skeleton.Data.Animations.Items [TargetComboBox.SelectedIndex - 1].Name;
 		this.SpineAnimation.AnimationName = aniamtionName;
 		this.SpineAnimation.timeScale = 1.0f;
 		this.SpineAnimation.loop = true;
 
 		Debug.Log ("アニメーション『" + aniamtionName + "』に切り替え");
-		this.SpineSelectedIndex = (int)TargetComboBox.SelectedIndex;
+		this.SpineSelectedIndex = TargetComboBox.SelectedIndex;
 	}
 
 	// 対象の拡大縮小

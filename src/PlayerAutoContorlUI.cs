@@ -140,8 +140,7 @@ public class PlayerAutoContorlUI : SingletonMonoBehaviour<PlayerAutoContorlUI>
 
 	public bool IsAutoContorl()
 	{
-		bool check = m_PlayerSummonerControlType == PlayerSummonerControlType.Auto;
-		return check;
+		return m_PlayerSummonerControlType == PlayerSummonerControlType.Auto;
 	}
 
 	/// <summary>

@@ -615,15 +615,13 @@ public class PlayerData
 			// treats as 0; this also lets a later SetTutorialFlag succeed for that key.
 			flags.Add (keyStr, 0);
 		}
-		int returnNum = 0;
 		long getNum = 0;
 		// Values arrive as long from the JSON parser and from SetTutorialFlag; any other boxed
 		// type reads as 0.
 		if(flags[keyStr] is long){
 			getNum = ((long)(flags[keyStr]));
 		}
-		returnNum = (int)getNum;
-		return returnNum;
+		return (int)getNum;
 	}
 
 	/// <summary>
@@ -1359,7 +1357,7 @@ public class UserUnitManager
 	public void Update(Dictionary<string, object> dic)
 	{
 		if (dic.ContainsKey ("teddy")) {
-			SetTeddyJson(JsonUtil.Build<user_json.teddy> ((IDictionary)(dic ["teddy"] as Dictionary<string, object>)));
+			SetTeddyJson(JsonUtil.Build<user_json.teddy> (dic ["teddy"] as Dictionary<string, object>));
 		}
 		if (dic.ContainsKey ("summon")) {
 			user_json.summon[] array = JsonUtil.BuildArray<user_json.summon>((dic ["summon"] as List<object>));
@@ -1538,9 +1536,8 @@ public class UserUnitManager
 	/// <param name="name">Name.</param>
 	public UnitContainer FindUnitByName(string name)
 	{
-		UnitContainer ret = summonBeastList.Find( unit                    //無名ラムダ式
-		                                         => unit.MasterUnitRecord.name == name);
-		return ret;
+		return summonBeastList.Find( unit                    //無名ラムダ式
+		                            => unit.MasterUnitRecord.name == name);
 	}
 	
 	/// <summary>
@@ -1550,16 +1547,14 @@ public class UserUnitManager
 	/// <param name="serialID">Serial I.</param>
 	public UnitContainer FindUnitBySerialID(ulong serialID)
 	{
-		UnitContainer ret = summonBeastList.Find( unit                    //無名ラムダ式
-		                                         => unit.SerialID == serialID);
-		return ret;
+		return summonBeastList.Find( unit                    //無名ラムダ式
+		                            => unit.SerialID == serialID);
 	}
 
 	public UnitContainer FindVehicleByMasterID(int masterID)
 	{
-		UnitContainer ret = vehicleList.Find( unit
-		                                         => unit.ID == masterID);
-		return ret;
+		return vehicleList.Find( unit
+		                            => unit.ID == masterID);
 	}
 	
 	

@@ -430,12 +430,10 @@ namespace NetworkHelper
 		/// so the earlier log line shows the plaintext request.
 		/// </summary>
 		private string Encrypt( ApiRequest api, ApiName apiName ){
-			string reqData = string.Empty;
 			if( PlayerData.Instance.EncryptionEnable () ){
 				api.Body = apiObject.GetEncrypter().GetString();
 			}
-			reqData = JsonBaseImpl.ToEscapedJson(api, false);
-			return reqData;
+			return JsonBaseImpl.ToEscapedJson(api, false);
 		}
 		
 		public override IEnumerator Execute() {

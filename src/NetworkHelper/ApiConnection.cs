@@ -14,10 +14,13 @@ namespace NetworkHelper
 		public delegate void OnErrorDelegate();
 
 		/// <summary>
-		/// Neither constant is referenced. The coroutines use the literals 3 and 10 instead.
+		/// Pause before the manual retry dialog (ST_256).
 		/// </summary>
 		private const float WAIT_TIME = 3f;
 
+		/// <summary>
+		/// Pause before an automatic retry after a connection failure (HttpConnectProcess).
+		/// </summary>
 		private const float HTTPCONNECT_WAIT_TIME = 10f;
 
 		protected OnCompleteDelegate OnComplete;
@@ -32,7 +35,7 @@ namespace NetworkHelper
 
 		protected ApiResultParam result;
 
-		protected int na;
+		protected int retryCount;
 
 		protected ConnectionEffectType connectionEffectType;
 
@@ -51,7 +54,7 @@ namespace NetworkHelper
 			this.showLoading = true;
 			this.isDone = false;
 			this.result = null;
-			this.na = 0;
+			this.retryCount = 0;
 			this.connectionEffectType = ConnectionEffectType.Effect_loading;
 		}
 
@@ -89,7 +92,7 @@ namespace NetworkHelper
 		}
 
 		/// <summary>
-		/// Re-initialising resets the done flag and the counter that the retry paths compare
+		/// Re-initialising resets the done flag and retryCount, which the retry paths compare
 		/// against 3.
 		/// </summary>
 		public void Initialize(OnCompleteDelegate callback, OnErrorDelegate onerror, Transform parent, bool showLoading)
@@ -99,7 +102,7 @@ namespace NetworkHelper
 			this.parent = parent;
 			this.showLoading = showLoading;
 			this.isDone = false;
-			this.na = 0;
+			this.retryCount = 0;
 		}
 
 		/// <summary>
@@ -238,16 +241,16 @@ namespace NetworkHelper
 		private IEnumerator HttpConnectProcess()
 		{
 			ApiConnector.Instance.LoadingShow(true, this.connectionEffectType);
-			yield return new WaitForSeconds(10f);
+			yield return new WaitForSeconds(HTTPCONNECT_WAIT_TIME);
 			ApiConnector.Instance.LoadingShow(false, this.connectionEffectType);
-			this.na++;
-			if (this.na < 3)
+			this.retryCount++;
+			if (this.retryCount < 3)
 			{
 				ApiConnector.Instance.Retry();
 			}
 			else
 			{
-				this.na = 0;
+				this.retryCount = 0;
 				DialogBase.OnDialogHide onHide = delegate(DialogBase.DialogResult result)
 				{
 					WarningDialog.Result result2 = result as WarningDialog.Result;
@@ -345,13 +348,13 @@ namespace NetworkHelper
 		private IEnumerator ST_256()
 		{
 			ApiConnector.Instance.LoadingShow(true, this.connectionEffectType);
-			yield return new WaitForSeconds(3f);
+			yield return new WaitForSeconds(WAIT_TIME);
 			ApiConnector.Instance.LoadingShow(false, this.connectionEffectType);
-			Debug.Log("ST_256 Count: " + this.na);
+			Debug.Log("ST_256 Count: " + this.retryCount);
 			MasterTextTable masterTextTable = PlayerData.Instance.GetMasterDataManager().GetMasterTextTable();
-			if (this.na < 3)
+			if (this.retryCount < 3)
 			{
-				this.na++;
+				this.retryCount++;
 				WarningDialog.Args args = new WarningDialog.Args(masterTextTable.GetText("BUTTON_RETRY"), string.Empty, masterTextTable.GetText("HEADER_NOINTERNET"), false);
 				if (this.parent != null)
 				{

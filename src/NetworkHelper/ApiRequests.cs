@@ -200,8 +200,7 @@ namespace NetworkHelper
 			
 			// The body is stored exactly as built. Serialization and encryption happen later, in
 			// GetEncrypter.
-			object encrypted = body;
-			this.Body = encrypted;
+			this.Body = body;
 		}
 
 		/// <summary>
