@@ -33,15 +33,12 @@ public class PvPUserListView : ListViewSystem
 
     protected override ListViewItem CreateContentObject(int index, ListViewItemData data)
     {
-        var node = CreateNode(index, data as PvPUserNodeData);
-        return node;
+        return CreateNode(index, data as PvPUserNodeData);
     }
     
     private PvPUserNode CreateNode(int index, PvPUserNodeData data)
     {
-        var node = PvPUserNode.Create(cRoot.transform, data);
-        
-        return node;
+        return PvPUserNode.Create(cRoot.transform, data);
     }
     /// <summary>
     /// Method：初期化

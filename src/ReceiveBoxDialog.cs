@@ -72,10 +72,9 @@ public class ReceiveBoxDialog : DialogBase
         ReceiveBoxTitle.gameObject.SetActive(true);
 
         float iconInterval = ICON_INTERVAL;
-        // The names are swapped on purpose: COLUMN_NUM (1) becomes the line count and ROW_NUM (4)
-        // the column count passed to GridLayout.
-        int linenum = COLUMN_NUM;
-        int columnnum = ROW_NUM;
+        // COLUMN_NUM (1) is the column count and ROW_NUM (4) the row count passed to GridLayout.
+        int columnNum = COLUMN_NUM;
+        int rowNum = ROW_NUM;
 
         PresentSelectableEvent ClickEvent = new PresentSelectableEvent(new PresentListView.OnClickEvent(OnSelectPresentReceive));
 
@@ -99,7 +98,7 @@ public class ReceiveBoxDialog : DialogBase
         if (Datas.Count != 0)
         {
             listView.gameObject.SetActive(true);
-            ListViewSystem.GridLayout grid = new ListViewSystem.GridLayout(linenum, columnnum, iconInterval, ListViewSystem.Anchor.TopLeft);
+            ListViewSystem.GridLayout grid = new ListViewSystem.GridLayout(columnNum, rowNum, iconInterval, ListViewSystem.Anchor.TopLeft);
             listView.Initialize(Datas.ToArray(), grid, ClickEvent, ListViewSystem.ScrollType.Vertical);
             AllReceiveBtn.interactable = true;
             NoPresent.SetActive(false);

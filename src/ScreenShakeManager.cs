@@ -166,13 +166,13 @@ public class ScreenShakeManager : SingletonMonoBehaviour<ScreenShakeManager>
                 int strengthTableLen = strengthTable.Length;
 
                 // 揺れ速度の基準値 (テーブル末尾)
-                float shakeAmount = strengthTable[strengthTableLen - 1];
+                float shakeSpeed = strengthTable[strengthTableLen - 1];
 
                 // 揺れ幅として使う要素数
                 strengthTableLen--;
 
                 // 1frameあたりの移動量計算
-                float pixelPerFrame = shakeAmount / BasicShakeTime / Application.targetFrameRate;
+                float pixelPerFrame = shakeSpeed / BasicShakeTime / Application.targetFrameRate;
 
                 int amountIdx = 0;
                 float nowAmount = 0;

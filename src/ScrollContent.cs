@@ -53,21 +53,21 @@ public class ScrollContent
         int numH = 0;
         int id = 0;
         // 全てのレイアウトを1Dに変換する
-        ListViewSystem.GridLayout LL = view.gridLayout;
+        ListViewSystem.GridLayout gridLayout = view.gridLayout;
 
         // Vertical example: with 3 columns, scrolled 2.7 rows (numV=2), the cell at column 1 row 1
         // gives numH=1+3=4 and id=2*3+4=10.
         if (scrollType == ListViewSystem.ScrollType.Vertical)
         {
             numV = (int)(scrollValue.y / view.IntervalY);
-            numH = column + LL.column * row;
-            id = numV * LL.column + numH;
+            numH = column + gridLayout.column * row;
+            id = numV * gridLayout.column + numH;
         }
         if (scrollType == ListViewSystem.ScrollType.Horizontal)
         {
             numH = (int)(scrollValue.x / view.IntervalX);
-            numV = row + LL.row * column;
-            id = numH * LL.row + numV;
+            numV = row + gridLayout.row * column;
+            id = numH * gridLayout.row + numV;
         }
         
         // ゲーム内容取得.

@@ -435,7 +435,7 @@ class StageSelectButtonManager : MonoBehaviour
 			++stageCount;
 
 			// ボタンの生成
-			GameObject buttonGameObject = (GameObject)Instantiate( baseObj );
+			GameObject buttonGameObject = Instantiate( baseObj );
 			// The button name ends in the stage ID. OnSelectStageClick and OnSelectQuest find the
 			// ID again from this suffix.
 			buttonGameObject.name = m_StageSelectButtonName + m_showSelectIDList[i].select_id;

@@ -76,21 +76,21 @@ public class StaminaManager : SingletonMonoBehaviour <StaminaManager>
             TimeSpan timeDifference = TimeKeeper.Now.Subtract(staminaTime);
 
             // 回復に必要な時間
-            TimeSpan restStamina = TimeSpan.FromSeconds(STAMINA_RECOVERY_SECOND);
+            TimeSpan recoveryInterval = TimeSpan.FromSeconds(STAMINA_RECOVERY_SECOND);
 
             // 回復に必要な時間を超える時間を出す
             int addStamina = 0;
             // Counts whole 30-minute periods elapsed. Example: 75 minutes elapsed gives 2 points
             // with 15 minutes left over. An exact multiple stops one short, since Compare must
             // return 1 (strictly greater).
-            while(TimeSpan.Compare(timeDifference,restStamina) == 1)
+            while(TimeSpan.Compare(timeDifference,recoveryInterval) == 1)
             {
-                timeDifference = timeDifference.Subtract(restStamina);
+                timeDifference = timeDifference.Subtract(recoveryInterval);
                 addStamina++;
             }
             
             // 差分
-            timeDifference = restStamina.Subtract(timeDifference);
+            timeDifference = recoveryInterval.Subtract(timeDifference);
 
             // 次のスタミナ回復時間
             currentStaminaTimer = new TimeSpan(0,timeDifference.Minutes,timeDifference.Seconds);

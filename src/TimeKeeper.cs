@@ -137,7 +137,7 @@ public class TimeKeeper : MonoBehaviour
 		// DayOfWeek.Sunday is 0. It is mapped to 7 so the result falls in GameWeek's 1..7.
 		if (ret == 0)
 		{
-			ret = 7;
+			ret = GameWeek.Sunday;
 		}
 		return ret;
 	}

@@ -575,8 +575,7 @@ public class TitleScene : SceneBase
 
 		// Count is read right after Run, so this assumes DoBackground fills count synchronously
 		// before its first yield. Otherwise this reads 0 and the download bar is skipped.
-		int		abCacheCount = abSync.Count;
-		m_NewAssetBundleCount = abCacheCount;
+		m_NewAssetBundleCount = abSync.Count;
 
 		// ProgressBarLoadingCoroutine waits on this value, so it must change only after
 		// m_NewAssetBundleCount is set.

@@ -146,7 +146,7 @@ public class TutorialUI : SingletonMonoBehaviour<TutorialUI>
 	/// </summary>
 	private IEnumerator DisplayMessageCoroutine( string displayString, float charactorDisplaySpeed, bool displayedAndWait )
 	{
-		float		framePerSec			= 1.0f / Application.targetFrameRate;
+		float		secondsPerFrame		= 1.0f / Application.targetFrameRate;
 		float		totalTime			= 0.0f;
 		int			charactorCount		= displayString.Length;
 
@@ -301,7 +301,7 @@ public class TutorialUI : SingletonMonoBehaviour<TutorialUI>
 			// the first frame shows nothing.
 			int displayCharCount = (int)( totalTime / charactorDisplaySpeed );
 
-			totalTime += framePerSec;
+			totalTime += secondsPerFrame;
 
 			fixDisplayString = string.Empty;
 

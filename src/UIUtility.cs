@@ -129,8 +129,7 @@ public class UIUtility
         string itemName = masterText.GetText(masterItemText);
             
         // The trailing newline lets callers concatenate several lines into one list text.
-        string set = itemName + " x " + amount.ToString() + System.Environment.NewLine;
-        return set;
+        return itemName + " x " + amount.ToString() + System.Environment.NewLine;
     }
 
     public static string GetUnitText(int id, int amount)
@@ -143,8 +142,7 @@ public class UIUtility
 
         string unitName = masterText.GetText(masterUnitText);
 
-        string set = unitName + " x " + amount.ToString() + System.Environment.NewLine;
-        return set;
+        return unitName + " x " + amount.ToString() + System.Environment.NewLine;
     }
 
     //--解放条件共通処理

@@ -153,7 +153,7 @@ public class UnitContainer
         if(false == instance.Initialize(0, 0, PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().FindByName(record._UnitPrefabName),
                                         record, UnitType.None, 
                                         masterQuestStageInfoRecord.spawn_interval, 
-                                        new Vector2((float)masterQuestStageInfoRecord.spawn_x, (float)masterQuestStageInfoRecord.spawn_y),
+                                        new Vector2(masterQuestStageInfoRecord.spawn_x, masterQuestStageInfoRecord.spawn_y),
                                         masterQuestStageInfoRecord.is_boss, 
                                         masterQuestStageInfoRecord.DefenseType,
                                         masterQuestStageInfoRecord.OverwritePassiveSkillType)){ 
@@ -206,48 +206,45 @@ public class UnitContainer
 
     static public UnitContainer CreateInstance(user_json.summon summon)
     {
-        UInt64 serialId = (UInt64)summon.serial_id;
-        int lv = (int)summon.level;
-        int rarity = (int)summon.rarity;
-        int limitbreak_count = (int)summon.limitbreak_count;
+        UInt64 serialId = summon.serial_id;
+        int lv = summon.level;
+        int rarity = summon.rarity;
+        int limitbreak_count = summon.limitbreak_count;
 
-        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find ((int)summon.master_id);
+        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find (summon.master_id);
         // The master unit from Find is used without a null check, so an unknown master_id throws
         // here.
         var base_unit = new UnitBaseRecord(master_unit.name, lv, rarity );
-        var container = CreateInstance(serialId, limitbreak_count, UnitType.None, master_unit, base_unit);
-        return container;
+        return CreateInstance(serialId, limitbreak_count, UnitType.None, master_unit, base_unit);
     }
 
     static public UnitContainer CreateInstance(user_json.teddy teddy)
     {
-        int hp_lv = (int)teddy.hpLevel;
-        int attack_lv = (int)teddy.attackLevel;
-        int deffence_lv = (int)teddy.defenseLevel;
-        int crit_lv = (int)teddy.criticalLevel;
-        int recover_lv = (int)teddy.hpRecoveryLevel;
+        int hp_lv = teddy.hpLevel;
+        int attack_lv = teddy.attackLevel;
+        int deffence_lv = teddy.defenseLevel;
+        int crit_lv = teddy.criticalLevel;
+        int recover_lv = teddy.hpRecoveryLevel;
 
-        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find ((int)teddy.master_id);
+        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find (teddy.master_id);
         // Level and rarity are fixed at 1; per-stat levels come from the record, with move speed
         // fixed at 1.
         var hero_unit = new HeroUnitRecord(master_unit.name, 1, 1, hp_lv, attack_lv, deffence_lv,crit_lv,1,recover_lv);
-        var container = CreateInstance(0 ,0, UnitType.SummonerUnit , master_unit, hero_unit);
-        return container;
+        return CreateInstance(0 ,0, UnitType.SummonerUnit , master_unit, hero_unit);
     }
 
     static public UnitContainer CreateInstance(user_json.vehicle vehicle)
     {
-        int hp_lv = (int)vehicle.hpLevel;
-        int attack_lv = (int)vehicle.attackLevel;
-        int movespeed_lv = (int)vehicle.moveSpeedLevel;
+        int hp_lv = vehicle.hpLevel;
+        int attack_lv = vehicle.attackLevel;
+        int movespeed_lv = vehicle.moveSpeedLevel;
 
-        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find ((int)vehicle.master_id);
+        var master_unit = PlayerData.Instance.GetMasterDataManager().GetMasterUnitTable().Find (vehicle.master_id);
         // Vehicles use only hp, attack and move speed levels; defense, critical and recovery
         // levels are fixed at 1.
         var hero_unit = new HeroUnitRecord(master_unit.name, 1, 1, hp_lv, attack_lv, 1, 1, movespeed_lv, 1);
-        var container = CreateInstance(0 ,0, UnitType.SummonerUnit , master_unit, hero_unit);
 
-        return container;
+        return CreateInstance(0 ,0, UnitType.SummonerUnit , master_unit, hero_unit);
     }
 
     /// <summary>
@@ -538,11 +535,11 @@ public class UnitContainer
         // Slot 0 is the first active skill and 1 the second; any other value looks up ID 0.
         if (no == 0)
         {
-            ActiveSkillID = (int)unit.UnitStatus.ActiveSkillID1;
+            ActiveSkillID = unit.UnitStatus.ActiveSkillID1;
         }
         if (no == 1)
         {
-            ActiveSkillID = (int)unit.UnitStatus.ActiveSkillID2;
+            ActiveSkillID = unit.UnitStatus.ActiveSkillID2;
         }
 
         // 辞書
@@ -555,7 +552,7 @@ public class UnitContainer
         MasterActiveSkillTable masterTableSkill = masterData.GetMasterActiveSkillTable();
         MasterTextTable masterTableText = masterData.GetMasterTextTable();
 
-        MasterActiveSkillRecord activeSkill = masterTableSkill.Find((int)ActiveSkillID);
+        MasterActiveSkillRecord activeSkill = masterTableSkill.Find(ActiveSkillID);
 
         // テキスト抜く
         if (activeSkill != null)

@@ -344,11 +344,11 @@ public class UnitFactoryController : SingletonMonoBehaviour<UnitFactoryControlle
 	// バトルスタート時の初期化
 	private void InitializeSummonsButton()
     {
-        UnitContainer[] unitInfoList = BattleStageScene.BattleStageSceneInstance.PlayerSpawnUnitContainerArray;
+        UnitContainer[] unitContainerArray = BattleStageScene.BattleStageSceneInstance.PlayerSpawnUnitContainerArray;
 
 		AtlasManager.UnitIconDecorationAtlas atlas = SingletonMonoBehaviour<ResourceLoader>.Instance.GetAtlasManager().GetUnitIconDecorationAtlas();
 
-        int unitNum = unitInfoList.Length;
+        int unitNum = unitContainerArray.Length;
 
         // Rebuilding replaces the array, which drops every summoned-unit reference and saved
         // cooldown.
@@ -382,12 +382,12 @@ public class UnitFactoryController : SingletonMonoBehaviour<UnitFactoryControlle
 		{
 			m_CreateButtonList[unitCount].SetActive(true);
             
-			int cost = unitInfoList[unitCount].UnitStatus.SummoningCost;
+			int cost = unitContainerArray[unitCount].UnitStatus.SummoningCost;
             
-			float createUnitSeconds = unitInfoList[unitCount].UnitStatus.CoolDownIntervalTime;
+			float createUnitSeconds = unitContainerArray[unitCount].UnitStatus.CoolDownIntervalTime;
 			// Only the first skill interval is used, and it becomes the cooldown gauge maximum in
 			// seconds.
-			float createUnitActionTimeSeconds = unitInfoList[unitCount].UnitStatus.SkillActionIntervalTimeList[0];
+			float createUnitActionTimeSeconds = unitContainerArray[unitCount].UnitStatus.SkillActionIntervalTimeList[0];
 
 			UnitInfoList[unitCount].SummonedUnit = null;
 			UnitInfoList[unitCount].SummoningCost = cost;
@@ -409,10 +409,10 @@ public class UnitFactoryController : SingletonMonoBehaviour<UnitFactoryControlle
             m_CreateUnitCoolGaugeList[unitCount].gameObject.SetActive(true);
 
 			//種族アイコンの設定
-			m_WeaponTypeIconList[unitCount].sprite = atlas.GetWeaponTypeImg(unitInfoList[unitCount].UnitStatus.WeaponType);
+			m_WeaponTypeIconList[unitCount].sprite = atlas.GetWeaponTypeImg(unitContainerArray[unitCount].UnitStatus.WeaponType);
 			
 			//レア度テクスチャーの設定
-			m_RarityBGList[unitCount].sprite = atlas.GetPanelImg(unitInfoList[unitCount].UnitStatus.Rarity);
+			m_RarityBGList[unitCount].sprite = atlas.GetPanelImg(unitContainerArray[unitCount].UnitStatus.Rarity);
 		
 			//召喚ユニットのアイコン表示
 			m_SummonsUnitIconList[unitCount].sprite = m_PlayerSummonerUnit.GetBattleUnitPrefab(unitCount).GetComponent<UnitInformation>().UnitIconSprite;
@@ -664,14 +664,14 @@ public class UnitFactoryController : SingletonMonoBehaviour<UnitFactoryControlle
 	/// アクティブスキルゲージを貯まっている状態にする
 	public void ActiveSkillGaugeFull()
 	{
-        UnitContainer[] unitInfoList = BattleStageScene.BattleStageSceneInstance.PlayerSpawnUnitContainerArray;
+        UnitContainer[] unitContainerArray = BattleStageScene.BattleStageSceneInstance.PlayerSpawnUnitContainerArray;
         // The loop runs over UnitInfoList's length but reads the container array with the same
         // index, so the two must match in size.
         int unitNum = UnitInfoList.Length;
 
         for (int unitCount = 0; unitCount < unitNum; ++unitCount)
 		{
-			float value = unitInfoList[unitCount].UnitStatus.SkillActionIntervalTimeList[0];
+			float value = unitContainerArray[unitCount].UnitStatus.SkillActionIntervalTimeList[0];
             UnitInfoList[unitCount].ActiveSkillSaveCoolDownValue = value;
 			CreateUnitCoolGaugeList[unitCount].value = UnitInfoList[unitCount].ActiveSkillSaveCoolDownValue;
 		}

@@ -352,7 +352,7 @@ public class UnitIcon : ListViewItem
         RectTransform rootTransform = newObj.GetComponent<RectTransform>();
         
         //新規生成したゲームオブジェクトからUnitIconコンポーネントを取る
-        UnitIcon button = newObj.GetComponent<UnitIcon>();
+        UnitIcon icon = newObj.GetComponent<UnitIcon>();
         
         //親にアタッチ
         rootTransform.SetParent( parent );
@@ -364,11 +364,11 @@ public class UnitIcon : ListViewItem
         newObj.SetActive( true );
 
         //セットアップ
-        button.Initialize( data );
+        icon.Initialize( data );
         //ボタンのサイズを指定
-        button.SetSize( IconSizeType.Normal );
+        icon.SetSize( IconSizeType.Normal );
 
-        return button;
+        return icon;
     }
 
 #endregion

@@ -74,7 +74,7 @@ public class UnitMixEffectDialog : DialogBase
 		AudioPlayer.PlaySe2D(audioName, "Se2D", null);
 
 		// 作成
-		return GameObject.Instantiate(baseObj) as GameObject;
+		return GameObject.Instantiate(baseObj);
 	}
 
 	private GameObject CreateSpineModel()
@@ -89,7 +89,7 @@ public class UnitMixEffectDialog : DialogBase
 		PEDebug.Test.Assert(baseObj != null, "Spineモデルロード失敗 path:" + path);
 
 		// 作成
-		GameObject obj = GameObject.Instantiate(baseObj) as GameObject;
+		GameObject obj = GameObject.Instantiate(baseObj);
 		// The Fade sorting layer is used so the unit draws within the effect's layering.
 		GameUtility.SetSortingLayer(obj, SortingLayerType.Fade);
 		return obj;

@@ -103,7 +103,7 @@ public class HeroParametersRecord : UnitParametersRecord
     /// </summary>
     public override int _Defense
     {
-        get { return (int)(masterUnitRarityRecord.defense); }
+        get { return masterUnitRarityRecord.defense; }
     }
 
     public override float _Critical
@@ -123,7 +123,7 @@ public class HeroParametersRecord : UnitParametersRecord
 
     public override int _SummonCost
     {
-        get { return (int)(masterUnitRarityRecord.summon_cost); }
+        get { return masterUnitRarityRecord.summon_cost; }
     }
 
     public override float _SummonInterval
@@ -246,7 +246,7 @@ public class VehicleParametersRecord : UnitParametersRecord
 
     public override int _Defense
     {
-        get { return (int)(masterUnitRarityRecord.defense); }
+        get { return masterUnitRarityRecord.defense; }
     }
 
     public override float _Critical
@@ -274,7 +274,7 @@ public class VehicleParametersRecord : UnitParametersRecord
 
     public override int _SummonCost
     {
-        get { return (int)(masterUnitRarityRecord.summon_cost); }
+        get { return masterUnitRarityRecord.summon_cost; }
     }
 
     public override float _SummonInterval

@@ -51,7 +51,7 @@ public class UnitPlatoonView : MonoBehaviour
 	
 	void OnClickIconEvent( UnitIconData icon )
 	{
-		UnitContainer container = (UnitContainer)icon.Data;
+		UnitContainer container = icon.Data;
 		if( null != OnClick ){
 			OnClick( icon );
 		}
@@ -59,7 +59,7 @@ public class UnitPlatoonView : MonoBehaviour
 	
 	void OnLongPressIconEvent( UnitIconData icon )
 	{
-		UnitContainer container = (UnitContainer)icon.Data;
+		UnitContainer container = icon.Data;
 		if( null != OnLongPress ){
 			OnLongPress( icon );
 		}
@@ -77,7 +77,7 @@ public class UnitPlatoonView : MonoBehaviour
 			}
 
 			platoonIconData[i].Data = container;
-			platoonUnit[i].Set( (ListViewItemData)platoonIconData[i] );
+			platoonUnit[i].Set( platoonIconData[i] );
 		}
 	}
 }

@@ -88,7 +88,7 @@ public class VehiclePowerUpDialog : DialogBase
 			return null;
 		}
 
-		GameObject sceneObject = GameObject.Instantiate(effectPrefab) as GameObject;
+		GameObject sceneObject = GameObject.Instantiate(effectPrefab);
 
 		GameUtility.InitTransform(parent, sceneObject);
 
@@ -111,9 +111,9 @@ public class VehiclePowerUpDialog : DialogBase
 		MasterVehicleLevelMagnificationTable vehicleLevelTable = PlayerData.Instance.GetMasterDataManager().GetMasterVehicleLevelMagnificationTable();
 
 		// Each stat's cost comes from this vehicle's table row at that stat's current level.
-		MasterVehicleLevelMagnificationRecord hpRecord = vehicleLevelTable.Find(param.ID, (int)unit._HpLevel);
-		MasterVehicleLevelMagnificationRecord speedRecord = vehicleLevelTable.Find(param.ID, (int)unit._MoveSpeedLevel);
-		MasterVehicleLevelMagnificationRecord attackRecord = vehicleLevelTable.Find(param.ID, (int)unit._AttackLevel);
+		MasterVehicleLevelMagnificationRecord hpRecord = vehicleLevelTable.Find(param.ID, unit._HpLevel);
+		MasterVehicleLevelMagnificationRecord speedRecord = vehicleLevelTable.Find(param.ID, unit._MoveSpeedLevel);
+		MasterVehicleLevelMagnificationRecord attackRecord = vehicleLevelTable.Find(param.ID, unit._AttackLevel);
 
 		int HPCostPoint = 0;
 		int SpeedCostPoint = 0;

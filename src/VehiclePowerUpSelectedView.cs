@@ -79,11 +79,11 @@ public class VehiclePowerUpSelectedView : MonoBehaviour
 
 		if ( null != Chara  ) { Chara.sprite = sprite; }
 
-		// The cap is fixed at 60 for display only; a level over 60 is still shown as is, for
-		// example "61/60".
-		Life_Level.text    = string.Format ("{0}/{1}", life_LV_str, 60 );
-		Attack_Level.text  = string.Format ("{0}/{1}", attack_LV_str, 60 );
-		Speed_Level.text   = string.Format ("{0}/{1}", speed_LV_str, 60 );
+		// The cap shown is VehiclePowerUpDialog.MAX_LEVEL (60), for display only; a level over it is
+		// still shown as is, for example "61/60".
+		Life_Level.text    = string.Format ("{0}/{1}", life_LV_str, VehiclePowerUpDialog.MAX_LEVEL );
+		Attack_Level.text  = string.Format ("{0}/{1}", attack_LV_str, VehiclePowerUpDialog.MAX_LEVEL );
+		Speed_Level.text   = string.Format ("{0}/{1}", speed_LV_str, VehiclePowerUpDialog.MAX_LEVEL );
 
 
 		// Skill and ability texts are cleared first so the fields do not keep the previous unit's

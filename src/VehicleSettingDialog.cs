@@ -32,14 +32,14 @@ public class VehicleSettingDialog : DialogBase
 		m_CurrentQuestType = PlayerData.Instance.GetTemporaryVariables().GetSelectedQuestType();
 
 		UserUnitManager uum = PlayerData.Instance.GetUserUnitManager();
-		List<UnitContainer> PaperPlatoonList = uum.GetVehicleList();
+		List<UnitContainer> vehicleList = uum.GetVehicleList();
 
         m_CurrentVehicle = uum.GetPlatoon(m_CurrentQuestType).VehicleUnitContainer;
 
 		ListViewSystem.GridLayout layout = new ListViewSystem.GridLayout(8, 1, 115f, ListViewSystem.Anchor.MiddleLeft);
 
 		// 乗り物画面の表示
-		m_ListView.Initialize(PaperPlatoonList.ToArray(), layout, new HeroUnitListView.ClickableEvent(OnClickIcon), ListViewSystem.ScrollType.Horizontal);
+		m_ListView.Initialize(vehicleList.ToArray(), layout, new HeroUnitListView.ClickableEvent(OnClickIcon), ListViewSystem.ScrollType.Horizontal);
 
 		// Find may return null; then nothing starts selected and completing trips the assert
 		// below.

@@ -119,11 +119,11 @@ namespace user_json
 		}
 		
 		/// <summary>
-		/// The unit ID is narrowed to int. The levels stay 0 when the unit is not a HeroUnitRecord.
+		/// The levels stay 0 when the unit is not a HeroUnitRecord.
 		/// </summary>
 		public teddy( UnitContainer unit )
 		{
-			this.master_id = (int)unit.ID;
+			this.master_id = unit.ID;
 			var record = unit.UnitBaseRecord as HeroUnitRecord;
 			if( null != record ){
 				this.hpLevel = record._HpLevel;
@@ -151,7 +151,7 @@ namespace user_json
 		
 		public vehicle( UnitContainer unit )
 		{
-			this.master_id = (int)unit.ID;
+			this.master_id = unit.ID;
 			var record = unit.UnitBaseRecord as HeroUnitRecord;
 			if( null != record ){
 				this.hpLevel = record._HpLevel;
@@ -167,7 +167,7 @@ namespace user_json
 		public vehicle( int masterId, int lv, int rarity,
 		               int hp_lv, int attack_lv, int defense_lv, int critical_lv, int move_speed_lv, int recovery_lv)
 		{
-			this.master_id = (int)masterId;
+			this.master_id = masterId;
 			this.hpLevel = hp_lv;
 			this.attackLevel = attack_lv;
 			this.moveSpeedLevel = move_speed_lv;
@@ -283,7 +283,7 @@ namespace user_json
 		{
 			questType = (int)platoon.QuestType;
 			// The platoon must have a vehicle; a null VehicleUnitContainer makes this throw.
-			vehicleMasterID = (int)platoon.VehicleUnitContainer.ID;
+			vehicleMasterID = platoon.VehicleUnitContainer.ID;
 			// Summon serial IDs keep the platoon's slot order, and every slot must hold a unit.
 			summonSerialID = new UInt64[platoon.SummonBeastUnitContainerArray.Length];
 			for( int i = 0; i < this.summonSerialID.Length; ++i ){
