@@ -208,7 +208,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAttackBoostPassiveRaisesItsSidesHitsByTheSceneMainsValue()
+        public void AnAttackBoostRaisesItsSidesHitsAndACriticalHealingHealsTheAttackerByTheSceneMainsValues()
         {
             // Advent "Roost Summit" from the start: its Beast003 (rarity 3) brings AttackBoostLv1 to the enemies' side.
             TheStart.BootToTitle().GoToMenu();
