@@ -29,14 +29,13 @@ public class MasterTextTable : MasterTable<MasterTextRecord>
 	    );
 	}
 	/// <summary>
-	/// Substring match ignoring case, not equality: "Shop" also finds "ShopTitle", and the first
-	/// match in table order wins. A null name on a record throws.
+	/// Equality ignoring case: "shoptitle" finds "ShopTitle", and "Shop" does not.
 	/// </summary>
 	public MasterTextRecord FindByNameOrdinalIgnoreCase(string name)
 	{
 	    return list.Find (
 	        delegate (MasterTextRecord m) {
-                return m.name.IndexOf(name, System.StringComparison.OrdinalIgnoreCase) >= 0;
+                return string.Equals(m.name, name, System.StringComparison.OrdinalIgnoreCase);
 	        }
 	    );
 	}
