@@ -478,8 +478,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
             asset = bundle.LoadAsset<T>(assetName); //　T。Asset
             if (asset != null)
             {
-                // Only a successful load is cached. A result stored here is wrapped in a task that
-                // was never run, so its IsDone stays false.
+                // Only a successful load is cached, in a task that is done already.
                 assetCache.InsertAsset(assetName, new LoadAssetASyncObject(this, asset));
             }
         }

@@ -72,7 +72,7 @@ namespace AssetBundleUtility
 			}
 		}
 		
-		private void Done ()
+		protected void Done ()
 		{
 			this.isDone = true;
 		}
@@ -162,6 +162,7 @@ namespace AssetBundleUtility
 		public LoadAssetASyncObject(MonoBehaviour monoBehaviour, UnityEngine.Object asset) : base(monoBehaviour)
 		{
 			ASyncObject = asset;
+			Done();
 		}
 	}
 
@@ -173,6 +174,7 @@ namespace AssetBundleUtility
 		public LoadAllAssetsASyncObject(MonoBehaviour monoBehaviour, UnityEngine.Object[] asset) : base(monoBehaviour)
 		{
 			ASyncObject = asset;
+			Done();
 		}
 	}
 
